@@ -1,7 +1,5 @@
 using System.Security.Cryptography;
 using Newtonsoft.Json;
-using ZENBENOR.Shared.Functions.Extensions;
-using ZENBENOR.Shared.Functions.Utils;
 using ZENBENOR.Shared.Models;
 using static ZENBENOR.Shared.Functions.Enums;
 

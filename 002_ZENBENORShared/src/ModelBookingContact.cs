@@ -1,5 +1,4 @@
 using ZENBENOR.Shared.Functions;
-using ZENBENOR.Shared.Functions.Utils;
 using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Shared

@@ -21,7 +21,7 @@ namespace ZENBENOR.Client.Shared
     using Microsoft.AspNetCore.Components.Web;
     using Microsoft.AspNetCore.SignalR.Client;
     using Microsoft.JSInterop;
-    using ZENBENOR.Shared.Functions.Enums;
+    using static ZENBENOR.Shared.Functions.Enums;
     using static global::ZENBENOR.Client.Shared.ILayout;
 
     [Authorize]

@@ -1,4 +1,4 @@
-using ZENBENOR.Shared.Functions.Enums;
+using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Shared.API
 {

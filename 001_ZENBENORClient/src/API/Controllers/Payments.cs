@@ -1,7 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using ZENBENOR.Client.Functions;
-using ZENBENOR.Shared.API.Account;
-using ZENBENOR.Shared.API.CreditCards;
 using ZENBENOR.Shared.API.Payments;
 using ZENBENOR.Shared.Functions;
 using ZENBENOR.Shared.Models;

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.API.Selrora;
-using ZENBENOR.Shared.API.CreditCards;
 using ZENBENOR.Shared.Functions;
 using ZENBENOR.Shared.Models;
 

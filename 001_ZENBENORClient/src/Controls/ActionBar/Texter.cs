@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared;
-using ZENBENOR.Shared.Functions.Enums;
+using static ZENBENOR.Shared.Functions.Enums;
 using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Client.Controls.ActionBar

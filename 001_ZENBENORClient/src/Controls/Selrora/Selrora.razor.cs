@@ -10,7 +10,6 @@ using ZENBENOR.Client.Data;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.Models;
-using ZENBENOR.Shared.Models.TimesheetSupportModels;
 using System.Net.Http.Json;
 
 namespace ZENBENOR.Client.Controls.Selrora

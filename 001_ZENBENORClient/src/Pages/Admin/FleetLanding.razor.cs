@@ -10,7 +10,7 @@ namespace ZENBENOR.Client.Pages.Admin {
     using Microsoft.JSInterop;
     using ZENBENOR.Client.Functions;
     using ZENBENOR.Shared.API.FleetManagement;
-    using ZENBENOR.Shared.Functions.Enums;
+    using static ZENBENOR.Shared.Functions.Enums;
     using ZENBENOR.Shared.Models;
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace ZENBENOR.Client.Pages.Admin {
     using ZENBENOR.Client.Controls;
     using ZENBENOR.Client.Functions;
     using ZENBENOR.Shared.API.Auth;
-    using ZENBENOR.Shared.Functions.Enums;
+    using static ZENBENOR.Shared.Functions.Enums;
 
     /// <summary>
     /// Admin sign-in page. An emailed code may be requested before a session is issued.

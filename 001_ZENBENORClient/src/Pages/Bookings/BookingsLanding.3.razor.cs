@@ -6,10 +6,8 @@
     using ZENBENOR.Client.Functions;
     using ZENBENOR.Client.Shared.Modals.Bookings;
     using ZENBENOR.Shared;
-    using ZENBENOR.Shared.Enums;
-    using ZENBENOR.Shared.Functions.Enums;
+    using static ZENBENOR.Shared.Functions.Enums;
     using ZENBENOR.Shared.Models;
-    using ZENBENOR.Shared.Models.ClientSide;
     using System;
     using System.Threading.Tasks;
 

@@ -7,7 +7,7 @@ using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.API.BookingManagement;
 using ZENBENOR.Shared.Functions;
-using ZENBENOR.Shared.Functions.Enums;
+using static ZENBENOR.Shared.Functions.Enums;
 using ZENBENOR.Shared.Models;
 using System.Threading;
 

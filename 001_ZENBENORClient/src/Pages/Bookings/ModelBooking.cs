@@ -3,7 +3,6 @@ using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Pages.Customers;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.API;
-using ZENBENOR.Shared.API.AudatexManagement;
 using ZENBENOR.Shared.API.BookingManagement;
 using ZENBENOR.Shared.Functions;
 using ZENBENOR.Shared.Models;

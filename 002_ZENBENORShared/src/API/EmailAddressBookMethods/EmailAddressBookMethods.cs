@@ -1,4 +1,4 @@
-using ZENBENOR.Shared.Functions.Enums;
+using static ZENBENOR.Shared.Functions.Enums;
 using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Shared.API.EmailAddressBookMethods

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using ZENBENOR.Client.Controls;
 using ZENBENOR.Shared.Models;
-using ZENBENOR.Shared.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Components.Web;
 using ZENBENOR.Client.Controls;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.Functions;
-using ZENBENOR.Shared.Functions.Enums;
+using static ZENBENOR.Shared.Functions.Enums;
 using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Client.Pages.Bookings.BookingManagement

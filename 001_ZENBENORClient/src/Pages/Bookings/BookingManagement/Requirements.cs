@@ -4,8 +4,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using ZENBENOR.Client.Controls;
 using ZENBENOR.Shared;
-using ZENBENOR.Shared.Boundary;
-using ZENBENOR.Shared.Enums;
 using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Client.Pages.Bookings.BookingManagement

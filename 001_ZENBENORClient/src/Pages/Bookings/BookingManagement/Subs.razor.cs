@@ -9,7 +9,6 @@ using Microsoft.JSInterop;
 using Microsoft.AspNetCore.Components.Web;
 using ZENBENOR.Shared.Functions;
 using ZENBENOR.Shared.Models;
-using ZENBENOR.Shared.Interfaces;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Controls;
 using System.Security.Claims;
