@@ -911,13 +911,14 @@ namespace ZENBENOR.Shared.Functions
         #region IDisposable
         /// <summary>
         /// This runs only once. When disposing, a successful last call commits, and anything else
-        /// rolls back, including a manager that ran no operation at all.
+        /// rolls back. With no transaction open (no operation ran, or only AddEditableDoc, which
+        /// saves at once) there is nothing to end.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (!_disposedValue)
             {
-                if (disposing)
+                if (disposing && _db.Database.CurrentTransaction != null)
                 {
                     if (_lastRunSuccess)
                     {

@@ -72,5 +72,46 @@ namespace ZENBENOR.Shared.Models
         public virtual DbSet<VehicleBooking> VehicleBookings { get; set; }
         public virtual DbSet<VehicleRate> VehicleRates { get; set; }
         public virtual DbSet<Wq> Wqs { get; set; }
+
+        /// <summary>
+        /// Maps the navigations conventions cannot pair: several keys from one type to the same
+        /// principal. Each key is the navigation's name plus Id, or the name without Navigation,
+        /// and its collection is the dependent's name plus the navigation's plural, or Inverse plus
+        /// the navigation for the self-references of Login.
+        /// </summary>
+        protected override void OnModelCreating(ModelBuilder modelBuilder)
+        {
+            static string Plural(string n) => n.EndsWith("y") ? n[..^1] + "ies" : n.EndsWith("s") || n.EndsWith("ch") ? n + "es" : n + "s";
+            void Map<T, P>(params string[] navs) where T : class where P : class
+            {
+                foreach (string nav in navs)
+                {
+                    string inverse = typeof(T) == typeof(P) ? "Inverse" + nav : typeof(T).Name + Plural(nav);
+                    modelBuilder.Entity<T>().HasOne<P>(nav).WithMany(inverse).HasForeignKey(nav.EndsWith("Navigation") ? nav[..^10] : nav + "Id");
+                }
+            }
+
+            Map<AuthorisedContact, Login>("AddedBy", "EditedBy");
+            Map<Booking, Login>("ClosedBy", "ClosureRequestedBy", "CreatedBy", "EditedBy", "Handler", "HandlerReviewRequestedBy", "HandlerReviewReviewedBy", "HireCeasedBy", "HireEndedBy", "InsurnaceCheckCompletedBy", "ReverseCeaseBy", "ReverseClosureBy", "SpecialRatesAppliedBy");
+            Map<Booking, OptionValue>("BusOrIndNavigation", "BusinessReferralSector", "ClosureReason", "ClosureRequestReason", "FileType", "InquiryPath", "LeadCategory", "OnHoldReason", "ReasonForHire", "ReferralFrom", "SectorNavigation", "Status");
+            Map<BookingVehicleRequirement, Login>("CreatedBy", "EditedBy");
+            Map<Customer, Login>("CreatedBy", "EditedBy", "FlaggedBy");
+            Map<Customer, OptionValue>("Occupation", "RelationshipToWheelchairUserNavigation");
+            Map<Driver, Login>("CreatedBy", "EditedBy");
+            Map<Driver, OptionValue>("Occupation", "Relationship");
+            Map<Hire, Login>("CancelledBy", "CreatedBy", "EditedBy");
+            Map<Hire, OptionValue>("CancelledReason", "HireType", "Status");
+            Map<LicenceDataEntitlement, LicenceDataOptionValue>("Group", "Type");
+            Map<LicenceDatum, LicenceDataOptionValue>("Directive", "LicenceStatus", "Outcome");
+            Map<Login, Login>("AddedBy", "EditedBy");
+            Map<Login, OptionValue>("CodeFor", "Status");
+            Map<MoneyTransaction, Login>("InvoiceRequestBy", "RemovedBy", "TakenBy");
+            Map<TaskList, Login>("CompletedBy", "EditedBy", "RemovedBy", "SetBy");
+            Map<Vehicle, Login>("AddedBy", "EditedBy");
+            Map<Vehicle, OptionValue>("CurrentBranch", "FuelType", "Transmission", "VehicleType");
+            Map<VehicleBooking, EditableDoc>("CollectionEditableDoc", "PreDeliveryEditableDoc");
+            Map<VehicleBooking, Login>("CancelledBy", "CreateBy", "EditedBy");
+            modelBuilder.Entity<LicenceDataDriver>().HasOne(x => x.GenderNavigation).WithMany(x => x.LicenceDataDrivers).HasForeignKey(x => x.Gender);
+        }
     }
 }

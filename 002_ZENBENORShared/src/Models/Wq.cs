@@ -2,6 +2,8 @@ using ZENBENOR.Shared.Functions;
 
 using System;
 
+#nullable disable
+
 namespace ZENBENOR.Shared.Models
 {
     /// <summary>
