@@ -1,0 +1,41 @@
+// Stands in for the product's API server: the session check every controller shares.
+using Microsoft.AspNetCore.Mvc;
+using ZENBENOR.Shared.API;
+using ZENBENOR.Shared.Models;
+using static ZENBENOR.Shared.Functions.Enums;
+
+namespace ZENBENOR.Server.Controllers;
+
+public abstract class ApiBase(ORADB db) : ControllerBase
+{
+    protected readonly ORADB Db = db;
+
+    /// <summary>The login of the bearer session, once <see cref="SignedIn"/> has found it.</summary>
+    protected Login Me { get; private set; }
+
+    /// <summary>
+    /// Finds the live session named by "Authorization: Bearer &lt;SessionId&gt;" and marks the
+    /// answer Ok; a missing or expired one marks it Kicked and gives false.
+    /// </summary>
+    protected bool SignedIn(ResponseBase resp)
+    {
+        var auth = Request.Headers.Authorization.ToString();
+        var token = auth.StartsWith("Bearer ") ? auth[7..].Trim() : null;
+        Me = string.IsNullOrEmpty(token) ? null : Db.Logins.FirstOrDefault(x => x.SessionId == token && x.SessionExpiry > DateTime.Now);
+        if (Me == null)
+        {
+            resp.SetSessionError(SessionState.Kicked);
+            return false;
+        }
+        Me.SessionLastActive = DateTime.Now;
+        Db.SaveChanges();
+        resp.SessionState = SessionState.Ok;
+        return true;
+    }
+
+    protected static T Done<T>(T resp) where T : ResponseBase
+    {
+        resp.Outcome = APIResponse.Success;
+        return resp;
+    }
+}

@@ -1,0 +1,81 @@
+using System.Net.Http.Headers;
+using System.Text;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using Xunit;
+using ZENBENOR.Shared.API.Auth;
+using ZENBENOR.Shared.API.OV;
+using ZENBENOR.Shared.Models;
+using static ZENBENOR.Shared.Functions.Enums;
+
+namespace ZENBENOR.Tests.Server
+{
+    /// <summary>Each test starts the server on a database of its own.</summary>
+    public class AuthTests : IDisposable
+    {
+        private const string Pwd = "Zenbenor#2026";
+        private readonly string _db = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+        private readonly WebApplicationFactory<Program> _app;
+        private readonly HttpClient _http;
+
+        public AuthTests()
+        {
+            _app = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + _db));
+            _http = _app.CreateClient();
+        }
+
+        public void Dispose()
+        {
+            _app.Dispose();
+            System.IO.File.Delete(_db);
+        }
+
+        private async Task<T> Post<T>(string url, object body, string token = null)
+        {
+            var msg = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json") };
+            if (token != null) msg.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return JsonConvert.DeserializeObject<T>(await (await _http.SendAsync(msg)).Content.ReadAsStringAsync());
+        }
+
+        private async Task<LoginOutcome> Login(string credential, string pwd) =>
+            (await Post<APIRespLogin>("api/auth/login", new APIReqLogin { Credential = credential, Pwd = pwd })).LoginOutcome;
+
+        private string MailedCode()
+        {
+            using var scope = _app.Services.CreateScope();
+            return Regex.Match(scope.ServiceProvider.GetRequiredService<ORADB>().Emails.Single().EmailBody, @"\d{6}").Value;
+        }
+
+        [Fact]
+        public async Task SignInTakesThePasswordThenTheMailedCodeAndTheSessionReadsOptionValues()
+        {
+            Assert.Equal(LoginOutcome.RequestCode, await Login("admin", Pwd));
+            var ok = await Post<APIRespLogin>("api/auth/login", new APIReqLogin { Credential = "admin", Pwd = Pwd, Code = MailedCode() });
+            Assert.Equal(LoginOutcome.Ok, ok.LoginOutcome);
+            Assert.Equal(SessionState.Ok, ok.SessionState);
+
+            var ov = await Post<APIRespGetOptionValues>("api/ov/GetOptionValues", new APIReqGetOptionValues { OptionsWanted = new() { "Referral From" } }, ok.SessionID);
+            Assert.Equal(APIResponse.Success, ov.Outcome);
+            Assert.Equal(new[] { "Website", "Insurer", "Solicitor", "Sales Rep", "Other" }, ov.OptionValues.Select(x => x.DisplayValue));
+        }
+
+        [Fact]
+        public async Task UnknownUserWrongPasswordAndTheFifthFailureGiveTheirOutcomes()
+        {
+            Assert.Equal(LoginOutcome.NotFound, await Login("nobody", Pwd));
+            for (var i = 1; i < 5; i++) Assert.Equal(LoginOutcome.Fail, await Login("admin", "wrong"));
+            Assert.Equal(LoginOutcome.Locked, await Login("admin", "wrong"));
+            Assert.Equal(LoginOutcome.Locked, await Login("admin", Pwd));
+        }
+
+        [Fact]
+        public async Task ACallWithoutASessionIsKicked()
+        {
+            var resp = await Post<APIRespGetOptionValues>("api/ov/GetOptionValues", new APIReqGetOptionValues { OptionsWanted = new() { "Branch" } });
+            Assert.Equal(SessionState.Kicked, resp.SessionState);
+            Assert.Null(resp.OptionValues);
+        }
+    }
+}
