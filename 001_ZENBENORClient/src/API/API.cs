@@ -5,6 +5,9 @@ using Microsoft.AspNetCore.Components;
 using ZENBENOR.Client.API.Controllers;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared.Models;
+using EmailAddressBook = ZENBENOR.Client.API.Controllers.EmailAddressBook;
+using Enquiry = ZENBENOR.Client.API.Controllers.Enquiry;
+using RentalAgreement = ZENBENOR.Client.API.Controllers.RentalAgreement;
 
 namespace ZENBENOR.Client.API
 {

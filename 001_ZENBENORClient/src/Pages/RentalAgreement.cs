@@ -17,6 +17,7 @@ namespace ZENBENOR.Client.Pages
     /// </summary>
     [Authorize]
     [Route("/RentalAgreementDoc")]
+    [Layout(typeof(Shared.ClientLayout))]
     public class RentalAgreement : ComponentBase
     {
         [Inject]

@@ -18,6 +18,7 @@ namespace ZENBENOR.Client.Pages
     [AllowAnonymous]
     [Authorize]
     [Route("/RentalAgreement")]
+    [Layout(typeof(Shared.ClientLayout))]
     public class RentalAgreementLogin : ComponentBase
     {
         [Inject]

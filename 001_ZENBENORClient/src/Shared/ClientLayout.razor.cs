@@ -58,6 +58,7 @@ public class ClientLayout : LayoutComponentBase, ILayout
     }
   }
   private bool ShowLoadingSpinner { get; set; }
+  private bool ShowSaved          { get; set; }
   private bool DisplayMessageBox  { get; set; }
   private string MessageBoxText { get; set; }
   #endregion
@@ -122,6 +123,41 @@ public class ClientLayout : LayoutComponentBase, ILayout
     DisplayMessageBox = true;
     StateHasChanged();
   }
+
+  public void ShowMessageBox( string message, ILayout.MessageBoxType type ) => ShowMessageBox( message );
+  public void ShowErrorMessage( string message ) => ShowMessageBox( message );
+  public void ShowErrorMessage() => ShowErrorMessage( "Oops, something went wrong!" );
+  public void SetIsLoading( bool loading ) => IsLoading = loading;
+  public void SetIsError( bool error )
+  {
+    if ( error ) ShowErrorMessage();
+  }
+  public void SetAccessDenied( bool denied )
+  {
+    if ( denied ) ShowMessageBox( "You do not have access to this area" );
+  }
+
+  public async Task DisplaySaved()
+  {
+    ShowSaved = true;
+    ShowFade  = true;
+    StateHasChanged();
+    await Task.Delay( 2000 );
+    ShowSaved = false;
+    ShowFade  = false;
+    StateHasChanged();
+  }
+
+  // The customer pages have no action bar, side panel or yes/no questions: a question gets no
+  // answer (null).
+  public ActionBar ActionBar => null;
+  public Selrora   Selrora   => null;
+  public Task<bool?> ShowYesNoModal( string questionText ) => Task.FromResult<bool?>( null );
+  public Task<bool?> ShowYesNoModal( string questionText, string header ) => Task.FromResult<bool?>( null );
+  public void YesNoModalPicked( bool answer ) { }
+  public void ToggleActionBar( bool show ) { }
+  public void ToggleActionBar( bool show, bool showTaskManager ) { }
+  public void SetActionBarBookingID( int id ) { }
   #endregion
 
   #region Rendering ----------------------------------------------------------------------------
@@ -156,6 +192,11 @@ public class ClientLayout : LayoutComponentBase, ILayout
     builder.AddAttribute( 10, Scope );
     builder.AddMarkupContent( 11, LoadingDialogMarkup );
     builder.CloseElement();
+
+    if ( ShowSaved )
+      builder.AddMarkupContent( 12, "<div class=\"modal show\" tabindex=\"-1\" role=\"dialog\" style=\"display: block; z-index: 1000000000000;\" b-vqdvutbjn0><div class=\"modal-dialog modal-dialog-centered text-center\" role=\"document\" b-vqdvutbjn0>" +
+        "<svg class=\"checkmark\" xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 52 52\" b-vqdvutbjn0><circle class=\"checkmark__circle\" cx=\"26\" cy=\"26\" r=\"25\" fill=\"none\" b-vqdvutbjn0></circle>" +
+        "<path class=\"checkmark__check\" fill=\"none\" d=\"M14.1 27.2l7.1 7.2 16.7-16.8\" b-vqdvutbjn0></path></svg></div></div>" );
 
     builder.OpenComponent<ZENBENORModal>( 13 );
     builder.AddAttribute( 14, "HeaderText", HeaderTitle );

@@ -86,6 +86,14 @@ namespace ZENBENOR.Shared.Functions
         }
 
         /// <summary>
+        /// Ids of AccessGroup rows.
+        /// </summary>
+        public enum AccessGroups
+        {
+            Handler = 3
+        }
+
+        /// <summary>
         /// The same tab goes under two names in the landing page's files, so the second name of
         /// each pair stands for the first.
         /// </summary>

@@ -3,6 +3,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared;
+using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.BookingManagement;
 using ZENBENOR.Shared.Functions;
 using static ZENBENOR.Shared.Functions.Enums;
@@ -1702,9 +1703,9 @@ namespace ZENBENOR.Client.API.Controllers
         /// <summary>
         /// On failure returns a new empty Enquiry rather than null.
         /// </summary>
-        public async Task<Enquiry> GetEnquiryAsync(int enquiryID)
+        public async Task<global::ZENBENOR.Shared.Models.Enquiry> GetEnquiryAsync(int enquiryID)
         {
-            Enquiry results = new Enquiry();
+            global::ZENBENOR.Shared.Models.Enquiry results = new global::ZENBENOR.Shared.Models.Enquiry();
             try
             {
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static ZENBENOR.Shared.API.Vehicles;
+using ZENBENOR.Shared.API.Vehicles;
 using ZENBENOR.Shared.Models;
 using ZENBENOR.Client.Functions;
 using static ZENBENOR.Shared.Functions.Enums;

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.JSInterop;
 using Newtonsoft.Json;
-using ZENBENOR.Client.Data;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.Models;

@@ -4,7 +4,6 @@
     using Microsoft.AspNetCore.Components;
     using Newtonsoft.Json;
     using ZENBENOR.Client.Functions;
-    using ZENBENOR.Client.Shared.Modals.Bookings;
     using ZENBENOR.Shared;
     using static ZENBENOR.Shared.Functions.Enums;
     using ZENBENOR.Shared.Models;

@@ -1,14 +1,11 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using ZENBENOR.Client.Functions;
-using ZENBENOR.Client.Pages.Customers;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.Functions;
 using static ZENBENOR.Shared.Functions.Enums;
 using ZENBENOR.Shared.Models;
-using static ZENBENOR.Client.Pages.Customers.CustomersLanding;
 using System.Text.Json;
-using ZENBENOR.Client.Pages.Payments;
 using ZENBENOR.Client.Pages.Admin;
 
 namespace ZENBENOR.Client.Pages.Bookings
@@ -17,12 +14,6 @@ namespace ZENBENOR.Client.Pages.Bookings
     [Route("/oraadmin")]
     public partial class BookingsLanding : ComponentBase, IDisposable
     {
-        /// <summary>
-        /// Unlike the other members this has no initializer, so it stays null until something
-        /// assigns it.
-        /// </summary>
-        private Functions.ZENBENOR ZENBENOR { get; set; }
-
         /// <summary>
         /// Every list starts empty rather than null, so markup can enumerate it before any data has
         /// loaded.
@@ -84,6 +75,9 @@ namespace ZENBENOR.Client.Pages.Bookings
             TaskSetOnDesc,
             LeadCatAsc,
             LeadCatDesc,
+            Reset,
+            // The server's own order (newest first): no column sorted yet.
+            InitialDateDesc = Reset,
         }
 
         private enum TabType

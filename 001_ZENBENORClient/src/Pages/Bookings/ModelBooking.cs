@@ -1,6 +1,5 @@
 using Microsoft.JSInterop;
 using ZENBENOR.Client.Functions;
-using ZENBENOR.Client.Pages.Customers;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.BookingManagement;

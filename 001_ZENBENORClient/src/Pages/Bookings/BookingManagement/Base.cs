@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components;
 
 namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 {
-    public abstract class Base : ComponentBase
+    public abstract class Base : PanelBase
     {
         private ModelBooking _model;
         private bool _display;

@@ -6,7 +6,6 @@ using ZENBENOR.Shared.API.BookingManagement;
 using ZENBENOR.Shared.Functions;
 using ZENBENOR.Shared.Models;
 using ZENBENOR.Client.Controls;
-using static ZENBENOR.Client.Pages.Other.XeroHandlers;
 using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
@@ -341,7 +340,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 ZENBENOR.Base.CloseLoadingSpinner();
                 // After a cease the hire details are reloaded so server-side changes replace the
                 // local edits above.
-                if (success) { await Model.LoadHireDetails(Loading: true); await ZENBENOR.Base.DisplaySaved(); } else { ZENBENOR.Base.ShowErrorMessage(); }
+                if (success) { await Model.LoadHireDetails(forceReload: true); await ZENBENOR.Base.DisplaySaved(); } else { ZENBENOR.Base.ShowErrorMessage(); }
             }
         }
 
@@ -616,7 +615,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 success = await ZENBENOR.API.BookingManagement.SwapVehicleAsync(SwapVehicle!.Id, SwapFromDate, SwapToDate.Value, Model.Booking.Id);
                 // Hires and bookings are reloaded before the saved message so the page shows the
                 // swapped vehicle.
-                if(success) { await Model.LoadHireDetails(Loading: true); }
+                if(success) { await Model.LoadHireDetails(forceReload: true); }
             }
             catch (Exception ex)
             {
