@@ -8,6 +8,8 @@ using ZENBENOR.Server;
 using ZENBENOR.Shared.Models;
 
 var builder = WebApplication.CreateBuilder(args);
+// The client's files are served from the build output in every environment.
+builder.WebHost.UseStaticWebAssets();
 
 // A relative database file is kept in the server's folder.
 builder.Services.AddDbContext<ORADB>((sp, o) =>
@@ -31,8 +33,13 @@ using (var scope = app.Services.CreateScope())
     Seed.Fill(scope.ServiceProvider.GetRequiredService<ORADB>(), Path.Combine(app.Environment.ContentRootPath, "seed.json"));
 }
 
+// Serves the client and, for any other address, its index.html.
+app.UseBlazorFrameworkFiles();
+app.UseRouting();
+app.MapStaticAssets();
 app.MapControllers();
 app.MapHub<BookingHub>("/bookingHub");
+app.MapFallbackToFile("index.html");
 
 app.Run();
 

@@ -11,7 +11,6 @@ using ZENBENOR.Client.Pages.Admin;
 namespace ZENBENOR.Client.Pages.Bookings
 {
     [Authorize]
-    [Route("/oraadmin")]
     public partial class BookingsLanding : ComponentBase, IDisposable
     {
         /// <summary>
