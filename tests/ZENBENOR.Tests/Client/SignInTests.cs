@@ -1,0 +1,133 @@
+using System.Text;
+using System.Text.RegularExpressions;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using Xunit;
+using ZENBENOR.Client.Functions;
+using ZENBENOR.Client.Pages.Admin;
+using ZENBENOR.Client.Shared;
+using ZENBENOR.Shared.API.Auth;
+using ORADB = ZENBENOR.Shared.Models.ORADB;
+using static ZENBENOR.Shared.Functions.Enums;
+
+namespace ZENBENOR.Tests.Client
+{
+    /// <summary>
+    /// The sign-in pages inside MainLayout, with the real API class over the test server's
+    /// HttpClient; each test has a database of its own.
+    /// </summary>
+    public class SignInTests : BunitContext
+    {
+        private const string Pwd = "Zenbenor#2026";
+        private readonly string _db = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+        private readonly WebApplicationFactory<Program> _app;
+        private readonly HttpClient _http;
+
+        public SignInTests()
+        {
+            _app = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + _db));
+            _http = _app.CreateClient();
+            JSInterop.Mode = JSRuntimeMode.Loose;
+            Services.AddSingleton(_http);
+            Services.AddSingleton<ZENBENOR.Client.API.API>();
+            Services.AddSingleton<AuthStateProvider>();
+            Services.AddSingleton(new ZENBENOR.Client.Functions.ZENBENOR());
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            _app.Dispose();
+            System.IO.File.Delete(_db);
+        }
+
+        private IRenderedComponent<MainLayout> RenderInLayout<TPage>() where TPage : IComponent =>
+            Render<MainLayout>(p => p.Add(x => x.Body, b => { b.OpenComponent<TPage>(0); b.CloseComponent(); }));
+
+        private string MailedCode()
+        {
+            using var scope = _app.Services.CreateScope();
+            return Regex.Match(scope.ServiceProvider.GetRequiredService<ORADB>().Emails.OrderBy(x => x.Id).Last().EmailBody, @"\d{6}").Value;
+        }
+
+        private async Task<APIRespLogin> ApiLogin(string pwd, string code = null)
+        {
+            var body = new StringContent(JsonConvert.SerializeObject(new APIReqLogin { Credential = "admin", Pwd = pwd, Code = code }), Encoding.UTF8, "application/json");
+            return JsonConvert.DeserializeObject<APIRespLogin>(await (await _http.PostAsync("api/auth/login", body)).Content.ReadAsStringAsync());
+        }
+
+        private static void Fill(IRenderedComponent<MainLayout> cut, string placeholder, string value) =>
+            cut.Find($"input[placeholder='{placeholder}']").Input(value);
+
+        private static string Error(IRenderedComponent<MainLayout> cut) => cut.Find(".errorMessage").TextContent.Trim();
+
+        [Fact]
+        public void LoginAsksForTheMailedCodeThenKeepsTheSessionAndGoesToTheBookings()
+        {
+            var cut = RenderInLayout<Login>();
+            Fill(cut, "Username/Email", "admin");
+            Fill(cut, "Password", Pwd);
+            cut.Find("button.btn-success").Click();
+            cut.WaitForAssertion(() => cut.Find("input[placeholder='Code']"), TimeSpan.FromSeconds(10));
+
+            Fill(cut, "Code", MailedCode());
+            cut.Find("button.btn-success").Click();
+
+            var nav = Services.GetRequiredService<NavigationManager>();
+            cut.WaitForAssertion(() => Assert.EndsWith("/oraadmin", nav.Uri), TimeSpan.FromSeconds(10));
+            var kept = JSInterop.Invocations["localStorage.setItem"].First().Arguments;
+            Assert.Equal(ApiSession(), kept[1]);
+        }
+
+        private string ApiSession()
+        {
+            using var scope = _app.Services.CreateScope();
+            return scope.ServiceProvider.GetRequiredService<ORADB>().Logins.Single(x => x.Username == "admin").SessionId;
+        }
+
+        [Fact]
+        public void ABlankFieldIsRefusedBeforeAnyCall()
+        {
+            var cut = RenderInLayout<Login>();
+            Fill(cut, "Username/Email", "admin");
+            cut.Find("button.btn-success").Click();
+            cut.WaitForAssertion(() => Assert.Equal("Username/Email and/or Password required", Error(cut)));
+        }
+
+        [Fact]
+        public void AWrongPasswordAsksToTryAgain()
+        {
+            var cut = RenderInLayout<Login>();
+            Fill(cut, "Username/Email", "admin");
+            Fill(cut, "Password", "Wrong#Password1");
+            cut.Find("button.btn-success").Click();
+            cut.WaitForAssertion(() => Assert.Equal("Please try again", Error(cut)), TimeSpan.FromSeconds(15));
+        }
+
+        [Fact]
+        public async Task ResetPwdChangesThePasswordOnlyToAStrongOne()
+        {
+            await ApiLogin(Pwd);
+            var session = (await ApiLogin(Pwd, MailedCode())).SessionID;
+            JSInterop.Setup<string>("localStorage.getItem", "zenbenorSession").SetResult(session);
+            var cut = RenderInLayout<ResetPwd>();
+            // Signed in, the layout shows its menu and renders the page afresh inside it.
+            cut.WaitForElement(".hamburger", TimeSpan.FromSeconds(10));
+
+            Fill(cut, "Password", "weakpass");
+            Fill(cut, "Confirm Password", "weakpass");
+            cut.Find("button.btn-success").Click();
+            cut.WaitForAssertion(() => Assert.Equal("Password does not meet the strength criteria", Error(cut)));
+
+            Fill(cut, "Password", "New#Password2026");
+            Fill(cut, "Confirm Password", "New#Password2026");
+            cut.Find("button.btn-success").Click();
+            var nav = Services.GetRequiredService<NavigationManager>();
+            cut.WaitForAssertion(() => Assert.EndsWith("/oraadmin", nav.Uri), TimeSpan.FromSeconds(10));
+            Assert.Equal(LoginOutcome.Ok, (await ApiLogin("New#Password2026")).LoginOutcome);
+        }
+    }
+}
