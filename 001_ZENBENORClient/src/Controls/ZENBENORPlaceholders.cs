@@ -15,33 +15,11 @@ namespace ZENBENOR.Client.Controls
         [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object> Unwritten { get; set; }
     }
 
-    public class ZENBENORDropdown : ZENBENORPlaceholder
-    {
-        [Parameter] public List<OptionValue> Options { get; set; }
-        [Parameter] public int? Value { get; set; }
-        [Parameter] public EventCallback<int?> ValueChanged { get; set; }
-    }
-
-    public class ZENBENORDateInput : ZENBENORPlaceholder
-    {
-        [Parameter] public DateTime? NullableDateTime { get; set; }
-        [Parameter] public EventCallback<DateTime?> NullableDateTimeChanged { get; set; }
-    }
-
-    public class ZENBENORInitialCircle : ZENBENORPlaceholder
-    {
-        [Parameter] public string FulLText { get; set; }
-    }
-
     public class ZENBENORAddressAutoComplete : ZENBENORPlaceholder
     {
         [Parameter] public EventCallback<ModelAutoCompleteSelection> AddressPicked { get; set; }
         [Parameter] public bool UseAdminPortalStyling { get; set; }
     }
-
-    public class ZENBENORCheckbox : ZENBENORPlaceholder { }
-
-    public class ZENBENORMailingListInput : ZENBENORPlaceholder { }
 
     public class ZENBENOREmailUploader : ZENBENORPlaceholder { }
 
