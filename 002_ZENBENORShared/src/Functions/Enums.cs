@@ -52,10 +52,21 @@ namespace ZENBENOR.Shared.Functions
 
         public enum LeadCategory
         {
+            Hot = 1285,
+            Warm = 1286,
+            Cold = 1287,
+            Dead = 1288,
+            Disqualified = 1289
         }
 
+        /// <summary>
+        /// The vehicle-type rows' ids.
+        /// </summary>
         public enum VehicleSize
         {
+            SmallWAV = 2,
+            MediumWAV = 3,
+            LargeWAV = 4
         }
 
         public enum VehicleSuitableForHire
