@@ -15,8 +15,7 @@ public class Mailer(ORADB db, ILogger<Mailer> log)
     /// </summary>
     public void Send(string to, string subject, string body)
     {
-        var email = new Email { DirectionId = Outbound, FromAddress = "noreply@zenbenor.local", EmailSubject = subject, EmailBody = body, Stamp = DateTime.Now, EmailSent = true };
-        email.EmailMailingLists.Add(new EmailMailingList { CopyTypeId = CopyTo, EmailAddress = to });
+        var email = Compose([to], subject, body);
         db.Database.OpenConnection();
         try
         {
@@ -29,6 +28,35 @@ public class Mailer(ORADB db, ILogger<Mailer> log)
             db.Database.ExecuteSqlRaw("PRAGMA foreign_keys = 1");
             db.Database.CloseConnection();
         }
-        log.LogInformation("E-mail to {To}: {Subject}: {Body}", to, subject, body);
+    }
+
+    /// <summary>An outbound message to each address, written to the server's log; the caller stores it.</summary>
+    Email Compose(IEnumerable<string> to, string subject, string body)
+    {
+        var email = new Email { DirectionId = Outbound, FromAddress = "noreply@zenbenor.local", EmailSubject = subject, EmailBody = body, Stamp = DateTime.Now, EmailSent = true };
+        foreach (var a in to) email.EmailMailingLists.Add(new EmailMailingList { CopyTypeId = CopyTo, EmailAddress = a });
+        log.LogInformation("E-mail to {To}: {Subject}: {Body}", string.Join("; ", to), subject, body);
+        return email;
+    }
+
+    /// <summary>The HistoryType option of an e-mail.</summary>
+    public const int EmailHistory = 1163;
+
+    /// <summary>
+    /// A message about a booking, from a login, is kept on the booking's history with the file it
+    /// carries; the caller saves.
+    /// </summary>
+    public void Send(int bookingID, int fromID, IEnumerable<string> to, string subject, string body, int? fileID = null)
+    {
+        var email = Compose(to, subject, body);
+        email.BookingId = bookingID;
+        email.FromId = fromID;
+        var history = new History { BookingId = bookingID, CreatedById = fromID, Stamp = email.Stamp, HistoryTypeId = EmailHistory, Notes = subject, Email = email };
+        if (fileID != null)
+        {
+            email.EmailAttachments.Add(new EmailAttachment { FileId = fileID.Value });
+            history.HistoryFiles.Add(new HistoryFile { FileId = fileID.Value });
+        }
+        db.Histories.Add(history);
     }
 }

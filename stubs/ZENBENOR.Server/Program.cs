@@ -16,6 +16,7 @@ builder.Services.AddDbContext<ORADB>((sp, o) =>
     cs.DataSource = Path.Combine(builder.Environment.ContentRootPath, cs.DataSource);
     o.UseSqlite(cs.ToString());
 });
+builder.Services.AddScoped<SmsSender>();
 builder.Services.AddScoped<Mailer>();
 builder.Services.AddControllers().AddNewtonsoftJson(o =>
 {

@@ -12,7 +12,7 @@ public static class Seed
     record Group(int Id, string Name, Role[] Roles);
 
     /// <summary>Rates go by vehicle type: daily rate, holding deposit, full deposit, monthly cost, all with VAT.</summary>
-    record Data(Dictionary<string, Dictionary<int, string>> OptionValues, List<Group> AccessGroups, List<Login> Logins, List<Vehicle> Vehicles, Dictionary<int, decimal[]> Rates);
+    record Data(Dictionary<string, Dictionary<int, string>> OptionValues, List<Group> AccessGroups, List<Login> Logins, List<EmailAddressBook> EmailAddressBooks, List<Vehicle> Vehicles, Dictionary<int, decimal[]> Rates);
 
     public static void Fill(ORADB db, string file)
     {
@@ -35,6 +35,7 @@ public static class Seed
             l.AddedStamp = now;
             db.Logins.Add(l);
         }
+        db.EmailAddressBooks.AddRange(s.EmailAddressBooks);
         foreach (var v in s.Vehicles)
         {
             var r = s.Rates[v.VehicleTypeId];

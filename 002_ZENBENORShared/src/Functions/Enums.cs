@@ -43,7 +43,7 @@ namespace ZENBENOR.Shared.Functions
 
         public enum EmailUses
         {
-            ActionBar_TaskManager
+            ActionBar_TaskManager = 1170
         }
 
         public enum BlobStorageFolder

@@ -13,14 +13,19 @@ public abstract class ApiBase(ORADB db) : ControllerBase
     /// <summary>The login of the bearer session, once <see cref="SignedIn"/> has found it.</summary>
     protected Login Me { get; private set; }
 
+    /// <summary>A login as it goes out beside other rows: its name only, never its secrets.</summary>
+    protected static Login Named(Login l) => l == null ? null : new() { Id = l.Id, Username = l.Username, DisplayName = l.DisplayName };
+
+    /// <summary>The session id of "Authorization: Bearer &lt;SessionId&gt;", or null.</summary>
+    protected string Bearer => Request.Headers.Authorization.ToString() is var a && a.StartsWith("Bearer ") ? a[7..].Trim() : null;
+
     /// <summary>
     /// Finds the live session named by "Authorization: Bearer &lt;SessionId&gt;" and marks the
     /// answer Ok; a missing or expired one marks it Kicked and gives false.
     /// </summary>
     protected bool SignedIn(ResponseBase resp)
     {
-        var auth = Request.Headers.Authorization.ToString();
-        var token = auth.StartsWith("Bearer ") ? auth[7..].Trim() : null;
+        var token = Bearer;
         Me = string.IsNullOrEmpty(token) ? null : Db.Logins.FirstOrDefault(x => x.SessionId == token && x.SessionExpiry > DateTime.Now);
         if (Me == null)
         {

@@ -1,0 +1,43 @@
+using Xunit;
+using ZENBENOR.Shared.API;
+using ZENBENOR.Shared.API.ActionBar;
+using ZENBENOR.Shared.API.RentalAgreement;
+using ZENBENOR.Shared.Models;
+using static ZENBENOR.Shared.Functions.Enums;
+
+namespace ZENBENOR.Tests.Server
+{
+    public class RentalAgreementTests : IDisposable
+    {
+        private readonly Office _o = new();
+
+        public void Dispose() => _o.Dispose();
+
+        private Task<APIRespRentalAgreementLogin> SignIn(string postcode) => _o.Post<APIRespRentalAgreementLogin>("api/rentalagreement/RentalAgreementLogin",
+            new APIReqRentalAgreementLogin { Reference = _o.BookingID.ToString(), DOB = new DateTime(1980, 5, 1), Postcode = postcode }, null);
+
+        [Fact]
+        public async Task TheCustomerSignsInAndConsentsAndAWrongPostcodeIsRefused()
+        {
+            await _o.Post<ResponseBase>("api/actionbar/AddTask", new APIReqAddTask { Task = new TaskList { BookingId = _o.BookingID, TaskTypeId = (int)TaskType.RentalAgreement, Notes = "Agreement" } });
+            var docID = (await _o.Post<APIRespGetEditableDocID>("api/actionbar/GetEditableDocID", new APIReqGetEditableDocID { BookingID = _o.BookingID, DocType = EditableDocType.RentalAgreement })).EditableDocID;
+            var fileID = ActionBarTests.SaveDoc(_o, docID, "Rental Agreement.html");
+            var sent = await _o.Post<ResponseBase>("api/actionbar/SaveRentalAgreement", new APIReqSaveRentalAgreement { BookingId = _o.BookingID, CommunicationMethod = "Email", CommunicationInfo = "alex@example.com", AccessLink = "http://127.0.0.1:5080/RentalAgreement" });
+            Assert.Equal(APIResponse.Success, sent.Outcome);
+            Assert.Contains("http://127.0.0.1:5080/RentalAgreement", _o.Db(db => db.Emails.Single(x => x.EmailMailingLists.Any(m => m.EmailAddress == "alex@example.com")).EmailBody));
+
+            var refused = await SignIn("ZZ9 9ZZ");
+            Assert.Equal((APIResponse.Error, LoginOutcome.Fail, null), (refused.Outcome, refused.LoginOutcome, refused.SessionID));
+            var session = (await SignIn("zz11aa")).SessionID;
+            Assert.Equal(fileID, (await _o.Post<APIRespGetRentalAgreementFileID>("api/rentalagreement/GetRentalAgreementFileID", null, session)).FileID);
+            Assert.Equal(SessionState.Kicked, (await _o.Post<APIRespGetRentalAgreementFileID>("api/rentalagreement/GetRentalAgreementFileID", null, Office.Token)).SessionState);
+
+            var consent = await _o.Post<ResponseBase>("api/rentalagreement/SubmitConsent", new APIReqSubmitConsent { Consent = true, FirstName = "Alex", Surname = "Sample" }, session);
+            Assert.Equal(APIResponse.Success, consent.Outcome);
+            var (name, agreed, taskDone) = _o.Db(db => db.RentalAgreements.Select(x => new Tuple<string, DateTime?, DateTime?>(x.FullNameTyped, x.ClientAgreedStamp, x.Task.CompeltedStamp)).Single().ToValueTuple());
+            Assert.Equal("Alex Sample", name);
+            Assert.NotNull(agreed);
+            Assert.Equal(agreed, taskDone);
+        }
+    }
+}
