@@ -7,7 +7,7 @@ namespace ZENBENOR.Server;
 
 public class Mailer(ORADB db, ILogger<Mailer> log)
 {
-    public const int Outbound = 16, CopyTo = 17;
+    public const int Inbound = 15, Outbound = 16, CopyTo = 1158;
 
     /// <summary>
     /// A mail about no booking keeps BookingId 0, so the row is written with the foreign-key check

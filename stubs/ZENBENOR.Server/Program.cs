@@ -17,6 +17,8 @@ builder.Services.AddDbContext<ORADB>((sp, o) =>
     o.UseSqlite(cs.ToString());
 });
 builder.Services.AddScoped<Mailer>();
+builder.Services.AddScoped<Files>();
+builder.Services.AddSingleton<OpayoStandIn.Gateway>();
 builder.Services.AddControllers().AddNewtonsoftJson(o =>
 {
     o.SerializerSettings.ContractResolver = new DefaultContractResolver();

@@ -33,6 +33,9 @@ public abstract class ApiBase(ORADB db) : ControllerBase
         return true;
     }
 
+    /// <summary>A relative URL in the settings is one of this server's own stand-ins.</summary>
+    protected string OnThisServer(string url) => url.Contains("://") ? url : $"{Request.Scheme}://{Request.Host}/{url}";
+
     protected static T Done<T>(T resp) where T : ResponseBase
     {
         resp.Outcome = APIResponse.Success;
