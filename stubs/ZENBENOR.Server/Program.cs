@@ -18,6 +18,8 @@ builder.Services.AddDbContext<ORADB>((sp, o) =>
 });
 builder.Services.AddScoped<SmsSender>();
 builder.Services.AddScoped<Mailer>();
+builder.Services.AddScoped<Files>();
+builder.Services.AddSingleton<OpayoStandIn.Gateway>();
 builder.Services.AddControllers().AddNewtonsoftJson(o =>
 {
     o.SerializerSettings.ContractResolver = new DefaultContractResolver();
