@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Mvc;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.Uploader;
 using ZENBENOR.Shared.Models;
+using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Server.Controllers;
 
@@ -40,12 +41,17 @@ public class UploaderController(ORADB db, Files files) : ApiBase(db)
         return Done(resp);
     }
 
-    /// <summary>The link is Blobage's read-only SAS link; FileExt is the name's extension with its dot.</summary>
+    /// <summary>
+    /// The link is Blobage's read-only SAS link; FileExt is the name's extension with its dot. A
+    /// customer signed in to a rental agreement may open that agreement's file.
+    /// </summary>
     [HttpPost("GetFileLink")]
     public async Task<APIRespGetFileLink> GetFileLink([FromBody] APIReqGetFileLink req)
     {
         var resp = new APIRespGetFileLink();
-        if (!SignedIn(resp)) return resp;
+        if (Db.RentalAgreementSessions.Any(x => x.SessionId == Bearer && x.SessionExpiry > DateTime.Now && x.RentalAgreement.EditableDoc.FileId == req.FileID))
+            resp.SessionState = SessionState.Ok;
+        else if (!SignedIn(resp)) return resp;
         var file = Db.Files.Find(req.FileID);
         if (file == null)
         {

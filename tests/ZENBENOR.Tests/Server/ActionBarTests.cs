@@ -1,8 +1,11 @@
+using System.Text;
 using Xunit;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.ActionBar;
+using ZENBENOR.Shared.API.EditableDocs;
 using ZENBENOR.Shared.API.EmailAddressBookMethods;
+using ZENBENOR.Shared.API.Uploader;
 using ZENBENOR.Shared.Models;
 using static ZENBENOR.Shared.Functions.Enums;
 
@@ -34,18 +37,16 @@ namespace ZENBENOR.Tests.Server
         }
 
         [Fact]
-        public async Task ANoteKeepsItsFilesByName()
+        public async Task ANoteWithAnUploadedFileShowsItAndTheFileOpens()
         {
-            var fileID = _o.Db(db =>
-            {
-                var f = db.Files.Add(new ZENBENOR.Shared.Models.File { BookingId = _o.BookingID, BlobPath = $"{_o.BookingID}/quote.pdf", AddedStamp = DateTime.Now }).Entity;
-                db.SaveChanges();
-                return f.Id;
-            });
-            await Post("AddNotes", new APIReqAddNotes { BookingID = _o.BookingID, Notes = "<p>Quote sent</p>", FileIDs = new() { fileID } });
+            var upload = await _o.Post<APIRespBeginUpload>("api/uploader/BeginUpload", new APIReqBeginUpload { BookingID = _o.BookingID, Filename = "quote.txt", Data = Encoding.UTF8.GetBytes("Quote: 70 a day") });
+            await Post("AddNotes", new APIReqAddNotes { BookingID = _o.BookingID, Notes = "<p>Quote sent</p>", FileIDs = new() { upload.UploadID } });
             var h = Assert.Single(await History());
             Assert.Equal(("Notes", "<p>Quote sent</p>"), (h.HistoryType, h.ActualNotes));
-            Assert.Equal((fileID, "quote.pdf"), (h.Files.Single().ID, h.Files.Single().FileName));
+            var file = Assert.Single(h.Files);
+            Assert.Equal((upload.UploadID, "quote.txt"), (file.ID, file.FileName));
+            var link = await _o.Post<APIRespGetFileLink>("api/uploader/GetFileLink", new APIReqGetFileLink { FileID = file.ID });
+            Assert.Equal("Quote: 70 a day", await new HttpClient().GetStringAsync(link.Link));
         }
 
         [Fact]
@@ -92,24 +93,22 @@ namespace ZENBENOR.Tests.Server
             var req = new APIReqGetEditableDocID { BookingID = _o.BookingID, DocType = EditableDocType.Pre_Start_Delivery };
             var docID = (await _o.Post<APIRespGetEditableDocID>("api/actionbar/GetEditableDocID", req)).EditableDocID;
             Assert.Equal(docID, (await _o.Post<APIRespGetEditableDocID>("api/actionbar/GetEditableDocID", req)).EditableDocID);
-            var fileID = SaveDoc(_o, docID, "Pre Start Delivery.html");
+            var fileID = await SaveDoc(_o, docID);
 
             var task = (await Tasks()).Single();
             await Post("SendEditableDoc", new APIReqSendEditableDoc { FileID = fileID, MailingList = list.Select(x => x.EmailAddress).ToList(), Subject = "Pre-Delivery", Body = "Attached", TaskID = task.Id });
             Assert.NotNull((await Tasks()).Single().CompeltedStamp);
             var h = Assert.Single(await History());
             Assert.Equal((1163, "Pre-Delivery", 2), (h.HistoryTypeID, h.Email.EmailSubject, h.Email.EmailMailingLists.Count));
-            Assert.Equal("Pre Start Delivery.html", h.Files.Single().FileName);
+            Assert.Equal(fileID, h.Files.Single().ID);
         }
 
-        /// <summary>What saving an editable document leaves: its file, and the document completed.</summary>
-        internal static int SaveDoc(Office o, int docID, string name) => o.Db(db =>
+        /// <summary>Opens the document as the editor does and saves it as a file of its booking.</summary>
+        internal static async Task<int> SaveDoc(Office o, int docID)
         {
-            var doc = db.EditableDocs.Find(docID);
-            doc.File = new ZENBENOR.Shared.Models.File { BookingId = doc.BookingId, BlobPath = $"{doc.BookingId}/{name}", AddedStamp = DateTime.Now };
-            doc.CompletedStamp = DateTime.Now;
-            db.SaveChanges();
-            return doc.FileId.Value;
-        });
+            await o.Post<APIRespGetDoc>("api/editabledoc/GetDoc", new APIReqGetDoc { ID = docID });
+            await o.Post<ResponseBase>("api/editabledoc/SaveEditableDoc", new APIReqSaveEditableDoc { DocID = docID });
+            return (await o.Post<APIRespGetEditableDocFileID>("api/editabledoc/GetEditableDocFileID", new APIReqGetEditableDocFileID { DocID = docID })).FileID.Value;
+        }
     }
 }

@@ -8,20 +8,22 @@ using ZENBENOR.Shared.Models;
 namespace ZENBENOR.Tests.Server
 {
     /// <summary>
-    /// The server on a database of its own, with the staff login signed in and one booking of a
-    /// customer born on 1 May 1980 at ZZ1 1AA, as AuthTests starts it.
+    /// The server on a database and documents folder of its own, with the staff login signed in and
+    /// one booking of a customer born on 1 May 1980 at ZZ1 1AA, as AuthTests starts it. Files go to
+    /// Azurite.
     /// </summary>
     public sealed class Office : IDisposable
     {
         public const string Token = "staff-session";
-        private readonly string _db = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+        private readonly string _dir = Directory.CreateTempSubdirectory().FullName;
         public readonly WebApplicationFactory<Program> App;
         private readonly HttpClient _http;
         public readonly int BookingID, CustomerID;
 
         public Office()
         {
-            App = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + _db));
+            App = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + Path.Combine(_dir, "test.db"))
+                .UseSetting("EditableDocs", Path.Combine(_dir, "docs")));
             _http = App.CreateClient();
             var booking = Db(db =>
             {
@@ -57,7 +59,7 @@ namespace ZENBENOR.Tests.Server
         public void Dispose()
         {
             App.Dispose();
-            System.IO.File.Delete(_db);
+            Directory.Delete(_dir, true);
         }
     }
 }

@@ -2,6 +2,7 @@ using Xunit;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.ActionBar;
 using ZENBENOR.Shared.API.RentalAgreement;
+using ZENBENOR.Shared.API.Uploader;
 using ZENBENOR.Shared.Models;
 using static ZENBENOR.Shared.Functions.Enums;
 
@@ -21,7 +22,7 @@ namespace ZENBENOR.Tests.Server
         {
             await _o.Post<ResponseBase>("api/actionbar/AddTask", new APIReqAddTask { Task = new TaskList { BookingId = _o.BookingID, TaskTypeId = (int)TaskType.RentalAgreement, Notes = "Agreement" } });
             var docID = (await _o.Post<APIRespGetEditableDocID>("api/actionbar/GetEditableDocID", new APIReqGetEditableDocID { BookingID = _o.BookingID, DocType = EditableDocType.RentalAgreement })).EditableDocID;
-            var fileID = ActionBarTests.SaveDoc(_o, docID, "Rental Agreement.html");
+            var fileID = await ActionBarTests.SaveDoc(_o, docID);
             var sent = await _o.Post<ResponseBase>("api/actionbar/SaveRentalAgreement", new APIReqSaveRentalAgreement { BookingId = _o.BookingID, CommunicationMethod = "Email", CommunicationInfo = "alex@example.com", AccessLink = "http://127.0.0.1:5080/RentalAgreement" });
             Assert.Equal(APIResponse.Success, sent.Outcome);
             Assert.Contains("http://127.0.0.1:5080/RentalAgreement", _o.Db(db => db.Emails.Single(x => x.EmailMailingLists.Any(m => m.EmailAddress == "alex@example.com")).EmailBody));
@@ -30,6 +31,8 @@ namespace ZENBENOR.Tests.Server
             Assert.Equal((APIResponse.Error, LoginOutcome.Fail, null), (refused.Outcome, refused.LoginOutcome, refused.SessionID));
             var session = (await SignIn("zz11aa")).SessionID;
             Assert.Equal(fileID, (await _o.Post<APIRespGetRentalAgreementFileID>("api/rentalagreement/GetRentalAgreementFileID", null, session)).FileID);
+            var link = (await _o.Post<APIRespGetFileLink>("api/uploader/GetFileLink", new APIReqGetFileLink { FileID = fileID }, session)).Link;
+            Assert.Contains("Rental Agreement", await new HttpClient().GetStringAsync(link));
             Assert.Equal(SessionState.Kicked, (await _o.Post<APIRespGetRentalAgreementFileID>("api/rentalagreement/GetRentalAgreementFileID", null, Office.Token)).SessionState);
 
             var consent = await _o.Post<ResponseBase>("api/rentalagreement/SubmitConsent", new APIReqSubmitConsent { Consent = true, FirstName = "Alex", Surname = "Sample" }, session);
