@@ -225,9 +225,9 @@ public partial class ActionBarController(ORADB db, Mailer mailer, SmsSender sms)
     }
 
     /// <summary>
-    /// Opens the booking's saved rental agreement to its customer, for its open rental-agreement
-    /// task, and sends the customer the link and booking reference by e-mail or by text (to the
-    /// last of the numbers given).
+    /// Opens the booking's saved rental agreement to its customer and sends the customer the link
+    /// and booking reference by e-mail or by text (to the last of the numbers given), which
+    /// completes the booking's open rental-agreement task.
     /// </summary>
     [HttpPost("SaveRentalAgreement")]
     public ResponseBase SaveRentalAgreement([FromBody] APIReqSaveRentalAgreement req)
@@ -241,15 +241,17 @@ public partial class ActionBarController(ORADB db, Mailer mailer, SmsSender sms)
             resp.SetError("The rental agreement has not been saved");
             return resp;
         }
-        var taskID = Db.TaskLists.Where(x => x.BookingId == req.BookingId && x.TaskTypeId == (int)TaskType.RentalAgreement && x.CompeltedStamp == null && x.RemovedStamp == null)
-            .OrderByDescending(x => x.Id).Select(x => (int?)x.Id).FirstOrDefault();
-        Db.RentalAgreements.Add(new RentalAgreement { BookingId = req.BookingId, EditableDocId = docID, TaskId = taskID, FullNameTyped = "", CreatedOnStamp = DateTime.Now });
+        var task = Db.TaskLists.Where(x => x.BookingId == req.BookingId && x.TaskTypeId == (int)TaskType.RentalAgreement && x.CompeltedStamp == null && x.RemovedStamp == null)
+            .OrderByDescending(x => x.Id).FirstOrDefault();
+        if (task != null)
+            (task.CompletedNotes, task.CompletedById, task.CompeltedStamp) = ($"Sent by {req.CommunicationMethod} to {req.CommunicationInfo}", Me.Id, DateTime.Now);
+        Db.RentalAgreements.Add(new RentalAgreement { BookingId = req.BookingId, EditableDocId = docID, Task = task, FullNameTyped = "", CreatedOnStamp = DateTime.Now });
         var text = $"Please read and agree to your rental agreement at {req.AccessLink} with your booking reference {req.BookingId}.";
         if (req.CommunicationMethod == "SMS")
             sms.Send(new Sm { BookingId = req.BookingId, ToNumber = req.CommunicationInfo.Split(" / ").Last(), Message = text }, Me.Id);
         else
             mailer.Send(req.BookingId, Me.Id, [req.CommunicationInfo], "Your ZENBENOR rental agreement", text);
-        Db.SaveChanges();
+        Db.Save(Me.Id, req.BookingId);
         return Done(resp);
     }
 }

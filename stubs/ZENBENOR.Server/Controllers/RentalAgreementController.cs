@@ -21,7 +21,7 @@ public class RentalAgreementController(ORADB db) : ApiBase(db)
     RentalAgreement Agreement(ResponseBase resp)
     {
         var token = Bearer;
-        var agreement = Db.RentalAgreements.Include(x => x.Task).FirstOrDefault(x => x.RentalAgreementSessions.Any(s => s.SessionId == token && s.SessionExpiry > DateTime.Now));
+        var agreement = Db.RentalAgreements.FirstOrDefault(x => x.RentalAgreementSessions.Any(s => s.SessionId == token && s.SessionExpiry > DateTime.Now));
         if (agreement == null) resp.SetSessionError(SessionState.Kicked);
         else resp.SessionState = SessionState.Ok;
         return agreement;
@@ -61,7 +61,7 @@ public class RentalAgreementController(ORADB db) : ApiBase(db)
         return Done(resp);
     }
 
-    /// <summary>The names typed stand as the signature; the agreement's task is then complete.</summary>
+    /// <summary>The names typed stand as the signature, noted on the booking's history.</summary>
     [HttpPost("SubmitConsent")]
     public ResponseBase SubmitConsent([FromBody] APIReqSubmitConsent req)
     {
@@ -73,8 +73,7 @@ public class RentalAgreementController(ORADB db) : ApiBase(db)
             return resp;
         }
         (agreement.ClientAgreedStamp, agreement.FullNameTyped) = (DateTime.Now, $"{req.FirstName} {req.Surname}");
-        if (agreement.Task is { CompeltedStamp: null } task)
-            (task.CompeltedStamp, task.CompletedNotes) = (agreement.ClientAgreedStamp, "Agreed by " + agreement.FullNameTyped);
+        Db.Histories.Add(new History { BookingId = agreement.BookingId, Stamp = agreement.ClientAgreedStamp.Value, HistoryTypeId = (int)HistoryType.Notes, Notes = "Rental agreement agreed by " + agreement.FullNameTyped });
         Db.SaveChanges();
         return Done(resp);
     }

@@ -26,6 +26,7 @@ namespace ZENBENOR.Tests.Server
             var sent = await _o.Post<ResponseBase>("api/actionbar/SaveRentalAgreement", new APIReqSaveRentalAgreement { BookingId = _o.BookingID, CommunicationMethod = "Email", CommunicationInfo = "alex@example.com", AccessLink = "http://127.0.0.1:5080/RentalAgreement" });
             Assert.Equal(APIResponse.Success, sent.Outcome);
             Assert.Contains("http://127.0.0.1:5080/RentalAgreement", _o.Db(db => db.Emails.Single(x => x.EmailMailingLists.Any(m => m.EmailAddress == "alex@example.com")).EmailBody));
+            Assert.Equal("Sent by Email to alex@example.com", _o.Db(db => db.TaskLists.Single().CompletedNotes));
 
             var refused = await SignIn("ZZ9 9ZZ");
             Assert.Equal((APIResponse.Error, LoginOutcome.Fail, null), (refused.Outcome, refused.LoginOutcome, refused.SessionID));
@@ -37,10 +38,11 @@ namespace ZENBENOR.Tests.Server
 
             var consent = await _o.Post<ResponseBase>("api/rentalagreement/SubmitConsent", new APIReqSubmitConsent { Consent = true, FirstName = "Alex", Surname = "Sample" }, session);
             Assert.Equal(APIResponse.Success, consent.Outcome);
-            var (name, agreed, taskDone) = _o.Db(db => db.RentalAgreements.Select(x => new Tuple<string, DateTime?, DateTime?>(x.FullNameTyped, x.ClientAgreedStamp, x.Task.CompeltedStamp)).Single().ToValueTuple());
-            Assert.Equal("Alex Sample", name);
-            Assert.NotNull(agreed);
-            Assert.Equal(agreed, taskDone);
+            var agreement = _o.Db(db => db.RentalAgreements.Single());
+            Assert.Equal("Alex Sample", agreement.FullNameTyped);
+            Assert.NotNull(agreement.ClientAgreedStamp);
+            var history = await _o.Post<APIRespGetHistory>("api/actionbar/GetHistory", new APIReqGetHistory { BookingID = _o.BookingID });
+            Assert.Contains(history.Histories, x => x.Notes == "Rental agreement agreed by Alex Sample" && x.By == "System");
         }
     }
 }
