@@ -17,14 +17,14 @@ namespace ZENBENOR.Tests.Server
         public const string Token = "staff-session";
         private readonly string _dir = Directory.CreateTempSubdirectory().FullName;
         public readonly WebApplicationFactory<Program> App;
-        private readonly HttpClient _http;
+        public readonly HttpClient Http;
         public readonly int BookingID, CustomerID;
 
         public Office()
         {
             App = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + Path.Combine(_dir, "test.db"))
                 .UseSetting("EditableDocs", Path.Combine(_dir, "docs")));
-            _http = App.CreateClient();
+            Http = App.CreateClient();
             var booking = Db(db =>
             {
                 var admin = db.Logins.First();
@@ -53,7 +53,7 @@ namespace ZENBENOR.Tests.Server
             var msg = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (body != null) msg.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
             if (token != null) msg.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            return JsonConvert.DeserializeObject<T>(await (await _http.SendAsync(msg)).Content.ReadAsStringAsync());
+            return JsonConvert.DeserializeObject<T>(await (await Http.SendAsync(msg)).Content.ReadAsStringAsync());
         }
 
         public void Dispose()
