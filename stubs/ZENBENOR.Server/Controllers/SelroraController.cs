@@ -58,7 +58,7 @@ public class SelroraController(ORADB db) : ApiBase(db)
 
     List<AuthorisedContact> Contacts(int bookingID)
     {
-        var list = Db.AuthorisedContacts.AsNoTracking().Include(x => x.AddedBy).Include(x => x.EditedBy).Where(x => x.BookingId == bookingID).ToList();
+        var list = Db.AuthorisedContacts.AsNoTracking().Include(x => x.AddedBy).Include(x => x.EditedBy).Include(x => x.Relationship).Where(x => x.BookingId == bookingID).ToList();
         list.ForEach(x => (x.AddedBy, x.EditedBy) = (Named(x.AddedBy), Named(x.EditedBy)));
         return list;
     }

@@ -1,0 +1,41 @@
+using Bunit;
+using Xunit;
+
+namespace ZENBENOR.Tests.Client.ActionBar
+{
+    public class SelroraControlTests : BookingOpenTest
+    {
+        [Fact]
+        public void ACustomerEditedShowsTheChangeInTheAuditTrail()
+        {
+            Open("Client Info");
+            Cut.WaitForElement(".editCustomerMainWrapper .btn-primary", Wait).Click();
+            Cut.WaitForElements(".editCustomerBody input", Wait)[3].Input("Example");
+            Cut.Find(".editCustomerMainWrapper .btn-success").Click();
+            Saved();
+
+            Open("Field Updates");
+            Cut.WaitForAssertion(() => Assert.Contains(Modal("Audit Log").QuerySelectorAll("tbody tr"),
+                x => x.QuerySelectorAll("td").Skip(2).Select(td => td.TextContent.Trim()).SequenceEqual(new[] { "Customer - Surname", "Sample", "Example" })), Wait);
+        }
+
+        private const string EditContact = ".modal-content:has(.editModal)";
+
+        [Fact]
+        public void AnAuthorisedContactIsAdded()
+        {
+            Open("Authorised Contacts");
+            In("Authorised Contacts", ".btn-success").Click();
+            void Fill(string placeholder, string value) => Cut.WaitForElement($"{EditContact} input[placeholder='{placeholder}']", Wait).Input(value);
+            Fill("Joe", "Sam");
+            Fill("Bloggs", "Sample");
+            Fill("07700900123", "07700900456");
+            Cut.Find(EditContact + " select").Change("80");
+            Cut.Find(EditContact + " .btn-success").Click();
+            Saved();
+
+            Open("Authorised Contacts");
+            Cut.WaitForAssertion(() => Assert.Contains(Modal("Authorised Contacts").QuerySelectorAll("tbody tr"), x => x.TextContent.Contains("Sam Sample") && x.TextContent.Contains("Spouse")), Wait);
+        }
+    }
+}
