@@ -13,9 +13,9 @@ public class Mailer(ORADB db, ILogger<Mailer> log)
     /// A mail about no booking keeps BookingId 0, so the row is written with the foreign-key check
     /// off for that one save.
     /// </summary>
-    public void Send(string to, string subject, string body)
+    public void Send(string to, string subject, string body, int bookingID = 0)
     {
-        var email = new Email { DirectionId = Outbound, FromAddress = "noreply@zenbenor.local", EmailSubject = subject, EmailBody = body, Stamp = DateTime.Now, EmailSent = true };
+        var email = new Email { BookingId = bookingID, DirectionId = Outbound, FromAddress = "noreply@zenbenor.local", EmailSubject = subject, EmailBody = body, Stamp = DateTime.Now, EmailSent = true };
         email.EmailMailingLists.Add(new EmailMailingList { CopyTypeId = CopyTo, EmailAddress = to });
         db.Database.OpenConnection();
         try

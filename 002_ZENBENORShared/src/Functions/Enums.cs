@@ -177,7 +177,8 @@ namespace ZENBENOR.Shared.Functions
             BranchNotification_VehicleBookingCancelled = 152,
             ProclaimUpdateCeaseDate = 153,
             ProclaimReverseCeaseDate = 154,
-            ProclaimUpdateHireEnd = 155
+            ProclaimUpdateHireEnd = 155,
+            ProclaimCreateCase = 156
         }
 
         public enum TaskType
