@@ -81,6 +81,8 @@ public partial class BookingManagementController
         var resp = new APIRespReCalcCharges();
         if (!SignedIn(resp)) return resp;
         if (!Db.Vehicles.Any(x => x.Id == req.VehicleID)) { resp.SetError("Not found"); return resp; }
+        // The rate is read untracked so it carries no link to the signed-in login.
+        Db.ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
         resp.Charges = new ChargesCalculator();
         resp.Charges.CalcCharges(req.StartDate, req.EndDate, Db.GetActiveRate(req.VehicleID));
         return Done(resp);
@@ -147,7 +149,7 @@ public partial class BookingManagementController
         (n.Id, n.CreatedById, n.CreatedStamp) = (row.Id, row.CreatedById, row.CreatedStamp);
         Db.Entry(row).CurrentValues.SetValues(n);
         Db.Save(Me.Id, n.BookingId);
-        resp.Requirements = row;
+        resp.Requirements = Db.BookingVehicleRequirements.AsNoTracking().First(x => x.Id == row.Id);
         return Done(resp);
     }
 
