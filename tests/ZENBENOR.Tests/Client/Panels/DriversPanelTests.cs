@@ -1,0 +1,61 @@
+using AngleSharp.Dom;
+using Bunit;
+using Microsoft.AspNetCore.Components.Web;
+using Xunit;
+using ZENBENOR.Client.Pages.Bookings.BookingManagement;
+
+namespace ZENBENOR.Tests.Client.Panels
+{
+    public class DriversPanelTests : PanelTestBase
+    {
+        private static async Task Search(IRenderedComponent<DriverAndLicCheck> cut, string term)
+        {
+            cut.Find("button.btn-outline-success").Click();
+            var search = cut.Find("input[placeholder='Search by name, address or postcode']");
+            search.Input(term);
+            await search.KeyDownAsync(new KeyboardEventArgs { Code = "Enter" });
+        }
+
+        private static IElement Form(IRenderedComponent<DriverAndLicCheck> cut, int input) => cut.FindAll(".newDriverFullEdit input[type='text']")[input];
+
+        [Fact]
+        public async Task ADriverIsAddedEditedFoundBySearchAndSentTheLicenceCheckLink()
+        {
+            await SignIn();
+            var model = await Open(2);
+            await model.LoadDrivers();
+            var cut = Show<DriverAndLicCheck>(model);
+            await Search(cut, "Rayner");
+            cut.WaitForElement(".newDriverFullEdit", Wait);
+            Form(cut, 1).Input("Bob");
+            Form(cut, 3).Input("Ray");
+            Form(cut, 4).Input("2 Low Rd");
+            Form(cut, 8).Input("LS1 1AA");
+            Form(cut, 9).Input("bob@example.com");
+            cut.FindAll(".questionLayout .zenbenorYesNoRadio")[4].QuerySelector("input[type='radio']").Click();
+            cut.WaitForElements(".questionLayout .zenbenorYesNoRadio", 6, Wait)[5].QuerySelector("input[type='radio']").Click();
+            cut.WaitForElement(".questionLayout input[type='text']", Wait).Input("RAY99901015BB9AA");
+            cut.Find(".questionLayout select").Change("1");
+            await cut.Find(".modal-footer .btn-success").ClickAsync(new());
+            Assert.Contains("Email only", cut.Find("table").TextContent);
+
+            cut.Find("table .editIcon").Click();
+            cut.Find(".modal-body .editIcon").Click();
+            Form(cut, 3).Input("Rayner");
+            await cut.Find(".modal-footer .btn-success").ClickAsync(new());
+            await Search(cut, "Rayner");
+            cut.WaitForAssertion(() => Assert.Contains("Bob Rayner", cut.Find(".newDriverTable").TextContent), Wait);
+            await cut.Find("table .sendIcon").ClickAsync(new());
+            Assert.True(await model.Save());
+
+            var reopened = await Open(2);
+            await reopened.LoadDrivers();
+            cut = Show<DriverAndLicCheck>(reopened);
+            Assert.Contains("Bob Rayner", cut.Find("table").TextContent);
+            Assert.NotEmpty(cut.FindAll("table .hourGlass"));
+            Assert.True(reopened.Booking.ClientConfirmedTheirLicence);
+            Assert.Contains("/licencecheck/", Db(db => db.Emails.Single(x => x.BookingId == 2).EmailBody));
+            Assert.Empty(Errors);
+        }
+    }
+}
