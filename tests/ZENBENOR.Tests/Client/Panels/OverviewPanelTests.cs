@@ -1,6 +1,7 @@
 using Bunit;
 using Xunit;
 using ZENBENOR.Client.Pages.Bookings.BookingManagement;
+using ZENBENOR.Shared.Functions;
 
 namespace ZENBENOR.Tests.Client.Panels
 {
@@ -40,6 +41,33 @@ namespace ZENBENOR.Tests.Client.Panels
             Assert.Contains("Hire Completed - Customer went elsewhere", reopened.Markup);
             Assert.Empty(reopened.FindAll(".closeBookingWrapper"));
             Assert.Equal(92, reopened.Instance.Model.Booking.StatusId);
+        }
+    
+        [Fact]
+        public async Task HandlerReviewFeedbackIsShownOnReopening()
+        {
+            await SignIn();
+            var cut = Show<BookingOverview>(await Open(1));
+            cut.Find(".closureRequestInfo textarea").Change("Rate is right");
+            await cut.Find("button[aria-label='Select to submit handler review']").ClickAsync(new());
+
+            var reopened = Show<BookingOverview>(await Open(1));
+            Assert.Contains("Feedback submitted by Office Admin", reopened.Markup);
+            Assert.Contains("Rate is right", reopened.Markup);
+        }
+
+        [Fact]
+        public async Task CreatingTheProclaimCaseQueuesItOnce()
+        {
+            await SignIn();
+            using var model = await Open(2);
+            Assert.True(model.ShowCreateProclaimCase);
+            await model.CreateProclaimCase();
+
+            using var reopened = await Open(2);
+            Assert.False(reopened.ShowCreateProclaimCase);
+            Assert.Equal((int)Enums.WQJobType.ProclaimCreateCase, Db(db => db.Wqs.Single(x => x.RelationId == 2).JobId));
+            Assert.Empty(Errors);
         }
     }
 }

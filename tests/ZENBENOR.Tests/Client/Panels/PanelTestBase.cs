@@ -15,7 +15,7 @@ namespace ZENBENOR.Tests.Client.Panels
     /// <summary>
     /// Renders booking panels against the server on a database of its own, signed in as the
     /// seeded staff login; the layout answers yes to every question and keeps the errors shown.
-    /// Customer 1 holds booking 1 (closure requested) and, opened later, booking 2.
+    /// Customer 1 holds booking 1 (closure and handler review requested) and, opened later, booking 2.
     /// </summary>
     public abstract class PanelTestBase : BunitContext, ILayout
     {
@@ -34,7 +34,8 @@ namespace ZENBENOR.Tests.Client.Panels
             var db = scope.ServiceProvider.GetRequiredService<ORADB>();
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", EmailAddress = "ann@example.com", MobileNumber = "07000 000001", AddressLine1 = "1 High St", Postcode = "M1 1AA" };
             db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = 1, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddDays(-40), StartDate = Start.AddDays(-30), EndDate = Start.AddDays(-20), ReasonForHireId = 66,
-                ClosureRequestedById = 1, ClosureRequstedOn = DateTime.Now.AddDays(-1), ClosureRequestReasonId = 75, ClosureRequestNotes = "Hire went ahead elsewhere" });
+                ClosureRequestedById = 1, ClosureRequstedOn = DateTime.Now.AddDays(-1), ClosureRequestReasonId = 75, ClosureRequestNotes = "Hire went ahead elsewhere",
+                HandlerReviewRequestedById = 1, HandlerReviewRequestedOn = DateTime.Now.AddDays(-2), HandlerReviewNotes = "Please check the rate" });
             db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = 1, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now, StartDate = Start, EndDate = Start.AddDays(3) });
             db.SaveChanges();
         }
