@@ -18,9 +18,10 @@ namespace ZENBENOR.Client
         private static readonly CultureInfo UK = CultureInfo.GetCultureInfo("en-GB");
 
         /// <summary>
-        /// Writes the exception to the browser console.
+        /// Writes the exception to the browser console. (Written to standard error, it would also
+        /// raise the page's unhandled-error bar.)
         /// </summary>
-        public static void Log(this Exception ex) => Console.Error.WriteLine(ex);
+        public static void Log(this Exception ex) => Console.WriteLine(ex);
 
         /// <summary>
         /// An id for an element: a letter then digits.
