@@ -13,9 +13,10 @@ public class Mailer(ORADB db, ILogger<Mailer> log)
     /// A mail about no booking keeps BookingId 0, so the row is written with the foreign-key check
     /// off for that one save.
     /// </summary>
-    public void Send(string to, string subject, string body)
+    public void Send(string to, string subject, string body, int bookingID = 0)
     {
         var email = Compose([to], subject, body);
+        email.BookingId = bookingID;
         db.Database.OpenConnection();
         try
         {
