@@ -33,26 +33,7 @@ namespace ZENBENOR.Client.Controls
         [Parameter] public string FulLText { get; set; }
     }
 
-    public class ZENBENORAddressAutoComplete : ZENBENORPlaceholder
-    {
-        [Parameter] public EventCallback<ModelAutoCompleteSelection> AddressPicked { get; set; }
-        [Parameter] public bool UseAdminPortalStyling { get; set; }
-    }
-
     public class ZENBENORCheckbox : ZENBENORPlaceholder { }
 
     public class ZENBENORMailingListInput : ZENBENORPlaceholder { }
-
-    public class ZENBENOREmailUploader : ZENBENORPlaceholder { }
-
-    public class ZENBENORFileViewer : ZENBENORPlaceholder
-    {
-        public Task LoadFile(int fileID) => Task.CompletedTask;
-        public void Reset() { }
-    }
-
-    public class ZENBENOREditableDoc : ZENBENORPlaceholder
-    {
-        public Task LoadDoc(int editableDocID) => Task.CompletedTask;
-    }
 }

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 using ZENBENOR.Shared.Models;
 using ZENBENOR.Client.Controls;
-using ZENBENOR.Client.Services;
 
 namespace ZENBENOR.Client.Pages.Admin
 {
