@@ -7,7 +7,7 @@ using OpenMcdf;
 using Xunit;
 using ZENBENOR.Client.Controls;
 
-namespace ZENBENOR.Tests.Controls
+namespace ZENBENOR.Tests.Client.Controls
 {
     public class EmailUploaderTests : ControlTest
     {

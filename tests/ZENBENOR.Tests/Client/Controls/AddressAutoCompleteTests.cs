@@ -7,7 +7,7 @@ using ZENBENOR.Client.Shared;
 using ZENBENOR.Shared;
 using static ZENBENOR.Shared.ModelAutoCompleteSelection;
 
-namespace ZENBENOR.Tests.Controls
+namespace ZENBENOR.Tests.Client.Controls
 {
     public class AddressAutoCompleteTests : ControlTest
     {

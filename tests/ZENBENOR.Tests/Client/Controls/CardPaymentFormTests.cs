@@ -6,7 +6,7 @@ using ZENBENOR.Client.Controls;
 using ZENBENOR.Server;
 using ZENBENOR.Shared.Models;
 
-namespace ZENBENOR.Tests.Controls
+namespace ZENBENOR.Tests.Client.Controls
 {
     public class CardPaymentFormTests : ControlTest
     {

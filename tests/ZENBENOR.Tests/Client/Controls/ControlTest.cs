@@ -7,7 +7,7 @@ using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Shared;
 using ZENBENOR.Shared.Models;
 
-namespace ZENBENOR.Tests.Controls
+namespace ZENBENOR.Tests.Client.Controls
 {
     /// <summary>
     /// The server on a real port (its stand-ins are called over HTTP by the shared helpers), on a

@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using Xunit;
 using ZENBENOR.Client.Controls;
 
-namespace ZENBENOR.Tests.Controls
+namespace ZENBENOR.Tests.Client.Controls
 {
     public class FileTests : ControlTest
     {

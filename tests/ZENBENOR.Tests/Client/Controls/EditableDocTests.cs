@@ -6,7 +6,7 @@ using ZENBENOR.Client.Controls;
 using ZENBENOR.Shared.Models;
 using static ZENBENOR.Shared.Functions.Enums;
 
-namespace ZENBENOR.Tests.Controls
+namespace ZENBENOR.Tests.Client.Controls
 {
     public class EditableDocTests : ControlTest
     {
