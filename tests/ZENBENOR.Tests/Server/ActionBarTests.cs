@@ -1,5 +1,6 @@
 using System.Text;
 using Xunit;
+using ZENBENOR.Tests.Client.Controls;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.ActionBar;
@@ -13,7 +14,10 @@ namespace ZENBENOR.Tests.Server
 {
     public class ActionBarTests : IDisposable
     {
-        private readonly Office _o = new();
+        private readonly ServerApp _o = new();
+        private readonly int _customerID;
+
+        public ActionBarTests() => _customerID = _o.WithContactDetails();
 
         public void Dispose() => _o.Dispose();
 
@@ -28,7 +32,7 @@ namespace ZENBENOR.Tests.Server
         [Fact]
         public async Task ACallLoggedShowsInHistoryWithWhoItWasWith()
         {
-            var log = new CallLog { BookingId = _o.BookingID, DirectionId = 96, Succesful = true, Notes = "<p>Rang about delivery</p>", CustomerId = _o.CustomerID };
+            var log = new CallLog { BookingId = _o.BookingID, DirectionId = 96, Succesful = true, Notes = "<p>Rang about delivery</p>", CustomerId = _customerID };
             Assert.Equal(APIResponse.Success, (await Post("LogCall", new APIReqLogCall { Log = log })).Outcome);
             var h = Assert.Single(await History());
             Assert.Equal((27, CallLogDirection.Outbound, "Office Admin"), (h.HistoryTypeID, h.CallDirection.Value, h.By));
@@ -104,7 +108,7 @@ namespace ZENBENOR.Tests.Server
         }
 
         /// <summary>Opens the document as the editor does and saves it as a file of its booking.</summary>
-        internal static async Task<int> SaveDoc(Office o, int docID)
+        internal static async Task<int> SaveDoc(ServerApp o, int docID)
         {
             await o.Post<APIRespGetDoc>("api/editabledoc/GetDoc", new APIReqGetDoc { ID = docID });
             await o.Post<ResponseBase>("api/editabledoc/SaveEditableDoc", new APIReqSaveEditableDoc { DocID = docID });

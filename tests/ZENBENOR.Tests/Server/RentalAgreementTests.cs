@@ -1,4 +1,5 @@
 using Xunit;
+using ZENBENOR.Tests.Client.Controls;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.ActionBar;
 using ZENBENOR.Shared.API.RentalAgreement;
@@ -10,12 +11,14 @@ namespace ZENBENOR.Tests.Server
 {
     public class RentalAgreementTests : IDisposable
     {
-        private readonly Office _o = new();
+        private readonly ServerApp _o = new();
+
+        public RentalAgreementTests() => _o.WithContactDetails();
 
         public void Dispose() => _o.Dispose();
 
         private Task<APIRespRentalAgreementLogin> SignIn(string postcode) => _o.Post<APIRespRentalAgreementLogin>("api/rentalagreement/RentalAgreementLogin",
-            new APIReqRentalAgreementLogin { Reference = _o.BookingID.ToString(), DOB = new DateTime(1980, 5, 1), Postcode = postcode }, null);
+            new APIReqRentalAgreementLogin { Reference = _o.BookingID.ToString(), DOB = Booked.Dob, Postcode = postcode });
 
         [Fact]
         public async Task TheCustomerSignsInAndConsentsAndAWrongPostcodeIsRefused()
@@ -34,7 +37,7 @@ namespace ZENBENOR.Tests.Server
             Assert.Equal(fileID, (await _o.Post<APIRespGetRentalAgreementFileID>("api/rentalagreement/GetRentalAgreementFileID", null, session)).FileID);
             var link = (await _o.Post<APIRespGetFileLink>("api/uploader/GetFileLink", new APIReqGetFileLink { FileID = fileID }, session)).Link;
             Assert.Contains("Rental Agreement", await new HttpClient().GetStringAsync(link));
-            Assert.Equal(SessionState.Kicked, (await _o.Post<APIRespGetRentalAgreementFileID>("api/rentalagreement/GetRentalAgreementFileID", null, Office.Token)).SessionState);
+            Assert.Equal(SessionState.Kicked, (await _o.Post<APIRespGetRentalAgreementFileID>("api/rentalagreement/GetRentalAgreementFileID", null, _o.Token)).SessionState);
 
             var consent = await _o.Post<ResponseBase>("api/rentalagreement/SubmitConsent", new APIReqSubmitConsent { Consent = true, FirstName = "Alex", Surname = "Sample" }, session);
             Assert.Equal(APIResponse.Success, consent.Outcome);

@@ -1,4 +1,5 @@
 using Xunit;
+using ZENBENOR.Tests.Client.Controls;
 using ZENBENOR.Shared.API.ActionBar;
 using ZENBENOR.Shared.API.Selrora;
 using ZENBENOR.Shared.Models;
@@ -8,7 +9,10 @@ namespace ZENBENOR.Tests.Server
 {
     public class SelroraTests : IDisposable
     {
-        private readonly Office _o = new();
+        private readonly ServerApp _o = new();
+        private readonly int _customerID;
+
+        public SelroraTests() => _customerID = _o.WithContactDetails();
 
         public void Dispose() => _o.Dispose();
 
@@ -39,11 +43,11 @@ namespace ZENBENOR.Tests.Server
         [Fact]
         public async Task AGDPRLogIsRecordedAgainstTheCustomer()
         {
-            var log = new Gdprlog { BookingId = _o.BookingID, CustomerId = _o.CustomerID, SuccessfulCheck = true, FirstLineOfAddressCheck = true, PostcodeCheck = true, Dobcheck = true, EmailAddressCheck = false, ContactNumberCheck = true };
+            var log = new Gdprlog { BookingId = _o.BookingID, CustomerId = _customerID, SuccessfulCheck = true, FirstLineOfAddressCheck = true, PostcodeCheck = true, Dobcheck = true, EmailAddressCheck = false, ContactNumberCheck = true };
             var saved = (await _o.Post<APIRespSaveGDPRLog>("api/selrora/saveGDPRlog", new APIReqSaveGDPRLog { GDPRLog = log })).Gdprlog;
             Assert.Equal("Office Admin", saved.CreatedBy.DisplayName);
             var logs = (await _o.Post<APIRespGetGDPRLogsForBooking>("api/selrora/GetGDPRLogsForBooking", new APIReqGetGDPRLogsForBooking { BookingID = _o.BookingID })).Logs;
-            Assert.Equal((saved.Id, _o.CustomerID, false), (Assert.Single(logs).Id, logs[0].CustomerId.Value, logs[0].EmailAddressCheck.Value));
+            Assert.Equal((saved.Id, _customerID, false), (Assert.Single(logs).Id, logs[0].CustomerId.Value, logs[0].EmailAddressCheck.Value));
         }
     }
 }

@@ -3,7 +3,7 @@ using Bunit;
 using Xunit;
 using static ZENBENOR.Shared.Functions.Enums;
 
-namespace ZENBENOR.Tests.Client.ActionBar
+namespace ZENBENOR.Tests.Client
 {
     public class ActionBarControlTests : BookingOpenTest
     {
@@ -12,36 +12,36 @@ namespace ZENBENOR.Tests.Client.ActionBar
         {
             JSInterop.Setup<string>("getCallLogQuillContent").SetResult("<p>Delivery on Monday</p>");
             Open("Make/Take Call");
-            IElement Answer(int i) => Cut.WaitForElements(ModalOf("Call Log") + " .answer", Wait)[i];
+            IElement Answer(int i) => Cut.WaitForElements(ModalOf("Call Log") + " .answer")[i];
             Answer(0).QuerySelector("input[type=radio]").Click();
             Answer(1).QuerySelector("select").Change("96");
             Answer(2).QuerySelector("input[type=radio]").Click();
-            Answer(3).QuerySelector("select").Change(Server.CustomerID.ToString());
+            Answer(3).QuerySelector("select").Change(CustomerID.ToString());
             In("Call Log", "button.btn-success").Click();
             Saved();
 
             Open("History");
-            Cut.WaitForAssertion(() => Assert.Contains("Ms Alex Sample - Delivery on Monday", Modal("History").QuerySelector("tbody").TextContent), Wait);
+            Cut.WaitForAssertion(() => Assert.Contains("Ms Alex Sample - Delivery on Monday", Modal("History").QuerySelector("tbody").TextContent));
         }
 
         [Fact]
         public void AnSmsIsSentToABookingContact()
         {
             Open("Send SMS");
-            In("SMS", "select").Change(Server.CustomerID.ToString());
+            In("SMS", "select").Change(CustomerID.ToString());
             Assert.Equal("07700900123", In("SMS", "input").GetAttribute("value"));
             In("SMS", "textarea").Change("Your van comes on Monday");
             In("SMS", "button.btn-success").Click();
             Saved();
             var sms = Server.Db(db => db.Sms.Single());
-            Assert.Equal(("07700900123", "Your van comes on Monday", Server.CustomerID), (sms.ToNumber, sms.Message, sms.CustomerId.Value));
+            Assert.Equal(("07700900123", "Your van comes on Monday", CustomerID), (sms.ToNumber, sms.Message, sms.CustomerId.Value));
         }
 
         private const string TaskList = ".modal-content:has(.taskListHeader)", EditTask = ".modal-content:has(.editTaskWrapper)";
 
         private void AddTask(string notes)
         {
-            Cut.WaitForElement(TaskList + " .btn-outline-success", Wait).Click();
+            Cut.WaitForElement(TaskList + " .btn-outline-success").Click();
             In("Add New Task", "select").Change(((int)TaskType.AddCar).ToString());
             In("Add New Task", "textarea").Change(notes);
             In("Add New Task", "button.btn-success").Click();
@@ -51,11 +51,11 @@ namespace ZENBENOR.Tests.Client.ActionBar
         /// <summary>Opens the task of that row, sets its update type and the notes of each box in turn, and saves.</summary>
         private void UpdateTask(int row, int updateType, params string[] notes)
         {
-            Cut.WaitForElements(TaskList + " .fa-edit", Wait)[row].Click();
-            Cut.WaitForElements(EditTask + " select", Wait)[1].Change(updateType.ToString());
+            Cut.WaitForElements(TaskList + " .fa-edit")[row].Click();
+            Cut.WaitForElements(EditTask + " select")[1].Change(updateType.ToString());
             for (var i = 0; i < notes.Length; i++)
                 Cut.FindAll(EditTask + " textarea")[i].Change(notes[i]);
-            Cut.WaitForElement(EditTask + " button.btn-success", Wait).Click();
+            Cut.WaitForElement(EditTask + " button.btn-success").Click();
             Saved();
         }
 
@@ -73,7 +73,7 @@ namespace ZENBENOR.Tests.Client.ActionBar
                 var rows = Cut.FindAll(TaskList + " tbody tr").Select(x => x.TextContent).ToList();
                 Assert.Contains(rows, x => x.Contains("Fit a second ramp by Friday") && x.Contains("Completed by Office Admin") && x.Contains("Ramp fitted"));
                 Assert.Contains(rows, x => x.Contains("Removed by Office Admin") && x.Contains("Not needed"));
-            }, Wait);
+            });
         }
     }
 }

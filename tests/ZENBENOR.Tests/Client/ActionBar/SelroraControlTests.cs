@@ -1,7 +1,7 @@
 using Bunit;
 using Xunit;
 
-namespace ZENBENOR.Tests.Client.ActionBar
+namespace ZENBENOR.Tests.Client
 {
     public class SelroraControlTests : BookingOpenTest
     {
@@ -9,14 +9,15 @@ namespace ZENBENOR.Tests.Client.ActionBar
         public void ACustomerEditedShowsTheChangeInTheAuditTrail()
         {
             Open("Client Info");
-            Cut.WaitForElement(".editCustomerMainWrapper .btn-primary", Wait).Click();
-            Cut.WaitForElements(".editCustomerBody input", Wait)[3].Input("Example");
+            Cut.WaitForElement(".editCustomerBody div:contains('Ms Alex Sample')");
+            Cut.Find(".editCustomerMainWrapper .btn-primary").Click();
+            Cut.WaitForElements(".editCustomerBody input")[3].Input("Example");
             Cut.Find(".editCustomerMainWrapper .btn-success").Click();
             Saved();
 
             Open("Field Updates");
             Cut.WaitForAssertion(() => Assert.Contains(Modal("Audit Log").QuerySelectorAll("tbody tr"),
-                x => x.QuerySelectorAll("td").Skip(2).Select(td => td.TextContent.Trim()).SequenceEqual(new[] { "Customer - Surname", "Sample", "Example" })), Wait);
+                x => x.QuerySelectorAll("td").Skip(2).Select(td => td.TextContent.Trim()).SequenceEqual(new[] { "Customer - Surname", "Sample", "Example" })));
         }
 
         private const string EditContact = ".modal-content:has(.editModal)";
@@ -26,7 +27,7 @@ namespace ZENBENOR.Tests.Client.ActionBar
         {
             Open("Authorised Contacts");
             In("Authorised Contacts", ".btn-success").Click();
-            void Fill(string placeholder, string value) => Cut.WaitForElement($"{EditContact} input[placeholder='{placeholder}']", Wait).Input(value);
+            void Fill(string placeholder, string value) => Cut.WaitForElement($"{EditContact} input[placeholder='{placeholder}']").Input(value);
             Fill("Joe", "Sam");
             Fill("Bloggs", "Sample");
             Fill("07700900123", "07700900456");
@@ -35,7 +36,7 @@ namespace ZENBENOR.Tests.Client.ActionBar
             Saved();
 
             Open("Authorised Contacts");
-            Cut.WaitForAssertion(() => Assert.Contains(Modal("Authorised Contacts").QuerySelectorAll("tbody tr"), x => x.TextContent.Contains("Sam Sample") && x.TextContent.Contains("Spouse")), Wait);
+            Cut.WaitForAssertion(() => Assert.Contains(Modal("Authorised Contacts").QuerySelectorAll("tbody tr"), x => x.TextContent.Contains("Sam Sample") && x.TextContent.Contains("Spouse")));
         }
     }
 }
