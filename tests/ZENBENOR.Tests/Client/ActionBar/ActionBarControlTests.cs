@@ -1,5 +1,6 @@
 using AngleSharp.Dom;
 using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
 using Xunit;
 using static ZENBENOR.Shared.Functions.Enums;
 
@@ -74,6 +75,23 @@ namespace ZENBENOR.Tests.Client
                 Assert.Contains(rows, x => x.Contains("Fit a second ramp by Friday") && x.Contains("Completed by Office Admin") && x.Contains("Ramp fitted"));
                 Assert.Contains(rows, x => x.Contains("Removed by Office Admin") && x.Contains("Not needed"));
             });
+        }
+
+        [Fact]
+        public async Task ANoteWithAFileShowsInHistoryAndTheFileOpens()
+        {
+            JSInterop.Setup<string>("getNotesQuillContent").SetResult("<p>Quote sent</p>");
+            Open("Add Notes");
+            In("Notes", ".zenbenorUploader");
+            Cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("Quote: 70 a day", "quote.txt"));
+            In("Notes", "span[title='quote.txt']");
+            In("Notes", "button.btn-success").Click();
+            Saved();
+
+            Open("History");
+            Cut.WaitForElement(ModalOf("History") + " tr:contains('Quote sent') .fileIcon[title='quote.txt']").Click();
+            var link = Cut.WaitForElement(ModalOf("History") + " iframe").GetAttribute("src");
+            Assert.Equal("Quote: 70 a day", await new HttpClient().GetStringAsync(link));
         }
     }
 }

@@ -38,5 +38,21 @@ namespace ZENBENOR.Tests.Client
             Open("Authorised Contacts");
             Cut.WaitForAssertion(() => Assert.Contains(Modal("Authorised Contacts").QuerySelectorAll("tbody tr"), x => x.TextContent.Contains("Sam Sample") && x.TextContent.Contains("Spouse")));
         }
+
+        [Fact]
+        public void AGDPRLogIsRecorded()
+        {
+            Open("GDPR Info");
+            In("Log GDPR", "select").Change(CustomerID.ToString());
+            // Yes to the five checks and to the GDPR being completed.
+            for (var i = 0; i < 6; i++)
+                Cut.FindAll(ModalOf("Log GDPR") + " .zenbenorYesNoRadio input:first-of-type")[i].Click();
+            In("Log GDPR", "button.btn-success").Click();
+            Saved();
+
+            Open("GDPR Info");
+            Cut.WaitForAssertion(() => Assert.Contains("Last GDPR log was Successful", Modal("Log GDPR").TextContent));
+            Assert.Contains("by Office Admin", Modal("Log GDPR").TextContent);
+        }
     }
 }
