@@ -49,6 +49,9 @@ namespace ZENBENOR.Client.Pages
 
                 try
                 {
+                    // The first render comes while OnInitializedAsync still waits for the layout
+                    // to sign in, and the API is there only once it has.
+                    await ZENBENOR.Base.Init();
                     var fileID = await ZENBENOR.API.RentalAgreement.GetRentalAgreementFileID();
 
                     // A file ID of zero or below means there is no document, and the viewer stays

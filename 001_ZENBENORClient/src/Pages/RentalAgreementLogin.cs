@@ -72,11 +72,11 @@ namespace ZENBENOR.Client.Pages
             {
                 ZENBENOR.CloseLoadingSpinner();
                 // Navigation happens only after the spinner closes and the saved notice has been
-                // shown.
+                // shown. It reloads the app, as staff sign-in does, so the API takes the new session.
                 if (success)
                 {
                     await ZENBENOR.Base.DisplaySaved();
-                    ZENBENOR.Nav.NavigateTo("/RentalAgreementDoc");
+                    ZENBENOR.Nav.NavigateTo("/RentalAgreementDoc", forceLoad: true);
                 }
             }
         }

@@ -1,5 +1,6 @@
 // Stands in for the product's API server: the session check every controller shares.
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.Models;
 using static ZENBENOR.Shared.Functions.Enums;
@@ -18,6 +19,10 @@ public abstract class ApiBase(ORADB db) : ControllerBase
 
     /// <summary>The session id of "Authorization: Bearer &lt;SessionId&gt;", or null.</summary>
     protected string Bearer => Request.Headers.Authorization.ToString() is var a && a.StartsWith("Bearer ") ? a[7..].Trim() : null;
+
+    /// <summary>The live customer session named by the bearer, with its rental agreement and document, or null.</summary>
+    protected RentalAgreementSession CustomerSession() =>
+        Db.RentalAgreementSessions.Include(x => x.RentalAgreement.EditableDoc).FirstOrDefault(x => x.SessionId == Bearer && x.SessionExpiry > DateTime.Now);
 
     /// <summary>
     /// Finds the live session named by "Authorization: Bearer &lt;SessionId&gt;" and marks the

@@ -115,11 +115,19 @@ public class AuthController(ORADB db, Mailer mailer) : ApiBase(db)
         return Done(resp);
     }
 
-    /// <summary>The session's login with its access group and roles, without its secrets.</summary>
+    /// <summary>
+    /// The session's login with its access group and roles, without its secrets. A customer
+    /// signed in to a rental agreement has a session but no login.
+    /// </summary>
     [HttpGet("GetMyLogin")]
     public APIRespGetMyLogin GetMyLogin()
     {
         var resp = new APIRespGetMyLogin();
+        if (CustomerSession() != null)
+        {
+            resp.SessionState = SessionState.Ok;
+            return Done(resp);
+        }
         if (!SignedIn(resp)) return resp;
         resp.Login = Db.Logins.AsNoTracking().Include(x => x.AccessGroup).ThenInclude(x => x.AccessAssignments).ThenInclude(x => x.Role).First(x => x.Id == Me.Id);
         resp.Login.Pwd = resp.Login.Salt = resp.Login.Code = resp.Login.SessionId = null;

@@ -20,8 +20,7 @@ public class RentalAgreementController(ORADB db) : ApiBase(db)
     /// <summary>The agreement of the bearer's customer session; a missing or expired one is Kicked.</summary>
     RentalAgreement Agreement(ResponseBase resp)
     {
-        var token = Bearer;
-        var agreement = Db.RentalAgreements.FirstOrDefault(x => x.RentalAgreementSessions.Any(s => s.SessionId == token && s.SessionExpiry > DateTime.Now));
+        var agreement = CustomerSession()?.RentalAgreement;
         if (agreement == null) resp.SetSessionError(SessionState.Kicked);
         else resp.SessionState = SessionState.Ok;
         return agreement;

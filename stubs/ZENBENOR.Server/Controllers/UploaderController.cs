@@ -49,7 +49,7 @@ public class UploaderController(ORADB db, Files files) : ApiBase(db)
     public async Task<APIRespGetFileLink> GetFileLink([FromBody] APIReqGetFileLink req)
     {
         var resp = new APIRespGetFileLink();
-        if (Db.RentalAgreementSessions.Any(x => x.SessionId == Bearer && x.SessionExpiry > DateTime.Now && x.RentalAgreement.EditableDoc.FileId == req.FileID))
+        if (CustomerSession()?.RentalAgreement.EditableDoc.FileId == req.FileID)
             resp.SessionState = SessionState.Ok;
         else if (!SignedIn(resp)) return resp;
         var file = Db.Files.Find(req.FileID);
