@@ -40,10 +40,10 @@ namespace ZENBENOR.Tests.Client
 
         private const string TaskList = ".modal-content:has(.taskListHeader)", EditTask = ".modal-content:has(.editTaskWrapper)";
 
-        private void AddTask(string notes)
+        private void AddTask(string notes, TaskType type = TaskType.AddCar)
         {
             Cut.WaitForElement(TaskList + " .btn-outline-success").Click();
-            In("Add New Task", "select").Change(((int)TaskType.AddCar).ToString());
+            In("Add New Task", "select").Change(((int)type).ToString());
             In("Add New Task", "textarea").Change(notes);
             In("Add New Task", "button.btn-success").Click();
             Saved();
@@ -92,6 +92,20 @@ namespace ZENBENOR.Tests.Client
             Cut.WaitForElement(ModalOf("History") + " tr:contains('Quote sent') .fileIcon[title='quote.txt']").Click();
             var link = Cut.WaitForElement(ModalOf("History") + " iframe").GetAttribute("src");
             Assert.Equal("Quote: 70 a day", await new HttpClient().GetStringAsync(link));
+        }
+
+        [Fact]
+        public void APreDeliveryDocumentIsWrittenAndSentToTheMailingList()
+        {
+            Open("Tasks");
+            AddTask("Send the delivery advice", TaskType.PreDelivery);
+            Cut.WaitForElement(TaskList + " .fa-edit").Click();
+            In("Pre Start Delivery", ".modal-footer button").Click();
+            Cut.WaitForAssertion(() => Assert.Contains("deliveries@zenbenor.local", Modal("Mailing List").TextContent));
+            In("Mailing List", ".btn-success").Click();
+            Saved();
+            Open("Tasks");
+            Cut.WaitForAssertion(() => Assert.Contains("Sent to branches@zenbenor.local; deliveries@zenbenor.local", Cut.Find(TaskList + " tbody").TextContent));
         }
     }
 }
