@@ -61,6 +61,8 @@ public class ZENBENORCardPaymentForm : ComponentBase
     private string SecurityCode { get; set; }
     private List<string> Errors { get; set; } = new();
 
+    protected override async Task OnInitializedAsync() => await ZENBENOR.Base.Init();
+
     /// <summary>Asks the gateway for the card's identifier; null with Errors filled when it refuses the card.</summary>
     private async Task<string> CardIdentifier(string msk)
     {

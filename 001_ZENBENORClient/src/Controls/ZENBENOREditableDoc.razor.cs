@@ -26,6 +26,8 @@ public class ZENBENOREditableDoc : ComponentBase
     private EditableDoc Doc { get; set; }
     private bool ShowEditor { get; set; }
 
+    protected override async Task OnInitializedAsync() => await ZENBENOR.Base.Init();
+
     public async Task LoadDoc(int editableDocID)
     {
         Doc = await ZENBENOR.API.EditableDoc.GetDocAsync(editableDocID);

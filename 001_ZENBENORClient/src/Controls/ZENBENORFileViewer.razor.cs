@@ -20,6 +20,8 @@ public class ZENBENORFileViewer : ComponentBase
     private string _link;
     private string _ext;
 
+    protected override async Task OnInitializedAsync() => await ZENBENOR.Base.Init();
+
     public async Task LoadFile(int fileID)
     {
         var file = await ZENBENOR.API.Uploader.GetFileLinkAsync(fileID);

@@ -14,7 +14,7 @@ namespace ZENBENOR.Tests.Client.Controls
 
         private async Task<IRenderedComponent<ZENBENORCardPaymentForm>> RenderForm(ZENBENORCardPaymentForm.PaymentType type)
         {
-            var cut = await RenderInLayout(b =>
+            var cut = RenderInLayout(b =>
             {
                 b.OpenComponent<ZENBENORCardPaymentForm>(0);
                 b.AddAttribute(1, "ZENBENORPaymentType", type);

@@ -79,11 +79,14 @@ namespace ZENBENOR.Tests.Client.Controls
             Services.AddScoped<ZENBENOR.Client.Functions.ZENBENOR>();
         }
 
-        /// <summary>Returns once the layout has signed in, as a page has it do first.</summary>
-        protected async Task<IRenderedComponent<ClientLayout>> RenderInLayout(RenderFragment body)
+        /// <summary>Returns once the control has had the layout sign in, as its user waits for the page.</summary>
+        protected IRenderedComponent<ClientLayout> RenderInLayout(RenderFragment body)
         {
             var cut = Render<ClientLayout>(p => p.Add(x => x.Body, body));
-            await cut.InvokeAsync(cut.Instance.Init);
+            var zenbenor = Services.GetRequiredService<ZENBENOR.Client.Functions.ZENBENOR>();
+            cut.WaitForState(() => zenbenor.API?.Login != null);
+            // Lets the controls finish their own start, queued behind the sign-in, before the test acts.
+            cut.InvokeAsync(() => { }).Wait();
             return cut;
         }
 

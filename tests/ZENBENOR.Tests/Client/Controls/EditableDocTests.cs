@@ -20,7 +20,7 @@ namespace ZENBENOR.Tests.Client.Controls
                 return doc.Id;
             });
             int? fileID = null;
-            var cut = await RenderInLayout(b =>
+            var cut = RenderInLayout(b =>
             {
                 b.OpenComponent<ZENBENOREditableDoc>(0);
                 b.AddAttribute(1, "DocEditingCompeltedEvent", EventCallback.Factory.Create<int>(this, id => fileID = id));

@@ -47,7 +47,7 @@ namespace ZENBENOR.Tests.Client.Controls
         public async Task ADroppedOutlookMessageShowsInTheBookingsHistory()
         {
             var uploaded = false;
-            var cut = await RenderInLayout(b =>
+            var cut = RenderInLayout(b =>
             {
                 b.OpenComponent<CascadingValue<int>>(0);
                 b.AddAttribute(1, "Value", Server.BookingID);

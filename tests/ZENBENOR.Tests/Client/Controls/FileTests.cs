@@ -13,7 +13,7 @@ namespace ZENBENOR.Tests.Client.Controls
         public async Task AFileUploadedInTwoChunksIsShownByTheViewer()
         {
             ZENBENORUploader.ModelZENBENORUpload upload = null;
-            var cut = await RenderInLayout(b =>
+            var cut = RenderInLayout(b =>
             {
                 b.OpenComponent<ZENBENORUploader>(0);
                 b.AddAttribute(1, "BookingID", Server.BookingID);
