@@ -17,7 +17,7 @@ namespace ZENBENOR.Tests.Server
     {
         private const string Pwd = "Zenbenor#2026";
         private readonly string _db = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
-        private readonly WebApplicationFactory<Program> _app;
+        internal readonly WebApplicationFactory<Program> _app;
         private readonly HttpClient _http;
 
         public AuthTests()
@@ -32,7 +32,7 @@ namespace ZENBENOR.Tests.Server
             System.IO.File.Delete(_db);
         }
 
-        private async Task<T> Post<T>(string url, object body, string token = null)
+        internal async Task<T> Post<T>(string url, object body, string token = null)
         {
             var msg = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json") };
             if (token != null) msg.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
@@ -46,6 +46,13 @@ namespace ZENBENOR.Tests.Server
         {
             using var scope = _app.Services.CreateScope();
             return Regex.Match(scope.ServiceProvider.GetRequiredService<ORADB>().Emails.Single().EmailBody, @"\d{6}").Value;
+        }
+
+        /// <summary>Signs the staff login in with its password and mailed code and gives the session.</summary>
+        internal async Task<string> SignIn()
+        {
+            await Login("admin", Pwd);
+            return (await Post<APIRespLogin>("api/auth/login", new APIReqLogin { Credential = "admin", Pwd = Pwd, Code = MailedCode() })).SessionID;
         }
 
         [Fact]
