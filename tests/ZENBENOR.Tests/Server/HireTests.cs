@@ -14,21 +14,26 @@ namespace ZENBENOR.Tests.Server
     /// <summary>The hire calls, the calendar, the fleet and the old landing page on a server of their own.</summary>
     public class HireTests : IDisposable
     {
-        private static readonly DateTime Day = new(2030, 3, 4, 10, 0, 0);
+        internal static readonly DateTime Day = new(2030, 3, 4, 10, 0, 0);
         private readonly AuthTests _server = new();
         private string _token;
 
         public void Dispose() => _server.Dispose();
 
-        /// <summary>Signs in and adds bookings 1 to count, all for one customer and a small WAV.</summary>
+        /// <summary>Signs in and adds bookings 1 to count.</summary>
         private async Task Bookings(int count)
         {
             _token = await _server.SignIn();
             using var scope = _server._app.Services.CreateScope();
-            var db = scope.ServiceProvider.GetRequiredService<ORADB>();
+            AddBookings(scope.ServiceProvider.GetRequiredService<ORADB>(), count);
+        }
+
+        /// <summary>Adds bookings 1 to count, all for one customer and a small WAV, from 4 March 2030 10:00 to ten days later.</summary>
+        internal static void AddBookings(ORADB db, int count)
+        {
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", AddressLine1 = "1 High St", Postcode = "M1 1AA", MobileNumber = "07000" };
             for (var i = 1; i <= count; i++)
-                db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = db.VehicleRates.First(x => x.VehicleId == 2).Id, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddMinutes(i) });
+                db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = db.VehicleRates.First(x => x.VehicleId == 2).Id, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddMinutes(i), StartDate = Day, EndDate = Day.AddDays(10) });
             db.SaveChanges();
         }
 

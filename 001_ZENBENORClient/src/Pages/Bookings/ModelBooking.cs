@@ -438,10 +438,16 @@ namespace ZENBENOR.Client.Pages.Bookings
             }
         }
 
+        /// <summary>
+        /// Set once the hire data has come, since HireDetailsLoaded tells only of the overview and
+        /// requirements.
+        /// </summary>
+        private bool _hireDataLoaded;
+
         public async Task LoadHireDetails(bool forceReload = false)
         {
             // Loads the overview and requirements first because the code below reads Booking.Id.
-            if (HireDetailsLoaded == true && forceReload == false) { return; }
+            if (HireDetailsLoaded == true && _hireDataLoaded && forceReload == false) { return; }
 
             await LoadOverview();
             await LoadRequirements();
@@ -488,6 +494,7 @@ namespace ZENBENOR.Client.Pages.Bookings
                 }
 
                 PreDeliveiresDone = response.PreDeliveriesDone;
+                _hireDataLoaded = true;
             }
             catch (Exception ex)
             {
