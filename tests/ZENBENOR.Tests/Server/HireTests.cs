@@ -33,7 +33,7 @@ namespace ZENBENOR.Tests.Server
         {
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", AddressLine1 = "1 High St", Postcode = "M1 1AA", MobileNumber = "07000" };
             for (var i = 1; i <= count; i++)
-                db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = db.VehicleRates.First(x => x.VehicleId == 2).Id, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddMinutes(i), StartDate = Day, EndDate = Day.AddDays(10) });
+                db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = db.VehicleRates.First(x => x.VehicleId == 2).Id, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddSeconds(-i), StartDate = Day, EndDate = Day.AddDays(10) });
             db.SaveChanges();
         }
 
@@ -90,7 +90,7 @@ namespace ZENBENOR.Tests.Server
             Assert.Equal(("Medium WAV", 70m), (fleet.Vehicles[0].VehicleType.DisplayValue, fleet.Vehicles[0].VehicleRates.Single().DailyRate));
 
             var landing = await Call<APIRespGetLandingPage>("api/landing/GetLandingPage", new APIReqGetLandingPage { Index = 1, Take = 2 });
-            Assert.Equal((3, 1), (landing.TotalRecords, landing.Bookings.Single().Id));
+            Assert.Equal((3, 3), (landing.TotalRecords, landing.Bookings.Single().Id));
             Assert.Equal(("Ann", "Small", "Open"), (landing.Bookings[0].Customer.Forenames, landing.Bookings[0].Vehicle.VehicleMake, landing.Bookings[0].Status.DisplayValue));
         }
     }
