@@ -61,9 +61,9 @@ namespace ZENBENOR.Client
         public static DateTime EndOfWeek() => StartOfWeek().AddDays(7).AddTicks(-1);
 
         /// <summary>
-        /// The day of the month with its suffix, e.g. "21st".
+        /// The suffix of the day of the month, e.g. "st" for the 21st; callers put the day before it.
         /// </summary>
-        public static string GetDayOridinal(this DateTime dt) => dt.Day + dt.GetDayOrifinal();
+        public static string GetDayOridinal(this DateTime dt) => dt.GetDayOrifinal();
 
         public static string ToDateTimeString(this DateTime dt) => dt.ToString("dd/MM/yyyy HH:mm", UK);
 

@@ -29,12 +29,13 @@ public class CalViewController(ORADB db) : ApiBase(db)
             var row = new ModelCalanderData { VehicleID = v.Id, VRN = v.Vrn, VehicleMake = v.VehicleMake, VehicleModel = v.VehicleModel, BranchID = v.CurrentBranchId, Branch = v.CurrentBranch?.DisplayValue };
             foreach (var vb in vbs.Where(x => x.VehicleId == v.Id))
             {
-                var c = vb.Booking?.Customer;
+                // Only the hire or reservation days carry the group, so that its dates are the booked ones without the buffers.
+                var (c, hire) = (vb.Booking?.Customer, vb.ReasonId is (int)VehicleBookingReason.Hire or (int)VehicleBookingReason.Reservation);
                 for (var day = vb.StartDate.Date < first ? first : vb.StartDate.Date; day <= (vb.EndDate == null || vb.EndDate > last ? last : vb.EndDate.Value.Date); day = day.AddDays(1))
                     row.BookedDateInfos.Add(new ModelCalanderData.ModelBookedDateInfo
                     {
                         BookedDate = day, Reason = (VehicleBookingReason)vb.ReasonId, InHire = vb.Hires.Any(h => !h.Cancelled), ZENBENORRef = vb.BookingId ?? 0, ProclaimRef = vb.Booking?.ProclaimRef,
-                        CreatedBy = vb.CreateBy?.DisplayName, CreatedOn = vb.CreatedStamp, VehicleBookingGroupID = vb.BookingGroupId,
+                        CreatedBy = vb.CreateBy?.DisplayName, CreatedOn = vb.CreatedStamp, VehicleBookingGroupID = hire ? vb.BookingGroupId : null,
                         CustomerName = c?.ToCustomersName(), CustomerLandline = c?.LandlineNumber, CustomerMobile = c?.MobileNumber, CustomerEmail = c?.EmailAddress,
                         CustomerAddressLine1 = c?.AddressLine1, CustomerAddressLine2 = c?.AddressLine2, CustomerAddressLine3 = c?.AddressLine3, CustomerAddressLine4 = c?.AddressLine4, CustomerPostcode = c?.Postcode ?? "",
                         DeliveryName = vb.DeliveryName, DeliveryAddressLine1 = vb.DeliveryAddressLine1, DeliveryAddressLine2 = vb.DeliveryAddressLine2, DeliveryAddressLine3 = vb.DeliveryAddressLine3,
@@ -42,7 +43,7 @@ public class CalViewController(ORADB db) : ApiBase(db)
                         CollectionName = vb.CollectionName, CollectionAddressLine1 = vb.CollecttionAddressLine1, CollectionAddressLine2 = vb.CollecttionAddressLine2, CollectionAddressLine3 = vb.CollecttionAddressLine3,
                         CollectionAddressLine4 = vb.CollecttionAddressLine4, CollectionPostcode = vb.CollecttionAddressLinePostcode, CollectionLandline = vb.CollectionLandline, CollectionMobile = vb.CollectionMobile, CollectionEmailAddress = vb.CollectionEmailAddress
                     });
-                if (vb.ReasonId is (int)VehicleBookingReason.Hire or (int)VehicleBookingReason.Reservation)
+                if (hire)
                     (row.ZENBENORRef, row.ProclaimRef, row.CeaseDate) = (vb.BookingId.Value, vb.Booking.ProclaimRef, vb.Booking.HireCeaseDate);
             }
             return row;
