@@ -15,9 +15,6 @@ namespace ZENBENOR.Server.Controllers;
 
 public partial class BookingManagementController
 {
-    /// <summary>Staff as the hire panel shows them: id and name, none of their sign-in data.</summary>
-    static Login Staff(Login l) => new() { Id = l.Id, DisplayName = l.DisplayName };
-
     /// <summary>
     /// Runs one job of the shared VehicleHireManager for the booking; the manager commits it only
     /// when it succeeds, and a failure puts the manager's reason in the answer.
@@ -42,7 +39,7 @@ public partial class BookingManagementController
     {
         var vbs = Db.VehicleBookings.AsNoTracking().Include(x => x.Vehicle).Include(x => x.CreateBy).Include(x => x.PreDeliveryEditableDoc).Include(x => x.CollectionEditableDoc)
             .Where(where).OrderBy(x => x.StartDate).ToList();
-        vbs.ForEach(x => x.CreateBy = Staff(x.CreateBy));
+        vbs.ForEach(x => x.CreateBy = Shown(x.CreateBy));
         return vbs;
     }
 
@@ -50,7 +47,7 @@ public partial class BookingManagementController
     {
         var hires = Db.Hires.AsNoTracking().Include(x => x.VehicleBooking.Vehicle).Include(x => x.VehicleBooking.PreDeliveryEditableDoc).Include(x => x.VehicleBooking.CollectionEditableDoc)
             .Include(x => x.HireType).Include(x => x.CreatedBy).Where(where).OrderBy(x => x.StartDate).ToList();
-        hires.ForEach(x => x.CreatedBy = Staff(x.CreatedBy));
+        hires.ForEach(x => x.CreatedBy = Shown(x.CreatedBy));
         return hires;
     }
 

@@ -14,7 +14,7 @@ namespace ZENBENOR.Tests.Server
     /// <summary>The hire calls, the calendar, the fleet and the old landing page on a server of their own.</summary>
     public class HireTests : IDisposable
     {
-        internal static readonly DateTime Day = new(2030, 3, 4, 10, 0, 0);
+        private static readonly DateTime Day = new(2030, 3, 4, 10, 0, 0);
         private readonly AuthTests _server = new();
         private string _token;
 
@@ -29,7 +29,7 @@ namespace ZENBENOR.Tests.Server
         }
 
         /// <summary>Adds bookings 1 to count, all for one customer and a small WAV, from 4 March 2030 10:00 to ten days later.</summary>
-        internal static void AddBookings(ORADB db, int count)
+        private static void AddBookings(ORADB db, int count)
         {
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", AddressLine1 = "1 High St", Postcode = "M1 1AA", MobileNumber = "07000" };
             for (var i = 1; i <= count; i++)

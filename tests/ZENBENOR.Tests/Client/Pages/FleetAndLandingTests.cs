@@ -1,48 +1,58 @@
 using System.Text.RegularExpressions;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Xunit;
 using ZENBENOR.Client.Pages.Admin;
 using ZENBENOR.Shared.Models;
+using ZENBENOR.Tests.Client.Panels;
 
 namespace ZENBENOR.Tests.Client.Pages
 {
-    /// <summary>The fleet and the old landing page, ten rows a page, over twelve bookings and the seeded fleet.</summary>
-    public class FleetAndLandingTests : SignedInPageTest
+    /// <summary>The fleet and the old landing page, ten rows a page.</summary>
+    public class FleetAndLandingTests : PanelTestBase
     {
-        public FleetAndLandingTests() : base(12) { }
+        public FleetAndLandingTests() => JSInterop.Mode = JSRuntimeMode.Loose;
 
-        private static string[] Column(IRenderedComponent<global::ZENBENOR.Client.Shared.MainLayout> cut, int column) =>
+        private static string[] Column<T>(IRenderedComponent<T> cut, int column) where T : IComponent =>
             cut.FindAll($"tbody tr td:nth-child({column})").Select(x => x.TextContent).ToArray();
 
         [Fact]
-        public void TheFleetPagesThroughEveryVehicleWithItsRate()
+        public async Task TheFleetPagesThroughEveryVehicleWithItsRate()
         {
-            Use(db =>
+            Db(db =>
             {
                 for (var i = 1; i <= 7; i++)
                     db.Vehicles.Add(new Vehicle { Vrn = $"EX{i} WAV", VehicleMake = "Ford", VehicleModel = "Transit", VehicleTypeId = 4, AddedStamp = DateTime.Now, VehicleRates = { new VehicleRate { DailyRate = 99, AddedById = 1, InceptionDate = DateTime.Today } } });
-                db.SaveChanges();
+                return db.SaveChanges();
             });
-            var cut = RenderInLayout<FleetLanding>();
+            await SignIn();
+            var cut = Render<FleetLanding>();
             cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("tbody tr").Count), Wait);
             Assert.Equal("Page 1 of 2", cut.Find("[title='12 vehicles']").TextContent);
             Assert.Equal(("MA24 WAV", "Small WAV", "£55.0 (£45.83 exc. VAT)", "Yes"), (Column(cut, 1)[0], Column(cut, 5)[0], Column(cut, 7)[0], Column(cut, 9)[0]));
 
-            Act(cut, () => cut.Find("[title='Next Page']").Click());
+            await cut.InvokeAsync(() => cut.Find("[title='Next Page']").Click());
             cut.WaitForAssertion(() => Assert.Equal(new[] { "EX6 WAV", "EX7 WAV" }, Column(cut, 1)), Wait);
             Assert.Equal(("Page 2 of 2", "No"), (cut.Find("[title='12 vehicles']").TextContent, Column(cut, 9)[1]));
         }
 
         [Fact]
-        public void TheOldLandingPagesThroughTheBookingsNewestFirstAndCountsThoseOfThePage()
+        public async Task TheOldLandingPagesThroughTheBookingsNewestFirstAndCountsThoseOfThePage()
         {
-            var cut = RenderInLayout<ZENBENORAdminLanding>();
+            Db(db =>
+            {
+                for (var i = 3; i <= 12; i++)
+                    db.Bookings.Add(new Booking { CustomerId = 1, VehicleId = 2, RateId = 1, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddDays(-i), StartDate = Start });
+                return db.SaveChanges();
+            });
+            await SignIn();
+            var cut = Render<ZENBENORAdminLanding>();
             cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("tbody tr").Count), Wait);
-            Assert.Equal(("Page 1 of 2", "1", "Ann Lee", "Small", "Open"), (cut.Find("[title='12 bookings']").TextContent, Column(cut, 1)[0], Column(cut, 2)[0], Column(cut, 4)[0], Column(cut, 5)[0]));
-            Assert.Equal("Bookings Today 10", Regex.Replace(cut.Find(".bookingsCardWrapper small").TextContent, @"\s+", " ").Trim());
+            Assert.Equal(("Page 1 of 2", "2", "Ann Lee", "Small", "Open"), (cut.Find("[title='12 bookings']").TextContent, Column(cut, 1)[0], Column(cut, 2)[0], Column(cut, 4)[0], Column(cut, 5)[0]));
+            Assert.Equal("Bookings Today 1", Regex.Replace(cut.Find(".bookingsCardWrapper small").TextContent, @"\s+", " ").Trim());
 
-            Act(cut, () => cut.Find("[title='Next Page']").Click());
-            cut.WaitForAssertion(() => Assert.Equal(new[] { "11", "12" }, Column(cut, 1)), Wait);
+            await cut.InvokeAsync(() => cut.Find("[title='Next Page']").Click());
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "12", "1" }, Column(cut, 1)), Wait);
             Assert.Equal("Page 2 of 2", cut.Find("[title='12 bookings']").TextContent);
         }
     }

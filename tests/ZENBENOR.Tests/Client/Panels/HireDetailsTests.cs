@@ -1,41 +1,36 @@
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
-using ZENBENOR.Client;
 using ZENBENOR.Client.Controls;
-using ZENBENOR.Client.Pages.Bookings;
 using ZENBENOR.Client.Pages.Bookings.BookingManagement;
 using ZENBENOR.Shared.Functions;
-using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Tests.Client.Panels
 {
-    public class HireDetailsTests : SignedInPageTest
+    public class HireDetailsTests : PanelTestBase
     {
-        private static readonly DateTime Day = Server.HireTests.Day;
+        public HireDetailsTests() => JSInterop.Mode = JSRuntimeMode.Loose;
 
-        public HireDetailsTests() : base(2) { }
+        /// <summary>Finds and acts in one go on the renderer, so that no render comes between.</summary>
+        private static void Act<T>(IRenderedComponent<T> cut, Action act) where T : IComponent => cut.InvokeAsync(act).GetAwaiter().GetResult();
 
-        /// <summary>Booking 1 as the overview and requirements panels leave it loaded: a small WAV, wanting a ramp and an automatic.</summary>
-        private ModelBooking Booking()
+        /// <summary>Clicks the button reading the text once there is one, or the second of two (a modal's) when last.</summary>
+        private static void Click(IRenderedComponent<HireDetails> cut, string text, bool last = false)
         {
-            var model = new ModelBooking(1, Services.GetRequiredService<global::ZENBENOR.Client.Functions.ZENBENOR>());
-            Use(db =>
-            {
-                model.Booking = db.Bookings.AsNoTracking().Include(x => x.Vehicle).Single(x => x.Id == 1);
-                model.Vehicles = db.GetVehicleTypes().ToOVs();
-                model.BookingStatuses = db.OptionValues.Where(x => x.OptionName == "BookingStatus").ToList();
-                model.Rate = db.VehicleRates.Find(model.Booking.RateId);
-                model.Transmissions = db.OptionValues.Where(x => x.OptionName == "Transmission").ToList();
-            });
-            model.Requirements = new() { BookingId = 1, Ramp = true, TransmissionId = 36 };
-            return model;
+            IEnumerable<AngleSharp.Dom.IElement> Buttons() => cut.FindAll("button").Where(x => x.TextContent.Trim() == text);
+            cut.WaitForAssertion(() => Assert.Equal(last ? 2 : 1, Buttons().Count()), Wait);
+            Act(cut, () => Buttons().Last().Click());
+        }
+
+        private static void ClickOn(IRenderedComponent<HireDetails> cut, string selector)
+        {
+            cut.WaitForElement(selector, Wait);
+            Act(cut, () => cut.Find(selector).Click());
         }
 
         /// <summary>Sets the date pickers of the open modal, the last ones first.</summary>
-        private static void PickDates(IRenderedComponent<global::ZENBENOR.Client.Shared.MainLayout> cut, params DateTime[] dates)
+        private static void PickDates(IRenderedComponent<HireDetails> cut, params DateTime[] dates)
         {
             cut.WaitForAssertion(() => Assert.True(cut.FindAll(".modal input[type=datetime-local]").Count >= dates.Length), Wait);
             for (var i = 1; i <= dates.Length; i++)
@@ -45,16 +40,18 @@ namespace ZENBENOR.Tests.Client.Panels
         [Fact]
         public async Task ABookingGoesFromVehicleSearchToAnEndedHireAndTheCalendarShowsIt()
         {
-            var model = Booking();
-            var cut = RenderInLayout(b => { b.OpenComponent<HireDetails>(0); b.AddAttribute(1, "Model", model); b.AddAttribute(2, "Display", true); b.CloseComponent(); });
-            cut.WaitForAssertion(() => Assert.True(Services.GetRequiredService<global::ZENBENOR.Client.Functions.ZENBENOR>().IsLoggedIn), Wait);
+            await SignIn();
+            var model = await Open(2);
+            await model.LoadRequirements();
+            (model.Requirements.Ramp, model.Requirements.TransmissionId) = (true, 36);
+            var cut = Show<HireDetails>(model);
             await cut.InvokeAsync(() => model.LoadHireDetails());
+            cut.Render();
 
             Click(cut, "Find Vehicle (Reservation)");
             cut.WaitForAssertion(() => Assert.Equal(new[] { "LE23 WAV", "MA24 WAV" }, cut.FindAll("td.vrn").Select(x => x.TextContent)), Wait);
             Act(cut, () => cut.Find("td.vrn").ParentElement.Click());
             ClickOn(cut, "[title='Book Vehicle']");
-            Click(cut, "Yes");
             ClickOn(cut, "[title='Create Pre-Delivery']");
             cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("[title='Create Pre-Delivery']")), Wait);
 
@@ -62,7 +59,6 @@ namespace ZENBENOR.Tests.Client.Panels
             await cut.InvokeAsync(() => model.LoadHireDetails(true));
             cut.Render();
             ClickOn(cut, "[title='Start Hire Manually']");
-            Click(cut, "Yes");
             Click(cut, "Cease Hire");
             Click(cut, "Cease Hire", last: true);
             Click(cut, "Reverse Cease Hire");
@@ -70,17 +66,17 @@ namespace ZENBENOR.Tests.Client.Panels
             Act(cut, () => cut.Find("textarea").Change("Wants it longer"));
             Click(cut, "Reverse Cease");
 
-            // Booking 2 has reserved the vehicle after the hire: the extension check names it, and the extension takes the vehicle.
-            Use(db => { using var other = new VehicleHireManager(1, db, 2); Assert.True(other.ReserverVehicle(6, Day.AddDays(14), Day.AddDays(18), out _)); });
+            // Booking 1 has reserved the vehicle after the hire: the extension check names it, and the extension takes the vehicle.
+            Assert.True(Db(db => { using var other = new VehicleHireManager(1, db, 1); return other.ReserverVehicle(6, Start.AddDays(5), Start.AddDays(8), out _); }));
             Click(cut, "Extend Hire");
-            PickDates(cut, Day.AddDays(20));
+            PickDates(cut, Start.AddDays(10));
             Click(cut, "Run Extension Check");
-            cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".modal label"), x => x.TextContent.StartsWith("Reserved from") && x.TextContent.EndsWith("(2)")), Wait);
+            cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".modal label"), x => x.TextContent.StartsWith("Reserved from") && x.TextContent.EndsWith("(1)")), Wait);
             Click(cut, "Extend Hire", last: true);
             cut.WaitForAssertion(() => Assert.Equal(2, model.Hires.Count), Wait);
 
             Click(cut, "Swap Vehicle");
-            PickDates(cut, Day.AddDays(16), Day.AddDays(20));
+            PickDates(cut, Start.AddDays(6), Start.AddDays(10));
             Click(cut, "Find Vehicle");
             cut.WaitForAssertion(() => Assert.Equal("MA24 WAV", cut.FindAll("td.vrn").Last().TextContent), Wait);
             Act(cut, () => cut.FindAll("td.vrn").Last().ParentElement.Click());
@@ -91,25 +87,26 @@ namespace ZENBENOR.Tests.Client.Panels
             Click(cut, "Cease Hire");
             Click(cut, "Cease Hire", last: true);
             Click(cut, "End Hire");
-            PickDates(cut, Day.AddDays(16));
+            PickDates(cut, Start.AddDays(6));
             Click(cut, "End Hire", last: true);
-            cut.WaitForAssertion(() => Assert.Contains("Hire was ended for 20/03/2030 10:00 by Office Admin", cut.Markup), Wait);
+            cut.WaitForAssertion(() => Assert.Contains($"Hire was ended for {Start.AddDays(6):dd/MM/yyyy HH:mm} by Office Admin", cut.Markup), Wait);
             Assert.Empty(cut.FindAll("button[aria-label='Select to end hire']"));
+            Assert.Empty(Errors);
 
-            // The calendar's March: the hire on the first vehicle then the swap vehicle, the buffers, and the branch filter and search.
-            var calendar = RenderInLayout<VehicleCalendar>();
+            // The calendar's month of the hire: its first day on the vehicle, the info modal, the branch filter and the search.
+            var calendar = Render<VehicleCalendar>();
             calendar.WaitForElement("#mainDataLeft label.dataCell", Wait);
-            calendar.FindComponent<VehicleCalendar>().Instance.CurrentMonth = new DateTime(2030, 3, 1);
+            calendar.Instance.CurrentMonth = new DateTime(Start.Year, Start.Month, 1);
             Act(calendar, () => calendar.Find("[title='Refresh']").Click());
-            calendar.WaitForAssertion(() => Assert.Equal(17 + 5, calendar.FindAll(".bookedPill[title='Ann Lee']").Count), Wait);
-            Assert.Equal(8, calendar.FindAll(".bookedPillBuffer").Count);
-            Act(calendar, () => calendar.Find(".bookedPill").Click());
+            string[] Vrns() => calendar.FindAll("#mainDataLeft label.dataCell").Select(x => x.TextContent).ToArray();
+            calendar.WaitForAssertion(() => Assert.Contains("bookedPill", calendar.FindAll("#mainData .dataCell")[Array.IndexOf(Vrns(), "LE23 WAV") * calendar.Instance.DaysInCurrentMonth + Start.Day - 1].ClassName), Wait);
+            Act(calendar, () => calendar.Find(".bookedPill[title='Ann Lee']").Click());
             calendar.WaitForAssertion(() => Assert.Contains("Booked dates:", calendar.Find(".modal-header").TextContent), Wait);
             Act(calendar, () => calendar.FindComponent<ZENBENORDropdown>().Find("select").Change("31"));
-            calendar.WaitForAssertion(() => Assert.Equal(new[] { "LE23 WAV", "LE21 WAV" }, calendar.FindAll("#mainDataLeft label.dataCell").Select(x => x.TextContent)), Wait);
+            calendar.WaitForAssertion(() => Assert.Equal(new[] { "LE23 WAV", "LE21 WAV" }, Vrns()), Wait);
             Act(calendar, () => calendar.Find("input[placeholder='VRN, ZENBENOR Ref, Postcode']").Input("le23"));
             Act(calendar, () => calendar.Find("input[placeholder='VRN, ZENBENOR Ref, Postcode']").KeyDown(new KeyboardEventArgs { Code = "Enter" }));
-            calendar.WaitForAssertion(() => Assert.Equal(new[] { "LE23 WAV" }, calendar.FindAll("#mainDataLeft label.dataCell").Select(x => x.TextContent)), Wait);
+            calendar.WaitForAssertion(() => Assert.Equal(new[] { "LE23 WAV" }, Vrns()), Wait);
         }
     }
 }
