@@ -150,7 +150,7 @@ namespace ZENBENOR.Shared.Functions
 
         public enum BookingStatusType
         {
-            Reserved = 96
+            Reserved = 1178
         }
 
         public enum HistoryType
@@ -234,12 +234,12 @@ namespace ZENBENOR.Shared.Functions
 
         public enum TransactionFor
         {
-            HireCharges = 1201,
-            RefundHireCharges = 1202,
-            FullDeposit = 1203,
-            RefundDeposit = 1204,
-            HoldingDeposit = 1205,
-            RefundHoldingDeposit = 1206
+            HireCharges = 1211,
+            RefundHireCharges = 1212,
+            FullDeposit = 1213,
+            RefundDeposit = 1214,
+            HoldingDeposit = 1215,
+            RefundHoldingDeposit = 1216
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace ZENBENOR.Shared.Functions
         public enum TransactionsFor
         {
             BookingDeposit = TransactionFor.FullDeposit,
-            SubscriptionPayment = 1207
+            SubscriptionPayment = 1217
         }
     }
 }

@@ -44,8 +44,8 @@ namespace ZENBENOR.Tests.Shared
             Assert.Equal(new[] { 1183, 1177, 1184 }, group.Select(x => x.ReasonId));
             Assert.Equal(new[] { Day.AddDays(-2), Day.AddHours(9), Day.AddDays(11) }, group.Select(x => x.StartDate));
             Assert.Equal("1 High St", group[1].DeliveryAddressLine1);
-            Assert.Equal(96, db.Bookings.Find(1).StatusId);
-            Assert.Contains(db.AuditTrails, x => x.FieldName == "StatusId" && x.OldValue == "1" && x.NewValue == "96");
+            Assert.Equal((int)Enums.BookingStatusType.Reserved, db.Bookings.Find(1).StatusId);
+            Assert.Contains(db.AuditTrails, x => x.FieldName == "StatusId" && x.OldValue == "1" && x.NewValue == "1178");
         }
 
         [Fact]

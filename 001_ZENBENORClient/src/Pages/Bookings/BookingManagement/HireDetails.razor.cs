@@ -292,9 +292,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                     // Reason 111 makes the markup show this card as Pending Hire, with Cancel
                     // Booking instead of Cancel Reservation.
                     Model.VehicleBookings.First(x => x.Id == vbID).ReasonId = 111;
-                    // The status is shifted from its current value rather than set outright. From
-                    // the 1178 set at reservation it becomes 1085.
-                    Model.Booking.StatusId -= 93;
+                    Model.Booking.StatusId = 93;
                     Model.Booking.StatusChangedStamp = DateTime.Now;
                     StateHasChanged();
                     await ZENBENOR.Base.DisplaySaved();
