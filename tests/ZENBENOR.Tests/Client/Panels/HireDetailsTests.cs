@@ -1,0 +1,112 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Xunit;
+using ZENBENOR.Client.Controls;
+using ZENBENOR.Client.Pages.Bookings.BookingManagement;
+using ZENBENOR.Shared.Functions;
+
+namespace ZENBENOR.Tests.Client.Panels
+{
+    public class HireDetailsTests : PanelTestBase
+    {
+        public HireDetailsTests() => JSInterop.Mode = JSRuntimeMode.Loose;
+
+        /// <summary>Finds and acts in one go on the renderer, so that no render comes between.</summary>
+        private static void Act<T>(IRenderedComponent<T> cut, Action act) where T : IComponent => cut.InvokeAsync(act).GetAwaiter().GetResult();
+
+        /// <summary>Clicks the button reading the text once there is one, or the second of two (a modal's) when last.</summary>
+        private static void Click(IRenderedComponent<HireDetails> cut, string text, bool last = false)
+        {
+            IEnumerable<AngleSharp.Dom.IElement> Buttons() => cut.FindAll("button").Where(x => x.TextContent.Trim() == text);
+            cut.WaitForAssertion(() => Assert.Equal(last ? 2 : 1, Buttons().Count()), Wait);
+            Act(cut, () => Buttons().Last().Click());
+        }
+
+        private static void ClickOn(IRenderedComponent<HireDetails> cut, string selector)
+        {
+            cut.WaitForElement(selector, Wait);
+            Act(cut, () => cut.Find(selector).Click());
+        }
+
+        /// <summary>Sets the date pickers of the open modal, the last ones first.</summary>
+        private static void PickDates(IRenderedComponent<HireDetails> cut, params DateTime[] dates)
+        {
+            cut.WaitForAssertion(() => Assert.True(cut.FindAll(".modal input[type=datetime-local]").Count >= dates.Length), Wait);
+            for (var i = 1; i <= dates.Length; i++)
+                Act(cut, () => cut.FindAll(".modal input[type=datetime-local]").Reverse().ElementAt(i - 1).Change(dates[^i].ToString("yyyy-MM-ddTHH:mm")));
+        }
+
+        [Fact]
+        public async Task ABookingGoesFromVehicleSearchToAnEndedHireAndTheCalendarShowsIt()
+        {
+            await SignIn();
+            var model = await Open(2);
+            await model.LoadRequirements();
+            (model.Requirements.Ramp, model.Requirements.TransmissionId) = (true, 36);
+            var cut = Show<HireDetails>(model);
+            await cut.InvokeAsync(() => model.LoadHireDetails());
+            cut.Render();
+
+            Click(cut, "Find Vehicle (Reservation)");
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "LE23 WAV", "MA24 WAV" }, cut.FindAll("td.vrn").Select(x => x.TextContent)), Wait);
+            Act(cut, () => cut.Find("td.vrn").ParentElement.Click());
+            ClickOn(cut, "[title='Book Vehicle']");
+            ClickOn(cut, "[title='Create Pre-Delivery']");
+            cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("[title='Create Pre-Delivery']")), Wait);
+
+            // The pre-delivery document is there when the booking is opened again, and the hire can start.
+            await cut.InvokeAsync(() => model.LoadHireDetails(true));
+            cut.Render();
+            ClickOn(cut, "[title='Start Hire Manually']");
+            Click(cut, "Cease Hire");
+            Click(cut, "Cease Hire", last: true);
+            Click(cut, "Reverse Cease Hire");
+            cut.WaitForElement("textarea", Wait);
+            Act(cut, () => cut.Find("textarea").Change("Wants it longer"));
+            Click(cut, "Reverse Cease");
+
+            // Booking 1 has reserved the vehicle after the hire: the extension check names it, and the extension takes the vehicle.
+            Assert.True(Db(db => { using var other = new VehicleHireManager(1, db, 1); return other.ReserverVehicle(6, Start.AddDays(5), Start.AddDays(8), out _); }));
+            Click(cut, "Extend Hire");
+            PickDates(cut, Start.AddDays(10));
+            Click(cut, "Run Extension Check");
+            cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".modal label"), x => x.TextContent.StartsWith("Reserved from") && x.TextContent.EndsWith("(1)")), Wait);
+            Click(cut, "Extend Hire", last: true);
+            cut.WaitForAssertion(() => Assert.Equal(2, model.Hires.Count), Wait);
+
+            Click(cut, "Swap Vehicle");
+            PickDates(cut, Start.AddDays(6), Start.AddDays(10));
+            Click(cut, "Find Vehicle");
+            cut.WaitForAssertion(() => Assert.Equal("MA24 WAV", cut.FindAll("td.vrn").Last().TextContent), Wait);
+            Act(cut, () => cut.FindAll("td.vrn").Last().ParentElement.Click());
+            Click(cut, "Run Swap Check");
+            Click(cut, "Swap Vehicle", last: true);
+            cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("label"), x => x.TextContent == "MA24 WAV"), Wait);
+
+            Click(cut, "Cease Hire");
+            Click(cut, "Cease Hire", last: true);
+            Click(cut, "End Hire");
+            PickDates(cut, Start.AddDays(6));
+            Click(cut, "End Hire", last: true);
+            cut.WaitForAssertion(() => Assert.Contains($"Hire was ended for {Start.AddDays(6):dd/MM/yyyy HH:mm} by Office Admin", cut.Markup), Wait);
+            Assert.Empty(cut.FindAll("button[aria-label='Select to end hire']"));
+            Assert.Empty(Errors);
+
+            // The calendar's month of the hire: its first day on the vehicle, the info modal, the branch filter and the search.
+            var calendar = Render<VehicleCalendar>();
+            calendar.WaitForElement("#mainDataLeft label.dataCell", Wait);
+            calendar.Instance.CurrentMonth = new DateTime(Start.Year, Start.Month, 1);
+            Act(calendar, () => calendar.Find("[title='Refresh']").Click());
+            string[] Vrns() => calendar.FindAll("#mainDataLeft label.dataCell").Select(x => x.TextContent).ToArray();
+            calendar.WaitForAssertion(() => Assert.Contains("bookedPill", calendar.FindAll("#mainData .dataCell")[Array.IndexOf(Vrns(), "LE23 WAV") * calendar.Instance.DaysInCurrentMonth + Start.Day - 1].ClassName), Wait);
+            Act(calendar, () => calendar.Find(".bookedPill[title='Ann Lee']").Click());
+            calendar.WaitForAssertion(() => Assert.Contains("Booked dates:", calendar.Find(".modal-header").TextContent), Wait);
+            Act(calendar, () => calendar.FindComponent<ZENBENORDropdown>().Find("select").Change("31"));
+            calendar.WaitForAssertion(() => Assert.Equal(new[] { "LE23 WAV", "LE21 WAV" }, Vrns()), Wait);
+            Act(calendar, () => calendar.Find("input[placeholder='VRN, ZENBENOR Ref, Postcode']").Input("le23"));
+            Act(calendar, () => calendar.Find("input[placeholder='VRN, ZENBENOR Ref, Postcode']").KeyDown(new KeyboardEventArgs { Code = "Enter" }));
+            calendar.WaitForAssertion(() => Assert.Equal(new[] { "LE23 WAV" }, Vrns()), Wait);
+        }
+    }
+}
