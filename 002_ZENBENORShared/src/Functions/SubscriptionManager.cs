@@ -100,7 +100,9 @@ namespace ZENBENOR.Shared.Functions
 
         public DateTime GetNextPaymentDate(DateTime lastPaymentDate, int initialPaymentDay)
         {
-            return lastPaymentDate.AddDays(2.0);
+            // A month on, on the first payment's day where the month has it, else on its last day.
+            DateTime next = lastPaymentDate.AddMonths(1);
+            return next.AddDays(Math.Min(initialPaymentDay, DateTime.DaysInMonth(next.Year, next.Month)) - next.Day);
         }
 
 

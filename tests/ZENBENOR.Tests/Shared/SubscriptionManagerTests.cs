@@ -30,7 +30,7 @@ namespace ZENBENOR.Tests.Shared
             }
 
             var next = db.SubscriptionPayments.OrderBy(x => x.Id).Last();
-            Assert.Equal((2, amount, (DateTime?)null), (next.Id, next.Amount, next.TakenStamp));
+            Assert.Equal((2, amount, (DateTime?)null, Day.AddMonths(1)), (next.Id, next.Amount, next.TakenStamp, next.DueOn));
         }
 
         [Theory]
