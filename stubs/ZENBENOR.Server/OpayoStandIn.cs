@@ -16,6 +16,8 @@ public class OpayoStandIn(OpayoStandIn.Gateway gateway) : ControllerBase
         public bool Accept;
         public readonly ConcurrentDictionary<string, DateTime> SessionKeys = new();
         public readonly ConcurrentDictionary<string, (string SessionKey, string LastFourDigits)> Cards = new();
+        /// <summary>The last four digits of the card of each transaction answered Ok or Registered.</summary>
+        public readonly ConcurrentDictionary<string, string> Transactions = new();
     }
 
     static object Errors(int code, string description) => new { errors = new[] { new { code, description } } };
@@ -45,24 +47,34 @@ public class OpayoStandIn(OpayoStandIn.Gateway gateway) : ControllerBase
     }
 
     /// <summary>
-    /// Takes a card identifier with the session key it was made under. The answer is declined
-    /// (NotAuthed) unless Accept is set, when a payment is Ok and an authentication Registered.
+    /// Takes a card identifier with the session key it was made under, or for a repeat the id of
+    /// an earlier transaction that went through. The answer is declined (NotAuthed) unless Accept
+    /// is set, when a payment is Ok and an authentication Registered.
     /// </summary>
     [HttpPost("transactions")]
     public IActionResult Transaction([FromBody] JObject body)
     {
         var card = body["paymentMethod"]?["card"];
         var id = (string)card?["cardIdentifier"];
-        if (id == null || !gateway.Cards.TryGetValue(id, out var found) || found.SessionKey != (string)card["merchantSessionKey"] || !LiveKey(found.SessionKey))
-            return UnprocessableEntity(Errors(1009, "The card identifier or merchant session key is not valid"));
         var type = (string)body["transactionType"];
+        string lastFour;
+        if (type == "Repeat")
+        {
+            if (!gateway.Transactions.TryGetValue((string)body["referenceTransactionId"] ?? "", out lastFour))
+                return UnprocessableEntity(Errors(1017, "The referenced transaction is not valid"));
+        }
+        else if (id == null || !gateway.Cards.TryGetValue(id, out var found) || found.SessionKey != (string)card["merchantSessionKey"] || !LiveKey(found.SessionKey))
+            return UnprocessableEntity(Errors(1009, "The card identifier or merchant session key is not valid"));
+        else lastFour = found.LastFourDigits;
         var status = !gateway.Accept ? "NotAuthed" : type == "Authenticate" ? "Registered" : "Ok";
+        var transactionId = Guid.NewGuid().ToString().ToUpper();
+        if (gateway.Accept) gateway.Transactions[transactionId] = lastFour;
         return StatusCode(201, new
         {
-            transactionId = Guid.NewGuid().ToString().ToUpper(), transactionType = type, status, statusCode = gateway.Accept ? 0 : 2000,
+            transactionId, transactionType = type, status, statusCode = gateway.Accept ? 0 : 2000,
             statusDetail = gateway.Accept ? "The Authorisation was Successful." : "The Authorisation was Declined by the bank.",
             avsCvcCheck = new { status = "AllMatched", address = "Matched", postalCode = "Matched", securityCode = "Matched" },
-            paymentMethod = new { card = new { lastFourDigits = found.LastFourDigits, cardIdentifier = id } },
+            paymentMethod = new { card = new { lastFourDigits = lastFour, cardIdentifier = id } },
             amount = new { totalAmount = (int)body["amount"], saleAmount = (int)body["amount"], surchargeAmount = 0 }, currency = "GBP"
         });
     }

@@ -64,4 +64,21 @@ public class PaymentsController(ORADB db, IConfiguration config) : ApiBase(db)
         resp.TransactionID = opayo.LastTransactionID;
         return Done(resp);
     }
+
+    /// <summary>Charges again the card of an earlier transaction.</summary>
+    [HttpPost("RepeatPayment")]
+    public APIRespRepeatPayment RepeatPayment([FromBody] APIReqRepeatPayment req)
+    {
+        var resp = new APIRespRepeatPayment();
+        if (!SignedIn(resp)) return resp;
+        var opayo = Gateway();
+        if (!opayo.RepeatPayment(req.TransactionID, req.PaymentDescription, req.Amount, false, out var errors))
+        {
+            resp.Errors = errors;
+            resp.SetError(errors.FirstOrDefault());
+            return resp;
+        }
+        resp.TransactionID = opayo.LastTransactionID;
+        return Done(resp);
+    }
 }
