@@ -15,9 +15,6 @@ public partial class BookingManagementController
 {
     const int SubscriptionFile = 1193;
 
-    /// <summary>Who took or removed a payment, by name only.</summary>
-    static Login Named(Login l) => l == null ? null : new Login { Id = l.Id, DisplayName = l.DisplayName };
-
     ChargesCalculator Charges(int vehicleID, DateTime start, DateTime end)
     {
         var charges = new ChargesCalculator(start, end, Db.GetActiveRate(vehicleID));
@@ -53,17 +50,6 @@ public partial class BookingManagementController
         Db.TaskLists.Add(new TaskList { BookingId = bookingID, TaskTypeId = (int)task, SetById = Me.Id, SetStamp = DateTime.Now, RelationId = relationID });
         using var hire = new VehicleHireManager(Me.Id, Db, bookingID);
         hire.AddEditableDoc(doc, relationID);
-    }
-
-    [HttpPost("ReCalcCharges")]
-    public APIRespReCalcCharges ReCalcCharges([FromBody] APIReqReCalcCharges req)
-    {
-        var resp = new APIRespReCalcCharges();
-        if (!SignedIn(resp)) return resp;
-        // The rate is read untracked by the signed-in login, which stays out of the answer.
-        Db.ChangeTracker.Clear();
-        resp.Charges = Charges(req.VehicleID, req.StartDate, req.EndDate);
-        return Done(resp);
     }
 
     /// <summary>
@@ -106,8 +92,8 @@ public partial class BookingManagementController
             .Include(x => x.VehicleBooking).ThenInclude(x => x.Vehicle).Where(x => x.BookingId == req.BookingID).OrderBy(x => x.TakenStamp).ToList();
         foreach (var t in resp.Transactions)
         {
-            t.TakenBy = Named(t.TakenBy);
-            t.RemovedBy = Named(t.RemovedBy);
+            t.TakenBy = Shown(t.TakenBy);
+            t.RemovedBy = Shown(t.RemovedBy);
         }
         return Done(resp);
     }
