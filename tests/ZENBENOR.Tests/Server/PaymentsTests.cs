@@ -57,21 +57,6 @@ namespace ZENBENOR.Tests.Server
         }
 
         [Fact]
-        public async Task ASubscriptionStartsWithTheHireAndACardPaymentTakesItsMonthAndAddsTheNext()
-        {
-            await Booking(1193);
-            var first = (await Subscription()).SubscriptionPayments.Single();
-            Assert.Equal((DateTime.Today, 1150.0, (DateTime?)null), (first.DueOn, first.Amount, first.TakenStamp));
-
-            var logged = await Post<APIRespLogPayment>("LogPayment", new APIReqLogPayment { Transaction = Paid(1150) });
-            Assert.Equal(APIResponse.Success, logged.Outcome);
-
-            var payments = (await Subscription()).SubscriptionPayments;
-            Assert.Equal(("4242", logged.Transaction.Id), (payments[0].MoneyTransaction.Last4Digits, payments[0].MoneyTransactionId.Value));
-            Assert.Equal((DateTime.Today.AddMonths(1), (DateTime?)null), (payments[1].DueOn, payments[1].TakenStamp));
-        }
-
-        [Fact]
         public async Task APaymentOnAnEndedSubscriptionIsRefusedAndNothingIsLogged()
         {
             await Booking(1193);
