@@ -161,7 +161,7 @@ namespace ZENBENOR.Shared.Functions
 
         public enum BookingStatusType
         {
-            Reserved = 96
+            Reserved = 1178
         }
 
         public enum HistoryType
@@ -245,12 +245,12 @@ namespace ZENBENOR.Shared.Functions
 
         public enum TransactionFor
         {
-            HireCharges = 1201,
-            RefundHireCharges = 1202,
-            FullDeposit = 1203,
-            RefundDeposit = 1204,
-            HoldingDeposit = 1205,
-            RefundHoldingDeposit = 1206
+            HireCharges = 1211,
+            RefundHireCharges = 1212,
+            FullDeposit = 1213,
+            RefundDeposit = 1214,
+            HoldingDeposit = 1215,
+            RefundHoldingDeposit = 1216
         }
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace ZENBENOR.Shared.Functions
         public enum TransactionsFor
         {
             BookingDeposit = TransactionFor.FullDeposit,
-            SubscriptionPayment = 1207
+            SubscriptionPayment = 1217
         }
     }
 }
