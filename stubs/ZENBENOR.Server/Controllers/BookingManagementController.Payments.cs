@@ -15,13 +15,6 @@ public partial class BookingManagementController
 {
     const int SubscriptionFile = 1193;
 
-    ChargesCalculator Charges(int vehicleID, DateTime start, DateTime end)
-    {
-        var charges = new ChargesCalculator(start, end, Db.GetActiveRate(vehicleID));
-        charges.CalcCharges();
-        return charges;
-    }
-
     MoneyTransaction Log(MoneyTransaction t)
     {
         t.Id = 0;
@@ -67,7 +60,8 @@ public partial class BookingManagementController
             && (x.ReasonId == (int)VehicleBookingReason.Hire || x.ReasonId == (int)VehicleBookingReason.Reservation)).OrderBy(x => x.StartDate).ToList();
         foreach (var vb in hires)
         {
-            var c = Charges(vb.VehicleId, vb.StartDate, vb.EndDate.Value);
+            var c = new ChargesCalculator(vb.StartDate, vb.EndDate.Value, Db.GetActiveRate(vb.VehicleId));
+            c.CalcCharges();
             Owed(TransactionFor.HireCharges, c.HireCharges, c.HireChargesExcVAT);
             Owed(TransactionFor.FullDeposit, c.FullDeposit, c.FullDepositExcVAT);
 
