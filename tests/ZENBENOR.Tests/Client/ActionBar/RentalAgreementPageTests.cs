@@ -38,7 +38,9 @@ namespace ZENBENOR.Tests.Client
         public async Task TheCustomerSignsInAndConsentsAndAWrongPostcodeIsRefused()
         {
             await SendAgreement();
-            var login = await RenderInLayout(Page<RentalAgreementLogin>());
+            // Signed out, the layout starts without a login.
+            var login = Render<ClientLayout>(p => p.Add(x => x.Body, Page<RentalAgreementLogin>()));
+            login.WaitForState(() => Services.GetRequiredService<ZENBENOR.Client.Functions.ZENBENOR>().API != null);
             login.Find("input[placeholder='Booking Reference...']").Input(Server.BookingID.ToString());
             login.Find("input[type=date]").Change("1980-05-01");
             login.Find("input[placeholder='Postcode']").Input("ZZ9 9ZZ");
