@@ -44,6 +44,8 @@ public partial class BookingManagementController
         else b.CustomerId = req.Customer.Id;
         b.RateId = Db.GetActiveRate(b.VehicleId).Id;
         b.StatusId = OpenStatus;
+        // Business or individual left unpicked on the new-booking form counts as individual.
+        if (b.BusOrInd == 0) b.BusOrInd = 56;
         b.CreatedById = Me.Id;
         b.CreatedStamp = DateTime.Now;
         Db.Bookings.Add(b);
