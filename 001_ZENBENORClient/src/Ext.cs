@@ -18,9 +18,10 @@ namespace ZENBENOR.Client
         private static readonly CultureInfo UK = CultureInfo.GetCultureInfo("en-GB");
 
         /// <summary>
-        /// Writes the exception to the browser console.
+        /// Writes the exception to the browser console. (Written to standard error, it would also
+        /// raise the page's unhandled-error bar.)
         /// </summary>
-        public static void Log(this Exception ex) => Console.Error.WriteLine(ex);
+        public static void Log(this Exception ex) => Console.WriteLine(ex);
 
         /// <summary>
         /// An id for an element: a letter then digits.
@@ -61,9 +62,9 @@ namespace ZENBENOR.Client
         public static DateTime EndOfWeek() => StartOfWeek().AddDays(7).AddTicks(-1);
 
         /// <summary>
-        /// The day of the month with its suffix, e.g. "21st".
+        /// The suffix of the day of the month, e.g. "st" for the 21st; callers put the day before it.
         /// </summary>
-        public static string GetDayOridinal(this DateTime dt) => dt.Day + dt.GetDayOrifinal();
+        public static string GetDayOridinal(this DateTime dt) => dt.GetDayOrifinal();
 
         public static string ToDateTimeString(this DateTime dt) => dt.ToString("dd/MM/yyyy HH:mm", UK);
 

@@ -18,7 +18,10 @@ builder.Services.AddDbContext<ORADB>((sp, o) =>
     cs.DataSource = Path.Combine(builder.Environment.ContentRootPath, cs.DataSource);
     o.UseSqlite(cs.ToString());
 });
+builder.Services.AddScoped<SmsSender>();
 builder.Services.AddScoped<Mailer>();
+builder.Services.AddScoped<Files>();
+builder.Services.AddSingleton<OpayoStandIn.Gateway>();
 builder.Services.AddControllers().AddNewtonsoftJson(o =>
 {
     o.SerializerSettings.ContractResolver = new DefaultContractResolver();

@@ -1,5 +1,6 @@
 // Stands in for the product's API server: the session check every controller shares.
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.Models;
 using static ZENBENOR.Shared.Functions.Enums;
@@ -13,14 +14,23 @@ public abstract class ApiBase(ORADB db) : ControllerBase
     /// <summary>The login of the bearer session, once <see cref="SignedIn"/> has found it.</summary>
     protected Login Me { get; private set; }
 
+    /// <summary>A login as it goes out beside other rows: its name only, never its secrets.</summary>
+    protected static Login Named(Login l) => l == null ? null : new() { Id = l.Id, Username = l.Username, DisplayName = l.DisplayName };
+
+    /// <summary>The session id of "Authorization: Bearer &lt;SessionId&gt;", or null.</summary>
+    protected string Bearer => Request.Headers.Authorization.ToString() is var a && a.StartsWith("Bearer ") ? a[7..].Trim() : null;
+
+    /// <summary>The live customer session named by the bearer, with its rental agreement and document, or null.</summary>
+    protected RentalAgreementSession CustomerSession() =>
+        Db.RentalAgreementSessions.Include(x => x.RentalAgreement.EditableDoc).FirstOrDefault(x => x.SessionId == Bearer && x.SessionExpiry > DateTime.Now);
+
     /// <summary>
     /// Finds the live session named by "Authorization: Bearer &lt;SessionId&gt;" and marks the
     /// answer Ok; a missing or expired one marks it Kicked and gives false.
     /// </summary>
     protected bool SignedIn(ResponseBase resp)
     {
-        var auth = Request.Headers.Authorization.ToString();
-        var token = auth.StartsWith("Bearer ") ? auth[7..].Trim() : null;
+        var token = Bearer;
         Me = string.IsNullOrEmpty(token) ? null : Db.Logins.FirstOrDefault(x => x.SessionId == token && x.SessionExpiry > DateTime.Now);
         if (Me == null)
         {
@@ -32,6 +42,9 @@ public abstract class ApiBase(ORADB db) : ControllerBase
         resp.SessionState = SessionState.Ok;
         return true;
     }
+
+    /// <summary>A relative URL in the settings is one of this server's own stand-ins.</summary>
+    protected string OnThisServer(string url) => url.Contains("://") ? url : $"{Request.Scheme}://{Request.Host}/{url}";
 
     protected static T Done<T>(T resp) where T : ResponseBase
     {

@@ -1,0 +1,58 @@
+using Bunit;
+using Xunit;
+
+namespace ZENBENOR.Tests.Client
+{
+    public class SelroraControlTests : BookingOpenTest
+    {
+        [Fact]
+        public void ACustomerEditedShowsTheChangeInTheAuditTrail()
+        {
+            Open("Client Info");
+            Cut.WaitForElement(".editCustomerBody div:contains('Ms Alex Sample')");
+            Cut.Find(".editCustomerMainWrapper .btn-primary").Click();
+            Cut.WaitForElements(".editCustomerBody input")[3].Input("Example");
+            Cut.Find(".editCustomerMainWrapper .btn-success").Click();
+            Saved();
+
+            Open("Field Updates");
+            Cut.WaitForAssertion(() => Assert.Contains(Modal("Audit Log").QuerySelectorAll("tbody tr"),
+                x => x.QuerySelectorAll("td").Skip(2).Select(td => td.TextContent.Trim()).SequenceEqual(new[] { "Customer - Surname", "Sample", "Example" })));
+        }
+
+        private const string EditContact = ".modal-content:has(.editModal)";
+
+        [Fact]
+        public void AnAuthorisedContactIsAdded()
+        {
+            Open("Authorised Contacts");
+            In("Authorised Contacts", ".btn-success").Click();
+            void Fill(string placeholder, string value) => Cut.WaitForElement($"{EditContact} input[placeholder='{placeholder}']").Input(value);
+            Fill("Joe", "Sam");
+            Fill("Bloggs", "Sample");
+            Fill("07700900123", "07700900456");
+            Cut.Find(EditContact + " select").Change("80");
+            Cut.Find(EditContact + " .btn-success").Click();
+            Saved();
+
+            Open("Authorised Contacts");
+            Cut.WaitForAssertion(() => Assert.Contains(Modal("Authorised Contacts").QuerySelectorAll("tbody tr"), x => x.TextContent.Contains("Sam Sample") && x.TextContent.Contains("Spouse")));
+        }
+
+        [Fact]
+        public void AGDPRLogIsRecorded()
+        {
+            Open("GDPR Info");
+            In("Log GDPR", "select").Change(CustomerID.ToString());
+            // Yes to the five checks and to the GDPR being completed.
+            for (var i = 0; i < 6; i++)
+                Cut.FindAll(ModalOf("Log GDPR") + " .zenbenorYesNoRadio input:first-of-type")[i].Click();
+            In("Log GDPR", "button.btn-success").Click();
+            Saved();
+
+            Open("GDPR Info");
+            Cut.WaitForAssertion(() => Assert.Contains("Last GDPR log was Successful", Modal("Log GDPR").TextContent));
+            Assert.Contains("by Office Admin", Modal("Log GDPR").TextContent);
+        }
+    }
+}
