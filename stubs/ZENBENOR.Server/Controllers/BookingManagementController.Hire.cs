@@ -39,7 +39,7 @@ public partial class BookingManagementController
     {
         var vbs = Db.VehicleBookings.AsNoTracking().Include(x => x.Vehicle).Include(x => x.CreateBy).Include(x => x.PreDeliveryEditableDoc).Include(x => x.CollectionEditableDoc)
             .Where(where).OrderBy(x => x.StartDate).ToList();
-        vbs.ForEach(x => x.CreateBy = Shown(x.CreateBy));
+        vbs.ForEach(x => x.CreateBy = Named(x.CreateBy));
         return vbs;
     }
 
@@ -47,7 +47,7 @@ public partial class BookingManagementController
     {
         var hires = Db.Hires.AsNoTracking().Include(x => x.VehicleBooking.Vehicle).Include(x => x.VehicleBooking.PreDeliveryEditableDoc).Include(x => x.VehicleBooking.CollectionEditableDoc)
             .Include(x => x.HireType).Include(x => x.CreatedBy).Where(where).OrderBy(x => x.StartDate).ToList();
-        hires.ForEach(x => x.CreatedBy = Shown(x.CreatedBy));
+        hires.ForEach(x => x.CreatedBy = Named(x.CreatedBy));
         return hires;
     }
 

@@ -99,7 +99,7 @@ public partial class BookingManagementController
         if (!SignedIn(resp)) return resp;
         resp.Enquiry = Db.Enquiries.AsNoTracking().Include(e => e.EnquiryContactAttempts).ThenInclude(a => a.AttemptBy).FirstOrDefault(e => e.Id == req.EnquiryID);
         if (resp.Enquiry == null) { resp.SetError("No such enquiry"); return resp; }
-        foreach (var a in resp.Enquiry.EnquiryContactAttempts) a.AttemptBy = Name(a.AttemptBy);
+        foreach (var a in resp.Enquiry.EnquiryContactAttempts) a.AttemptBy = Named(a.AttemptBy);
         return Done(resp);
     }
 
@@ -113,7 +113,7 @@ public partial class BookingManagementController
         a.AttemptStamp = DateTime.Now;
         Db.EnquiryContactAttempts.Add(a);
         Db.SaveChanges();
-        a.AttemptBy = Name(Me);
+        a.AttemptBy = Named(Me);
         resp.Attempt = a;
         return Done(resp);
     }

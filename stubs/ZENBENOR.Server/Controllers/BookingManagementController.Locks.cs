@@ -11,9 +11,6 @@ namespace ZENBENOR.Server.Controllers;
 
 public partial class BookingManagementController
 {
-    /// <summary>A login as other staff see it: its id and name, nothing of its sign-in.</summary>
-    static Login Name(Login l) => l == null ? null : new Login { Id = l.Id, DisplayName = l.DisplayName };
-
     [HttpGet("CheckForOpenBookings")]
     public APIRespCheckForOpenBookings CheckForOpenBookings()
     {
@@ -43,7 +40,7 @@ public partial class BookingManagementController
         if (other != null)
         {
             resp.LockOutcome = LockBookingOutcome.AlreadyLocked;
-            resp.LockedBy = Name(other.LockedBy);
+            resp.LockedBy = Named(other.LockedBy);
             return Done(resp);
         }
         if (!Db.Bookings.Any(x => x.Id == req.BookingID)) { resp.SetError("No such booking"); return resp; }

@@ -15,9 +15,6 @@ public partial class BookingManagementController
     /// <summary>The BookingStatus id the overview gives a booking whose closure is approved.</summary>
     const int ClosedStatus = 92;
 
-    /// <summary>A login as the panels show it: id and name, none of its sign-in data.</summary>
-    static Login Shown(Login l) => l == null ? null : new Login { Id = l.Id, DisplayName = l.DisplayName };
-
     /// <summary>Answers the caller's request after a change to one row saved with its audit trail; a save that changes nothing is no failure.</summary>
     ResponseBase Saved<T>(int bookingID, Func<ORADB, T> find, Action<T> change) where T : class
     {
@@ -52,7 +49,7 @@ public partial class BookingManagementController
             .FirstOrDefault(x => x.Id == req.BookingID);
         if (b == null) { resp.SetError("Not found"); return resp; }
         (b.ClosedBy, b.ClosureRequestedBy, b.HandlerReviewRequestedBy, b.HandlerReviewReviewedBy, b.ReverseClosureBy) =
-            (Shown(b.ClosedBy), Shown(b.ClosureRequestedBy), Shown(b.HandlerReviewRequestedBy), Shown(b.HandlerReviewReviewedBy), Shown(b.ReverseClosureBy));
+            (Named(b.ClosedBy), Named(b.ClosureRequestedBy), Named(b.HandlerReviewRequestedBy), Named(b.HandlerReviewReviewedBy), Named(b.ReverseClosureBy));
         resp.Booking = b;
         resp.Rate = b.Rate;
         resp.Vehicles = Db.GetVehicleTypes();

@@ -86,8 +86,8 @@ public partial class BookingManagementController
             .Include(x => x.VehicleBooking).ThenInclude(x => x.Vehicle).Where(x => x.BookingId == req.BookingID).OrderBy(x => x.TakenStamp).ToList();
         foreach (var t in resp.Transactions)
         {
-            t.TakenBy = Shown(t.TakenBy);
-            t.RemovedBy = Shown(t.RemovedBy);
+            t.TakenBy = Named(t.TakenBy);
+            t.RemovedBy = Named(t.RemovedBy);
         }
         return Done(resp);
     }
