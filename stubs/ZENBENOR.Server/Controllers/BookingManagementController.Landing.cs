@@ -12,8 +12,8 @@ namespace ZENBENOR.Server.Controllers;
 
 public partial class BookingManagementController
 {
-    /// <summary>The BookingStatus ids a new booking starts with and a booking on hold has.</summary>
-    const int OpenStatus = 95, OnHoldStatus = 97;
+    /// <summary>The BookingStatus ids a new booking starts with, a booking with its vehicle booked has, and a booking on hold has.</summary>
+    const int OpenStatus = 95, BookedStatus = 93, OnHoldStatus = 97;
 
     static readonly int[] NamedTasks = { (int)TaskType.PreDelivery, (int)TaskType.Collection, (int)TaskType.SwapCollection };
 
@@ -32,7 +32,7 @@ public partial class BookingManagementController
         BookingOverviewTab.InsuranceCheck => b => b.ClosedDate == null && b.VehicleBookings.Any() && b.InsuranceChecksCompleted != true,
         BookingOverviewTab.LicenceDataReceived => b => b.ClosedDate == null && b.LicData.Any() && b.InsuranceChecksCompleted != true,
         BookingOverviewTab.OutstandingPayments => b => b.ClosedDate == null && b.VehicleBookings.Any() && !b.MoneyTransactions.Any(m => !m.Removed && m.TransactionsForId == (int)TransactionFor.HireCharges),
-        BookingOverviewTab.Arranged => b => b.ClosedDate == null && b.StatusId == (int)BookingStatusType.Reserved,
+        BookingOverviewTab.Arranged => b => b.ClosedDate == null && (b.StatusId == (int)BookingStatusType.Reserved || b.StatusId == BookedStatus),
         BookingOverviewTab.InHire => b => b.ClosedDate == null && b.Hires.Any() && b.HireEndedDate == null,
         BookingOverviewTab.HireEnded => b => b.ClosedDate == null && b.HireEndedDate != null,
         BookingOverviewTab.OnHold => b => b.ClosedDate == null && b.StatusId == OnHoldStatus,
