@@ -42,7 +42,12 @@ namespace ZENBENOR.Tests.Client
 
         private void AddTask(string notes, TaskType type = TaskType.AddCar)
         {
-            Cut.WaitForElement(TaskList + " .btn-outline-success").Click();
+            // The task list may still be loading when first shown: click again until the form opens.
+            Cut.WaitForAssertion(() =>
+            {
+                if (Cut.FindAll(ModalOf("Add New Task") + " select").Count == 0) Cut.Find(TaskList + " .btn-outline-success").Click();
+                Assert.NotEmpty(Cut.FindAll(ModalOf("Add New Task") + " select"));
+            });
             In("Add New Task", "select").Change(((int)type).ToString());
             In("Add New Task", "textarea").Change(notes);
             In("Add New Task", "button.btn-success").Click();
