@@ -45,7 +45,7 @@ namespace ZENBENOR.Tests.Client.Panels
             await cut.Find(".modal-footer .btn-success").ClickAsync(new());
             await Search(cut, "Rayner");
             cut.WaitForAssertion(() => Assert.Contains("Bob Rayner", cut.Find(".newDriverTable").TextContent), Wait);
-            await cut.Find("table .sendIcon").ClickAsync(new());
+            await cut.InvokeAsync(() => cut.Find("table .sendIcon").ClickAsync(new()));
             Assert.True(await model.Save());
 
             var reopened = await Open(2);

@@ -119,15 +119,15 @@ namespace ZENBENOR.Tests.Client.Panels
 
             async Task TakeOnLastCard()
             {
-                await cut.Find("[title='Take Payment']").ClickAsync(new());
+                await cut.InvokeAsync(() => cut.Find("[title='Take Payment']").ClickAsync(new()));
                 cut.WaitForAssertion(() => Assert.Contains("The card ended in 4242.", cut.Find(".modal-body").TextContent));
-                await cut.FindAll(".modal button").Single(x => x.TextContent == "Yes").ClickAsync(new());
+                await cut.InvokeAsync(() => cut.FindAll(".modal button").Single(x => x.TextContent == "Yes").ClickAsync(new()));
             }
             await TakeOnLastCard();
             cut.WaitForAssertion(() => Assert.Contains("Transaction has been rejected by the card issuer", cut.Find(".modal-body").TextContent));
             Assert.Null(Server.Db(db => db.SubscriptionPayments.OrderBy(x => x.DueOn).Last().TakenStamp));
 
-            await cut.Find(".modal button[aria-label='Close']").ClickAsync(new());
+            await cut.InvokeAsync(() => cut.Find(".modal button[aria-label='Close']").ClickAsync(new()));
             gateway.Accept = true;
             await TakeOnLastCard();
             cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll(".subPaymentsWrapper tbody tr").Count));
