@@ -32,7 +32,8 @@ public class ZENBENORModal : ComponentBase
     [Parameter] public bool ShowCloseButton { get; set; } = true;
 
     /// <summary>
-    /// Puts the modal above every other modal, as the message boxes need.
+    /// Puts the modal above every other modal and the layout's spinner, as the message boxes
+    /// need: a question asked while the spinner shows must still take its answer.
     /// </summary>
     [Parameter] public bool AlwaysDisplayOnTop { get; set; }
 
@@ -79,7 +80,7 @@ public class ZENBENORModal : ComponentBase
     {
         if (!ShowModal) return;
 
-        int zIndex = AlwaysDisplayOnTop ? 100000 : 1050;
+        long zIndex = AlwaysDisplayOnTop ? 1000000000000 : 1050;
         builder.AddMarkupContent(0, $"<div class=\"modal-backdrop fade show\" style=\"z-index: {zIndex - 1};\"></div>");
 
         builder.OpenElement(1, "div");

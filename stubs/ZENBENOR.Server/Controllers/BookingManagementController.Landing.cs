@@ -13,7 +13,7 @@ namespace ZENBENOR.Server.Controllers;
 public partial class BookingManagementController
 {
     /// <summary>The BookingStatus ids a new booking starts with, a booking with its vehicle booked has, and a booking on hold has.</summary>
-    const int OpenStatus = 95, BookedStatus = 93, OnHoldStatus = 97;
+    const int OpenStatus = 98, BookedStatus = 93, OnHoldStatus = 97;
 
     static readonly int[] NamedTasks = { (int)TaskType.PreDelivery, (int)TaskType.Collection, (int)TaskType.SwapCollection };
 

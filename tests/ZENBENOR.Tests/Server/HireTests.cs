@@ -33,7 +33,7 @@ namespace ZENBENOR.Tests.Server
         {
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", AddressLine1 = "1 High St", Postcode = "M1 1AA", MobileNumber = "07000" };
             for (var i = 1; i <= count; i++)
-                db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = db.VehicleRates.First(x => x.VehicleId == 2).Id, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddSeconds(-i), StartDate = Day, EndDate = Day.AddDays(10) });
+                db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = db.VehicleRates.First(x => x.VehicleId == 2).Id, StatusId = 98, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddSeconds(-i), StartDate = Day, EndDate = Day.AddDays(10) });
             db.SaveChanges();
         }
 

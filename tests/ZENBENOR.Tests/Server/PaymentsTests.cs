@@ -24,7 +24,7 @@ namespace ZENBENOR.Tests.Server
             Change(db => db.Bookings.Add(new Booking
             {
                 Customer = new Customer { Forenames = "Ann", Surname = "Lee", AddressLine1 = "1 High St", Postcode = "M1 1AA", Vatexempt = exempt }, VehicleId = 5, RateId = db.VehicleRates.First(x => x.VehicleId == 5).Id,
-                StatusId = 95, FileTypeId = fileType, BusOrInd = 56, CreatedStamp = DateTime.Now,
+                StatusId = 98, FileTypeId = fileType, BusOrInd = 56, CreatedStamp = DateTime.Now,
                 VehicleBookings = { new VehicleBooking { VehicleId = 5, ReasonId = 111, StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(3), CreatedStamp = DateTime.Now } }
             }));
         }

@@ -40,7 +40,7 @@ namespace ZENBENOR.Tests.Client.Controls
             admin.SessionExpiry = DateTime.Now.AddHours(1);
             var customer = new Customer { Title = "Ms", Forenames = "Alex", Surname = "Sample", AddressLine1 = "1 Example Court", AddressLine2 = "Sampleton", Postcode = "ZZ1 1AA" };
             var rate = db.VehicleRates.First();
-            var booking = new Booking { Customer = customer, VehicleId = rate.VehicleId, RateId = rate.Id, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(7), CreatedStamp = DateTime.Now };
+            var booking = new Booking { Customer = customer, VehicleId = rate.VehicleId, RateId = rate.Id, StatusId = 98, FileTypeId = 1192, BusOrInd = 56, StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(7), CreatedStamp = DateTime.Now };
             db.Bookings.Add(booking);
             db.SaveChanges();
             BookingID = booking.Id;

@@ -42,7 +42,7 @@ namespace ZENBENOR.Tests.Client.Pages
             Db(db =>
             {
                 for (var i = 3; i <= 12; i++)
-                    db.Bookings.Add(new Booking { CustomerId = 1, VehicleId = 2, RateId = 1, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddDays(-i), StartDate = Start });
+                    db.Bookings.Add(new Booking { CustomerId = 1, VehicleId = 2, RateId = 1, StatusId = 98, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddDays(-i), StartDate = Start });
                 return db.SaveChanges();
             });
             await SignIn();

@@ -10,10 +10,10 @@ namespace ZENBENOR.Tests.Client.Panels
     {
         private static async Task Search(IRenderedComponent<DriverAndLicCheck> cut, string term)
         {
-            cut.Find("button.btn-outline-success").Click();
-            var search = cut.Find("input[placeholder='Search by name, address or postcode']");
-            search.Input(term);
-            await search.KeyDownAsync(new KeyboardEventArgs { Code = "Enter" });
+            const string search = "input[placeholder='Search by name, address or postcode']";
+            await cut.InvokeAsync(() => cut.Find("button.btn-outline-success").Click());
+            await cut.InvokeAsync(() => cut.Find(search).Input(term));
+            await cut.InvokeAsync(() => cut.Find(search).KeyDownAsync(new KeyboardEventArgs { Code = "Enter" }));
         }
 
         private static IElement Form(IRenderedComponent<DriverAndLicCheck> cut, int input) => cut.FindAll(".newDriverFullEdit input[type='text']")[input];
@@ -33,8 +33,10 @@ namespace ZENBENOR.Tests.Client.Panels
             Form(cut, 8).Input("LS1 1AA");
             Form(cut, 9).Input("bob@example.com");
             cut.FindAll(".questionLayout .zenbenorYesNoRadio")[4].QuerySelector("input[type='radio']").Click();
-            cut.WaitForElements(".questionLayout .zenbenorYesNoRadio", 6, Wait)[5].QuerySelector("input[type='radio']").Click();
-            cut.WaitForElement(".questionLayout input[type='text']", Wait).Input("RAY99901015BB9AA");
+            cut.WaitForElements(".questionLayout .zenbenorYesNoRadio", 6, Wait);
+            await cut.InvokeAsync(() => cut.FindAll(".questionLayout .zenbenorYesNoRadio")[5].QuerySelector("input[type='radio']").Click());
+            cut.WaitForElement(".questionLayout input[type='text']", Wait);
+            await cut.InvokeAsync(() => cut.Find(".questionLayout input[type='text']").Input("RAY99901015BB9AA"));
             cut.Find(".questionLayout select").Change("1");
             await cut.Find(".modal-footer .btn-success").ClickAsync(new());
             Assert.Contains("Email only", cut.Find("table").TextContent);

@@ -33,10 +33,10 @@ namespace ZENBENOR.Tests.Client.Panels
             using var scope = _app.Services.CreateScope();
             var db = scope.ServiceProvider.GetRequiredService<ORADB>();
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", EmailAddress = "ann@example.com", MobileNumber = "07000 000001", AddressLine1 = "1 High St", Postcode = "M1 1AA" };
-            db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = 1, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddDays(-40), StartDate = Start.AddDays(-30), EndDate = Start.AddDays(-20), ReasonForHireId = 66,
+            db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = 1, StatusId = 98, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now.AddDays(-40), StartDate = Start.AddDays(-30), EndDate = Start.AddDays(-20), ReasonForHireId = 66,
                 ClosureRequestedById = 1, ClosureRequstedOn = DateTime.Now.AddDays(-1), ClosureRequestReasonId = 75, ClosureRequestNotes = "Hire went ahead elsewhere",
                 HandlerReviewRequestedById = 1, HandlerReviewRequestedOn = DateTime.Now.AddDays(-2), HandlerReviewNotes = "Please check the rate" });
-            db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = 1, StatusId = 95, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now, StartDate = Start, EndDate = Start.AddDays(3) });
+            db.Bookings.Add(new Booking { Customer = customer, VehicleId = 2, RateId = 1, StatusId = 98, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now, StartDate = Start, EndDate = Start.AddDays(3) });
             db.SaveChanges();
         }
 
