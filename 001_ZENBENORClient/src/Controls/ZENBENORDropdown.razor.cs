@@ -36,7 +36,8 @@ namespace ZENBENOR.Client.Controls
         public bool AddBlankOption { get; set; }
 
         /// <summary>
-        /// A caller binds Value or NonNullableValue; an unbound NonNullableValue of 0 is not shown.
+        /// A caller binds Value or NonNullableValue; an unbound NonNullableValue of 0 is not shown,
+        /// nor is a null Value: the browser would show the first option without it being picked.
         /// </summary>
         private int? Selected => NonNullableValueChanged.HasDelegate ? NonNullableValue : Value;
 

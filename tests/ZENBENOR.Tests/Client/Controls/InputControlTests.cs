@@ -32,7 +32,10 @@ namespace ZENBENOR.Tests.Client.Controls
         [Fact]
         public void DropdownOffersABlankOptionOnlyWhenAskedAndItPicksNull()
         {
-            Assert.Empty(Render<ZENBENORDropdown>(p => p.Add(x => x.Options, Directions())).FindAll("option[value='']"));
+            var unpicked = Render<ZENBENORDropdown>(p => p.Add(x => x.Options, Directions()));
+            Assert.Empty(unpicked.FindAll("option[value='']"));
+            // Nothing is picked, so no option is shown as if it were.
+            Assert.Equal("", unpicked.Find("select").GetAttribute("value"));
 
             int? branch = 96;
             var cut = Render<ZENBENORDropdown>(p => p
