@@ -1,16 +1,14 @@
-using System.Text;
 using System.Text.RegularExpressions;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
-using Newtonsoft.Json;
 using Xunit;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Pages.Admin;
 using ZENBENOR.Client.Shared;
 using ZENBENOR.Shared.API.Auth;
-using ORADB = ZENBENOR.Shared.Models.ORADB;
+using ZENBENOR.Tests.Server;
 using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Tests.Client
@@ -28,7 +26,7 @@ namespace ZENBENOR.Tests.Client
 
         public SignInTests()
         {
-            _app = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + _db));
+            _app = TestServer.OnDatabase(_db);
             _http = _app.CreateClient();
             JSInterop.Mode = JSRuntimeMode.Loose;
             Services.AddSingleton(_http);
@@ -47,17 +45,10 @@ namespace ZENBENOR.Tests.Client
         private IRenderedComponent<MainLayout> RenderInLayout<TPage>() where TPage : IComponent =>
             Render<MainLayout>(p => p.Add(x => x.Body, b => { b.OpenComponent<TPage>(0); b.CloseComponent(); }));
 
-        private string MailedCode()
-        {
-            using var scope = _app.Services.CreateScope();
-            return Regex.Match(scope.ServiceProvider.GetRequiredService<ORADB>().Emails.OrderBy(x => x.Id).Last().EmailBody, @"\d{6}").Value;
-        }
+        private string MailedCode() => _app.Db(db => Regex.Match(db.Emails.OrderBy(x => x.Id).Last().EmailBody, @"\d{6}").Value);
 
-        private async Task<APIRespLogin> ApiLogin(string pwd, string code = null)
-        {
-            var body = new StringContent(JsonConvert.SerializeObject(new APIReqLogin { Credential = "admin", Pwd = pwd, Code = code }), Encoding.UTF8, "application/json");
-            return JsonConvert.DeserializeObject<APIRespLogin>(await (await _http.PostAsync("api/auth/login", body)).Content.ReadAsStringAsync());
-        }
+        private Task<APIRespLogin> ApiLogin(string pwd, string code = null) =>
+            _http.Post<APIRespLogin>("api/auth/login", new APIReqLogin { Credential = "admin", Pwd = pwd, Code = code });
 
         private static void Fill(IRenderedComponent<MainLayout> cut, string placeholder, string value) =>
             cut.Find($"input[placeholder='{placeholder}']").Input(value);
@@ -82,11 +73,7 @@ namespace ZENBENOR.Tests.Client
             Assert.Equal(ApiSession(), kept[1]);
         }
 
-        private string ApiSession()
-        {
-            using var scope = _app.Services.CreateScope();
-            return scope.ServiceProvider.GetRequiredService<ORADB>().Logins.Single(x => x.Username == "admin").SessionId;
-        }
+        private string ApiSession() => _app.Db(db => db.Logins.Single(x => x.Username == "admin").SessionId);
 
         [Fact]
         public void ABlankFieldIsRefusedBeforeAnyCall()

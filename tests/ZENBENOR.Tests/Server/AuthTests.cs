@@ -1,9 +1,5 @@
-using System.Net.Http.Headers;
-using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Extensions.DependencyInjection;
-using Newtonsoft.Json;
 using Xunit;
 using ZENBENOR.Shared.API.Auth;
 using ZENBENOR.Shared.API.OV;
@@ -22,7 +18,7 @@ namespace ZENBENOR.Tests.Server
 
         public AuthTests()
         {
-            _app = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + _db));
+            _app = TestServer.OnDatabase(_db);
             _http = _app.CreateClient();
         }
 
@@ -32,21 +28,12 @@ namespace ZENBENOR.Tests.Server
             System.IO.File.Delete(_db);
         }
 
-        internal async Task<T> Post<T>(string url, object body, string token = null)
-        {
-            var msg = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json") };
-            if (token != null) msg.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            return JsonConvert.DeserializeObject<T>(await (await _http.SendAsync(msg)).Content.ReadAsStringAsync());
-        }
+        internal Task<T> Post<T>(string url, object body, string token = null) => _http.Post<T>(url, body, token);
 
         private async Task<LoginOutcome> Login(string credential, string pwd) =>
             (await Post<APIRespLogin>("api/auth/login", new APIReqLogin { Credential = credential, Pwd = pwd })).LoginOutcome;
 
-        private string MailedCode()
-        {
-            using var scope = _app.Services.CreateScope();
-            return Regex.Match(scope.ServiceProvider.GetRequiredService<ORADB>().Emails.Single().EmailBody, @"\d{6}").Value;
-        }
+        private string MailedCode() => _app.Db(db => Regex.Match(db.Emails.Single().EmailBody, @"\d{6}").Value);
 
         /// <summary>Signs the staff login in with its password and mailed code and gives the session.</summary>
         internal async Task<string> SignIn()

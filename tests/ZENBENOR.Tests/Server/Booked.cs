@@ -1,6 +1,3 @@
-using System.Net.Http.Headers;
-using System.Text;
-using Newtonsoft.Json;
 using ZENBENOR.Tests.Client.Controls;
 
 namespace ZENBENOR.Tests.Server
@@ -21,12 +18,6 @@ namespace ZENBENOR.Tests.Server
         });
 
         /// <summary>Posts the body as the client does, or gets without one, as staff unless another session is given.</summary>
-        public static async Task<T> Post<T>(this ServerApp app, string url, object body, string token = null)
-        {
-            var msg = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, url);
-            if (body != null) msg.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            if (token != null) msg.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            return JsonConvert.DeserializeObject<T>(await (await app.Http.SendAsync(msg)).Content.ReadAsStringAsync());
-        }
+        public static Task<T> Post<T>(this ServerApp app, string url, object body, string token = null) => app.Http.Post<T>(url, body, token);
     }
 }

@@ -1,4 +1,3 @@
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.BookingManagement;
@@ -24,8 +23,7 @@ namespace ZENBENOR.Tests.Server
         private async Task Bookings(int count)
         {
             _token = await _server.SignIn();
-            using var scope = _server._app.Services.CreateScope();
-            AddBookings(scope.ServiceProvider.GetRequiredService<ORADB>(), count);
+            _server._app.Db(db => { AddBookings(db, count); return 0; });
         }
 
         /// <summary>Adds bookings 1 to count, all for one customer and a small WAV, from 4 March 2030 10:00 to ten days later.</summary>

@@ -1,4 +1,3 @@
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.BookingManagement;
@@ -31,14 +30,12 @@ namespace ZENBENOR.Tests.Server
 
         private Task<T> Post<T>(string call, object body) => _server.Post<T>("api/bookingmanagement/" + call, body, _token);
 
-        private T Change<T>(Func<ORADB, T> change)
+        private T Change<T>(Func<ORADB, T> change) => _server._app.Db(db =>
         {
-            using var scope = _server._app.Services.CreateScope();
-            var db = scope.ServiceProvider.GetRequiredService<ORADB>();
             var r = change(db);
             db.SaveChanges();
             return r;
-        }
+        });
 
         private Task<APIRespGetSubscriptionData> Subscription() => Post<APIRespGetSubscriptionData>("GetSubscriptionData", new APIReqGetSubscriptionData { BookingID = 1 });
 

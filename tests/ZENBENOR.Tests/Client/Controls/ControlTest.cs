@@ -6,6 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Shared;
 using ZENBENOR.Shared.Models;
+using ZENBENOR.Tests.Server;
 
 namespace ZENBENOR.Tests.Client.Controls
 {
@@ -46,11 +47,7 @@ namespace ZENBENOR.Tests.Client.Controls
             BookingID = booking.Id;
         }
 
-        public T Db<T>(Func<ORADB, T> read)
-        {
-            using var scope = App.Services.CreateScope();
-            return read(scope.ServiceProvider.GetRequiredService<ORADB>());
-        }
+        public T Db<T>(Func<ORADB, T> read) => App.Db(read);
 
         public void Dispose()
         {

@@ -1,4 +1,3 @@
-using System.Net.Http.Headers;
 using System.Text;
 using System.Text.RegularExpressions;
 using AngleSharp.Dom;
@@ -6,7 +5,6 @@ using Bunit;
 using Bunit.Rendering;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
-using Newtonsoft.Json;
 using Xunit;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Pages.Bookings;
@@ -14,6 +12,7 @@ using ZENBENOR.Client.Shared;
 using ZENBENOR.Shared.API.Auth;
 using ZENBENOR.Shared.API.BookingManagement;
 using ZENBENOR.Shared.Models;
+using ZENBENOR.Tests.Server;
 using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Tests.Client.Pages
@@ -32,7 +31,7 @@ namespace ZENBENOR.Tests.Client.Pages
 
         public BookingsLandingTests()
         {
-            _app = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + _db));
+            _app = TestServer.OnDatabase(_db);
             _http = _app.CreateClient();
             JSInterop.Mode = JSRuntimeMode.Loose;
             Services.AddSingleton(_http);
@@ -51,18 +50,9 @@ namespace ZENBENOR.Tests.Client.Pages
             System.IO.File.Delete(_db);
         }
 
-        private T Db<T>(Func<ORADB, T> read)
-        {
-            using var scope = _app.Services.CreateScope();
-            return read(scope.ServiceProvider.GetRequiredService<ORADB>());
-        }
+        private T Db<T>(Func<ORADB, T> read) => _app.Db(read);
 
-        private T Post<T>(string url, object body, string session = null)
-        {
-            var msg = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json") };
-            if (session != null) msg.Headers.Authorization = new AuthenticationHeaderValue("Bearer", session);
-            return JsonConvert.DeserializeObject<T>(_http.SendAsync(msg).Result.Content.ReadAsStringAsync().Result);
-        }
+        private T Post<T>(string url, object body, string session = null) => _http.Post<T>(url, body, session).Result;
 
         private int NewBooking(string surname, bool consent = false) => Post<APIRespCreateBooking>("api/bookingmanagement/CreateBooking", new APIReqCreateBooking
         {

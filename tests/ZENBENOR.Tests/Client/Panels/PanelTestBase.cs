@@ -8,6 +8,7 @@ using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Pages.Bookings;
 using ZENBENOR.Client.Shared;
 using ZENBENOR.Shared.Models;
+using ZENBENOR.Tests.Server;
 using Auth = ZENBENOR.Client.API.Controllers.Auth;
 
 namespace ZENBENOR.Tests.Client.Panels
@@ -29,7 +30,7 @@ namespace ZENBENOR.Tests.Client.Panels
         protected PanelTestBase()
         {
             Services.AddSingleton(Zen);
-            _app = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + _db));
+            _app = TestServer.OnDatabase(_db);
             using var scope = _app.Services.CreateScope();
             var db = scope.ServiceProvider.GetRequiredService<ORADB>();
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", EmailAddress = "ann@example.com", MobileNumber = "07000 000001", AddressLine1 = "1 High St", Postcode = "M1 1AA" };
@@ -47,9 +48,7 @@ namespace ZENBENOR.Tests.Client.Panels
             var nav = Services.GetRequiredService<NavigationManager>();
             var auth = new Auth(http, null, null, nav);
             await auth.LoginAsync("admin", "Zenbenor#2026", null);
-            string code;
-            using (var scope = _app.Services.CreateScope())
-                code = System.Text.RegularExpressions.Regex.Match(scope.ServiceProvider.GetRequiredService<ORADB>().Emails.First().EmailBody, @"\d{6}").Value;
+            var code = Db(db => System.Text.RegularExpressions.Regex.Match(db.Emails.First().EmailBody, @"\d{6}").Value);
             var session = (await auth.LoginAsync("admin", "Zenbenor#2026", code)).SessionID;
             JSInterop.Setup<string>("localStorage.getItem", "zenbenorSession").SetResult(session);
             JSInterop.Setup<string>("localStorage.getItem", "zenbenorSessionExpiry").SetResult("");
@@ -70,11 +69,7 @@ namespace ZENBENOR.Tests.Client.Panels
         protected IRenderedComponent<T> Show<T>(ModelBooking model) where T : ZENBENOR.Client.Pages.Bookings.BookingManagement.Base =>
             Render<T>(p => p.Add(x => x.Model, model).Add(x => x.Display, true));
 
-        protected T Db<T>(Func<ORADB, T> read)
-        {
-            using var scope = _app.Services.CreateScope();
-            return read(scope.ServiceProvider.GetRequiredService<ORADB>());
-        }
+        protected T Db<T>(Func<ORADB, T> read) => _app.Db(read);
 
         protected override void Dispose(bool disposing)
         {
