@@ -129,20 +129,7 @@ public partial class ActionBarController(ORADB db, Mailer mailer, SmsSender sms)
     }
 
     /// <summary>Changes a task of the session's login, with the audit trail of its booking.</summary>
-    ResponseBase ChangeTask(int taskID, Action<TaskList> change)
-    {
-        var resp = new ResponseBase();
-        if (!SignedIn(resp)) return resp;
-        var task = Db.TaskLists.Find(taskID);
-        if (task == null)
-        {
-            resp.SetError("Task not found");
-            return resp;
-        }
-        change(task);
-        Db.Save(Me.Id, task.BookingId);
-        return Done(resp);
-    }
+    ResponseBase ChangeTask(int taskID, Action<TaskList> change) => Saved(db => db.TaskLists.Find(taskID), t => t.BookingId, change, "Task not found");
 
     [HttpPost("EditTask")]
     public ResponseBase EditTask([FromBody] APIReqEditTask req) =>

@@ -46,6 +46,21 @@ public abstract class ApiBase(ORADB db) : ControllerBase
     /// <summary>A relative URL in the settings is one of this server's own stand-ins.</summary>
     protected string OnThisServer(string url) => url.Contains("://") ? url : $"{Request.Scheme}://{Request.Host}/{url}";
 
+    /// <summary>
+    /// Answers after a change to one row, saved with the audit trail of the booking it belongs to;
+    /// a save that changes nothing is no failure.
+    /// </summary>
+    protected ResponseBase Saved<T>(Func<ORADB, T> find, Func<T, int> bookingOf, Action<T> change, string missing = "Not found") where T : class
+    {
+        var resp = new ResponseBase();
+        if (!SignedIn(resp)) return resp;
+        var row = find(Db);
+        if (row == null) { resp.SetError(missing); return resp; }
+        change(row);
+        Db.Save(Me.Id, bookingOf(row));
+        return Done(resp);
+    }
+
     protected static T Done<T>(T resp) where T : ResponseBase
     {
         resp.Outcome = APIResponse.Success;

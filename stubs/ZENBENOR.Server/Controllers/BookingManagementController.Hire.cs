@@ -168,15 +168,8 @@ public partial class BookingManagementController
 
     /// <summary>Records when the hire ended and who ended it.</summary>
     [HttpPost("EndHire")]
-    public ResponseBase EndHire([FromBody] APIReqEndHire req)
-    {
-        var resp = new ResponseBase();
-        if (!SignedIn(resp)) return resp;
-        var b = Db.Bookings.Find(req.BookingID);
-        (b.HireEndedDate, b.HireEndedById, b.HiredEndedOn) = (req.HireEndDate, Me.Id, DateTime.Now);
-        if (!Db.Save(Me.Id, b.Id)) { resp.SetError(); return resp; }
-        return Done(resp);
-    }
+    public ResponseBase EndHire([FromBody] APIReqEndHire req) =>
+        SavedBooking(req.BookingID, b => (b.HireEndedDate, b.HireEndedById, b.HiredEndedOn) = (req.HireEndDate, Me.Id, DateTime.Now));
 
     /// <summary>Asks for the vehicle booking's pre-delivery document, which becomes its pre-delivery document, and sets a task to send it.</summary>
     [HttpPost("RequestPreDelivery")]
@@ -195,18 +188,13 @@ public partial class BookingManagementController
 
     /// <summary>Saves the delivery and collection names, addresses and contact details of the vehicle booking.</summary>
     [HttpPost("UpdateD_C")]
-    public ResponseBase UpdateD_C([FromBody] APIReqUpdateD_C req)
+    public ResponseBase UpdateD_C([FromBody] APIReqUpdateD_C req) => Saved(db => db.VehicleBookings.Find(req.VehicleBooking.Id), vb => vb.BookingId.Value, vb =>
     {
-        var resp = new ResponseBase();
-        if (!SignedIn(resp)) return resp;
         var v = req.VehicleBooking;
-        var vb = Db.VehicleBookings.Find(v.Id);
         (vb.DeliveryName, vb.DeliveryAddressLine1, vb.DeliveryAddressLine2, vb.DeliveryAddressLine3, vb.DeliveryAddressLine4, vb.DeliveryAddressLinePostcode, vb.DeliveryLandline, vb.DeliverMobile, vb.DeliveryEmailAddress) =
             (v.DeliveryName, v.DeliveryAddressLine1, v.DeliveryAddressLine2, v.DeliveryAddressLine3, v.DeliveryAddressLine4, v.DeliveryAddressLinePostcode, v.DeliveryLandline, v.DeliverMobile, v.DeliveryEmailAddress);
         (vb.CollectionName, vb.CollecttionAddressLine1, vb.CollecttionAddressLine2, vb.CollecttionAddressLine3, vb.CollecttionAddressLine4, vb.CollecttionAddressLinePostcode, vb.CollectionLandline, vb.CollectionMobile, vb.CollectionEmailAddress) =
             (v.CollectionName, v.CollecttionAddressLine1, v.CollecttionAddressLine2, v.CollecttionAddressLine3, v.CollecttionAddressLine4, v.CollecttionAddressLinePostcode, v.CollectionLandline, v.CollectionMobile, v.CollectionEmailAddress);
         (vb.EditedById, vb.EditedStamp) = (Me.Id, DateTime.Now);
-        Db.Save(Me.Id, vb.BookingId.Value);
-        return Done(resp);
-    }
+    });
 }

@@ -55,19 +55,8 @@ public partial class BookingManagementController
         return Done(resp);
     }
 
-    /// <summary>Finds the booking the caller names, applies the change and saves it with its audit trail.</summary>
-    ResponseBase Change(int bookingID, Action<Booking> change)
-    {
-        var resp = new ResponseBase();
-        if (!SignedIn(resp)) return resp;
-        var b = Db.Bookings.Find(bookingID);
-        if (b == null) { resp.SetError("No such booking"); return resp; }
-        change(b);
-        return Db.Save(Me.Id, bookingID) ? Done(resp) : resp;
-    }
-
     [HttpPost("ClosureRequest")]
-    public ResponseBase ClosureRequest([FromBody] APIReqClosureRequest req) => Change(req.BookingID, b =>
+    public ResponseBase ClosureRequest([FromBody] APIReqClosureRequest req) => SavedBooking(req.BookingID, b =>
     {
         b.ClosureRequestedById = Me.Id;
         b.ClosureRequstedOn = DateTime.Now;
@@ -77,7 +66,7 @@ public partial class BookingManagementController
 
     /// <summary>Re-opens the booking: its closure and closure request are cleared and the reversal recorded.</summary>
     [HttpPost("ReverseClosure")]
-    public ResponseBase ReverseClosure([FromBody] APIReqReverseClosure req) => Change(req.BookingID, b =>
+    public ResponseBase ReverseClosure([FromBody] APIReqReverseClosure req) => SavedBooking(req.BookingID, b =>
     {
         b.ClosedById = null; b.ClosedDate = null; b.ClosureReasonId = null; b.ClosureNotes = null;
         b.ClosureRequestedById = null; b.ClosureRequstedOn = null; b.ClosureRequestReasonId = null; b.ClosureRequestNotes = null;
@@ -85,7 +74,7 @@ public partial class BookingManagementController
     });
 
     [HttpPost("SubmitHandlerReview")]
-    public ResponseBase SubmitHandlerReview([FromBody] APIReqSubmitHandlerReview req) => Change(req.BookingID, b =>
+    public ResponseBase SubmitHandlerReview([FromBody] APIReqSubmitHandlerReview req) => SavedBooking(req.BookingID, b =>
     {
         b.HandlerReviewRequestedById = Me.Id;
         b.HandlerReviewRequestedOn = DateTime.Now;

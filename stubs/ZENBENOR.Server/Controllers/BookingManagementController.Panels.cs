@@ -15,19 +15,7 @@ public partial class BookingManagementController
     /// <summary>The BookingStatus id the overview gives a booking whose closure is approved.</summary>
     const int ClosedStatus = 92;
 
-    /// <summary>Answers the caller's request after a change to one row saved with its audit trail; a save that changes nothing is no failure.</summary>
-    ResponseBase Saved<T>(int bookingID, Func<ORADB, T> find, Action<T> change) where T : class
-    {
-        var resp = new ResponseBase();
-        if (!SignedIn(resp)) return resp;
-        var row = find(Db);
-        if (row == null) { resp.SetError("Not found"); return resp; }
-        change(row);
-        Db.Save(Me.Id, bookingID);
-        return Done(resp);
-    }
-
-    ResponseBase SavedBooking(int bookingID, Action<Booking> change) => Saved(bookingID, db => db.Bookings.Find(bookingID), change);
+    ResponseBase SavedBooking(int bookingID, Action<Booking> change) => Saved(db => db.Bookings.Find(bookingID), b => b.Id, change);
 
     [HttpPost("GetBooking")]
     public APIRespGetBooking GetBooking([FromBody] APIReqGetBooking req)
@@ -165,7 +153,7 @@ public partial class BookingManagementController
 
     [HttpPost("SaveAditionalInfo")]
     public ResponseBase SaveAditionalInfo([FromBody] APIReqSaveAditionalInfo req) =>
-        Saved(req.BookingID, db => db.Customers.Find(req.CustomerID), c => c.MarketingConsent = req.CustomerMarketingConsent);
+        Saved(db => db.Customers.Find(req.CustomerID), _ => req.BookingID, c => c.MarketingConsent = req.CustomerMarketingConsent);
 
     [HttpPost("UpdateCategoryLead")]
     public ResponseBase UpdateCategoryLead([FromBody] APIReqUpdateCategoryLead req) => SavedBooking(req.BookingID, b => b.LeadCategoryId = req.LeadCategoryID);
@@ -244,7 +232,7 @@ public partial class BookingManagementController
 
     [HttpPost("EditDriver")]
     public ResponseBase EditDriver([FromBody] APIReqEditDriver req) =>
-        Saved(req.Driver.BookingId, db => db.Drivers.Include(x => x.LicData).FirstOrDefault(x => x.Id == req.Driver.Id), d =>
+        Saved(db => db.Drivers.Include(x => x.LicData).FirstOrDefault(x => x.Id == req.Driver.Id), d => d.BookingId, d =>
         {
             var n = req.Driver;
             (n.BookingId, n.LicDataId, n.CreatedById, n.CreatedStamp, n.EditedById, n.EditedStamp) = (d.BookingId, d.LicDataId, d.CreatedById, d.CreatedStamp, Me.Id, DateTime.Now);
@@ -283,15 +271,11 @@ public partial class BookingManagementController
     }
 
     [HttpPost("UpdateDriverInsurable")]
-    public ResponseBase UpdateDriverInsurable([FromBody] APIReqUpdateDriverInsurable req)
+    public ResponseBase UpdateDriverInsurable([FromBody] APIReqUpdateDriverInsurable req) => Saved(db => db.Drivers.Find(req.DriverID), d => d.BookingId, d =>
     {
-        var bookingID = Db.Drivers.Where(x => x.Id == req.DriverID).Select(x => x.BookingId).FirstOrDefault();
-        return Saved(bookingID, db => db.Drivers.Find(req.DriverID), d =>
-        {
-            (d.InsuranceCriteriaPassed, d.AnyPointsConvictions, d.DisqualifiedPast3Years, d.MoreThen2FaultClaimsIn3Years) = (req.CanInsure, req.AnyPointsConvictions, req.DisqualifiedPast3Years, req.MoreThen2FaultClaimsIn3Years);
-            (d.MedicalRestrictions, d.AddressMatchLicence, d.AddressMatchLicenceNotes) = (req.MedicalRestrictions, req.AddressMatch, req.AddressMatchNotes);
-        });
-    }
+        (d.InsuranceCriteriaPassed, d.AnyPointsConvictions, d.DisqualifiedPast3Years, d.MoreThen2FaultClaimsIn3Years) = (req.CanInsure, req.AnyPointsConvictions, req.DisqualifiedPast3Years, req.MoreThen2FaultClaimsIn3Years);
+        (d.MedicalRestrictions, d.AddressMatchLicence, d.AddressMatchLicenceNotes) = (req.MedicalRestrictions, req.AddressMatch, req.AddressMatchNotes);
+    });
 
     /// <summary>The licence checks the booking's drivers have completed (those with a licence expiry date).</summary>
     [HttpPost("GetAllLicenceChecksForBooking")]

@@ -142,14 +142,8 @@ public partial class BookingManagementController
     }
 
     [HttpPost("AcceptedTermsAndConditions")]
-    public ResponseBase AcceptedTermsAndConditions([FromBody] APIReqAcceptedTermsAndConditions req)
-    {
-        var resp = new ResponseBase();
-        if (!SignedIn(resp)) return resp;
-        Db.Bookings.First(x => x.Id == req.BookingID).AcceptedTermsAndConditions = true;
-        Db.Save(Me.Id, req.BookingID);
-        return Done(resp);
-    }
+    public ResponseBase AcceptedTermsAndConditions([FromBody] APIReqAcceptedTermsAndConditions req) =>
+        SavedBooking(req.BookingID, b => b.AcceptedTermsAndConditions = true);
 
     [HttpPost("RequestRentalAgreement")]
     public ResponseBase RequestRentalAgreement([FromBody] APIReqRequestRentalAgreement req)
