@@ -13,7 +13,7 @@
         editors[name] = new Quill(el, { theme: 'snow' });
     }
     const clearQuill = name => editors[name] && editors[name].setText('');
-    const quillContent = name => editors[name] ? editors[name].root.innerHTML : '';
+    const quillContent = name => editors[name] && editors[name].getText().trim() ? editors[name].root.innerHTML : '';
 
     Object.assign(window, {
         startAOS: () => AOS.init(),

@@ -252,18 +252,18 @@ public partial class BookingManagementController
     }
 
     /// <summary>
-    /// Sends the driver the link to the licence check by the ways agreed: an e-mail, a text or
-    /// both, kept as Email and Sm rows.
+    /// Sends the driver the link to the licence check by the ways agreed: an e-mail (an Email row),
+    /// a text (sent as every other text is) or both.
     /// </summary>
     [HttpPost("SendLicenceCheckLink")]
-    public ResponseBase SendLicenceCheckLink([FromBody] APIReqSendLicenceCheckLink req, [FromServices] Mailer mailer)
+    public ResponseBase SendLicenceCheckLink([FromBody] APIReqSendLicenceCheckLink req, [FromServices] Mailer mailer, [FromServices] SmsSender sms)
     {
         var resp = new ResponseBase();
         if (!SignedIn(resp)) return resp;
         var d = Db.Drivers.Include(x => x.LicData).Include(x => x.Customer).FirstOrDefault(x => x.Id == req.DriverID);
         if (d?.LicData == null || !d.LicData.EmailAgreement && !d.LicData.Smsagreement) { resp.SetError("Please choose if the driver wants the link via email or SMS"); return resp; }
         var text = $"Please complete your driving licence check for booking {d.BookingId}: {Request.Scheme}://{Request.Host}/licencecheck/{d.Id}";
-        if (d.LicData.Smsagreement) Db.Sms.Add(new Sm { BookingId = d.BookingId, CustomerId = d.CustomerId, SentById = Me.Id, ToNumber = d.Customer?.MobileNumber ?? d.MobileNumber, Message = text, SentStamp = DateTime.Now });
+        if (d.LicData.Smsagreement) sms.Send(new Sm { BookingId = d.BookingId, CustomerId = d.CustomerId, ToNumber = d.Customer?.MobileNumber ?? d.MobileNumber, Message = text }, Me.Id);
         d.LicenceCheckLinkSent = true;
         Db.Save(Me.Id, d.BookingId);
         if (d.LicData.EmailAgreement) mailer.Send(d.Customer?.EmailAddress ?? d.EmailAddress, "Your driving licence check", text, d.BookingId);

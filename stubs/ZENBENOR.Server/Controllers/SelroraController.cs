@@ -39,7 +39,7 @@ public class SelroraController(ORADB db) : ApiBase(db)
     {
         var resp = new APIRespGetCustomerDetails();
         if (!SignedIn(resp)) return resp;
-        resp.Customer = Db.Bookings.AsNoTracking().Where(x => x.Id == req.BookingID).Select(x => x.Customer).FirstOrDefault();
+        resp.Customer = Db.Customers.AsNoTracking().Include(x => x.Occupation).FirstOrDefault(x => x.Bookings.Any(b => b.Id == req.BookingID));
         return Done(resp);
     }
 

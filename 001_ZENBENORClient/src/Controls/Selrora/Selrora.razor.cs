@@ -80,14 +80,15 @@ namespace ZENBENOR.Client.Controls.Selrora
         }
 
         /// <summary>
-        /// Closes the GDPR and customer dialogs so neither stays open for the previous booking. The
-        /// new id reaches the dialogs through the cascading value on the next render.
+        /// Closes the GDPR and customer dialogs so neither stays open for the previous booking, and
+        /// rerenders so the dialogs get the new id through the cascading value.
         /// </summary>
         public async void SetBookingID(int id)
         {
             ShowGDPRModal = false;
             ShowCustomerDetails = false;
             BookingID = id;
+            StateHasChanged();
         }
         /// <summary>
         /// Loads before opening so the modal opens with data. _gdpr is filled only after the first

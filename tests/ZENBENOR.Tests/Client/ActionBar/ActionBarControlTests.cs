@@ -9,15 +9,20 @@ namespace ZENBENOR.Tests.Client
     public class ActionBarControlTests : BookingOpenTest
     {
         [Fact]
-        public void ACallLoggedShowsInHistory()
+        public void ACallLoggedShowsInHistoryAndAnEmptyNoteIsRefused()
         {
-            JSInterop.Setup<string>("getCallLogQuillContent").SetResult("<p>Delivery on Monday</p>");
+            // An empty editor gives an empty note.
+            JSInterop.Setup<string>("getCallLogQuillContent").SetResult("");
             Open("Make/Take Call");
             IElement Answer(int i) => Cut.WaitForElements(ModalOf("Call Log") + " .answer")[i];
             Answer(0).QuerySelector("input[type=radio]").Click();
             Answer(1).QuerySelector("select").Change("96");
             Answer(2).QuerySelector("input[type=radio]").Click();
             Answer(3).QuerySelector("select").Change(CustomerID.ToString());
+            In("Call Log", "button.btn-success").Click();
+            Cut.WaitForAssertion(() => Assert.Equal("color: red", In("Call Log", ".sectionEndStart:contains('Notes:')").GetAttribute("style")));
+
+            JSInterop.Setup<string>("getCallLogQuillContent").SetResult("<p>Delivery on Monday</p>");
             In("Call Log", "button.btn-success").Click();
             Saved();
 

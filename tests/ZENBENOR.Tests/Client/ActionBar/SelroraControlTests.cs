@@ -1,5 +1,6 @@
 using Bunit;
 using Xunit;
+using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Tests.Client
 {
@@ -18,6 +19,25 @@ namespace ZENBENOR.Tests.Client
             Open("Field Updates");
             Cut.WaitForAssertion(() => Assert.Contains(Modal("Audit Log").QuerySelectorAll("tbody tr"),
                 x => x.QuerySelectorAll("td").Skip(2).Select(td => td.TextContent.Trim()).SequenceEqual(new[] { "Customer - Surname", "Sample", "Example" })));
+        }
+
+        [Fact]
+        public void AfterATabSwitchClientInfoShowsTheOpenBookingsCustomer()
+        {
+            var other = Server.Db(db =>
+            {
+                var b = new Booking { Customer = new Customer { Title = "Mr", Forenames = "Sam", Surname = "Other" }, VehicleId = 2, RateId = 1, StatusId = 98, FileTypeId = 1192, BusOrInd = 56, CreatedStamp = DateTime.Now };
+                db.Bookings.Add(b);
+                db.SaveChanges();
+                return b.Id;
+            });
+            ShowBooking(other);
+            Open("Client Info");
+            Cut.WaitForElement(".editCustomerBody div:contains('Mr Sam Other')");
+            Open("Client Info");
+            ShowBooking(Server.BookingID);
+            Open("Client Info");
+            Cut.WaitForElement(".editCustomerBody div:contains('Ms Alex Sample')");
         }
 
         private const string EditContact = ".modal-content:has(.editModal)";
