@@ -1,5 +1,5 @@
-// Stands in for the product's server hub: later calls send NewBooking(int) and NewEnquiry() to
-// every connected client through IHubContext<BookingHub>.
+// The hub at /bookingHub: the server sends NewBooking(int) and NewEnquiry() through it, with
+// IHubContext<BookingHub>, to every connected client.
 using Microsoft.AspNetCore.SignalR;
 
 namespace ZENBENOR.Server;

@@ -74,7 +74,7 @@ public partial class BookingManagementController
         if (!SignedIn(resp)) return resp;
         var booked = Db.VehicleBookings.AsNoTracking().Include(x => x.Reason)
             .Where(x => !x.Cancelled && x.StartDate <= req.HireEndDate && (x.EndDate == null || x.EndDate >= req.HireStartDate)).OrderBy(x => x.StartDate).ToList();
-        foreach (var v in FleetManagementController.Fleet(Db).Where(x => x.Active && x.VehicleTypeId == req.VehicleType).ToList())
+        foreach (var v in Db.GetActiveVehicles(true).Where(x => x.VehicleTypeId == req.VehicleType).OrderBy(x => x.Id))
         {
             var found = new ModelVehicleSearch { Vehicle = v, Bookings = booked.Where(x => x.VehicleId == v.Id).ToList() };
             // A requirement counts when it is asked for: a ticked adaptation, a least size or count, a transmission.

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.API.BookingManagement;
+using ZENBENOR.Shared.Functions;
 using ZENBENOR.Shared.Models;
 using static ZENBENOR.Shared.Functions.Enums;
 
@@ -131,7 +132,7 @@ public partial class BookingManagementController
     {
         var resp = new APIRespGetCustomersForMailChimp();
         if (!SignedIn(resp)) return resp;
-        resp.Customers = Db.Customers.AsNoTracking().Where(c => c.MarketingConsent).OrderBy(c => c.Surname).ToList();
+        resp.Customers = Db.Customers.AsNoTracking().Where(DatabaseQueries._consentReport).OrderBy(c => c.Surname).ToList();
         return Done(resp);
     }
 }

@@ -24,7 +24,7 @@ public class CalViewController(ORADB db) : ApiBase(db)
         DateTime first = new(req.Year, req.Month, 1), last = first.AddMonths(1).AddDays(-1);
         var vbs = Db.VehicleBookings.AsNoTracking().Include(x => x.Booking.Customer).Include(x => x.CreateBy).Include(x => x.Hires)
             .Where(x => !x.Cancelled && x.StartDate < first.AddMonths(1) && (x.EndDate == null || x.EndDate >= first)).OrderBy(x => x.StartDate).ToList();
-        resp.Data = FleetManagementController.Fleet(Db).Where(x => x.Active).ToList().Select(v =>
+        resp.Data = Db.GetActiveVehicles(true).OrderBy(x => x.Id).Select(v =>
         {
             var row = new ModelCalanderData { VehicleID = v.Id, VRN = v.Vrn, VehicleMake = v.VehicleMake, VehicleModel = v.VehicleModel, BranchID = v.CurrentBranchId, Branch = v.CurrentBranch?.DisplayValue };
             foreach (var vb in vbs.Where(x => x.VehicleId == v.Id))

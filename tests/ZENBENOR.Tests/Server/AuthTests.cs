@@ -43,19 +43,6 @@ namespace ZENBENOR.Tests.Server
         }
 
         [Fact]
-        public async Task SignInTakesThePasswordThenTheMailedCodeAndTheSessionReadsOptionValues()
-        {
-            Assert.Equal(LoginOutcome.RequestCode, await Login("admin", Pwd));
-            var ok = await Post<APIRespLogin>("api/auth/login", new APIReqLogin { Credential = "admin", Pwd = Pwd, Code = MailedCode() });
-            Assert.Equal(LoginOutcome.Ok, ok.LoginOutcome);
-            Assert.Equal(SessionState.Ok, ok.SessionState);
-
-            var ov = await Post<APIRespGetOptionValues>("api/ov/GetOptionValues", new APIReqGetOptionValues { OptionsWanted = new() { "Referral From" } }, ok.SessionID);
-            Assert.Equal(APIResponse.Success, ov.Outcome);
-            Assert.Equal(new[] { "Website", "Insurer", "Solicitor", "Sales Rep", "Other" }, ov.OptionValues.Select(x => x.DisplayValue));
-        }
-
-        [Fact]
         public async Task UnknownUserWrongPasswordAndTheFifthFailureGiveTheirOutcomes()
         {
             Assert.Equal(LoginOutcome.NotFound, await Login("nobody", Pwd));

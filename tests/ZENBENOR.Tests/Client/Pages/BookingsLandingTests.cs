@@ -54,9 +54,9 @@ namespace ZENBENOR.Tests.Client.Pages
 
         private T Post<T>(string url, object body, string session = null) => _http.Post<T>(url, body, session).Result;
 
-        private int NewBooking(string surname, bool consent = false) => Post<APIRespCreateBooking>("api/bookingmanagement/CreateBooking", new APIReqCreateBooking
+        private int NewBooking(string surname, bool consent = false, string email = null) => Post<APIRespCreateBooking>("api/bookingmanagement/CreateBooking", new APIReqCreateBooking
         {
-            Customer = new Customer { Title = "Ms", Forenames = "Ann", Surname = surname, Postcode = "M1 1AA", MarketingConsent = consent },
+            Customer = new Customer { Title = "Ms", Forenames = "Ann", Surname = surname, Postcode = "M1 1AA", MarketingConsent = consent, EmailAddress = email },
             Booking = new Booking { VehicleId = (int)VehicleSize.SmallWAV, FileTypeId = 1192, BusOrInd = 56, StartDate = DateTime.Today.AddDays(1), EndDate = DateTime.Today.AddDays(8) }
         }, _session).Booking.Id;
 
@@ -214,16 +214,17 @@ namespace ZENBENOR.Tests.Client.Pages
         }
 
         [Fact]
-        public async Task TheConsentReportHasOneRowPerConsentingCustomer()
+        public async Task TheConsentReportListsEachCustomerWithAnEmailAndTheirConsent()
         {
-            NewBooking("Yes", consent: true);
-            NewBooking("No");
-            NewBooking("Also", consent: true);
+            NewBooking("Yes", consent: true, email: "yes@example.com");
+            NewBooking("No", email: "no@example.com");
+            NewBooking("NoEmail", consent: true);
+            NewBooking("ClaimsAppTest", consent: true, email: "test@example.com");
             var cut = RenderPage();
             await Click(cut, ".hamMenuItem", "Generate Consent Report");
             var file = (string)JSInterop.Invocations["downloadFile"].Single().Arguments[1];
             var rows = Encoding.UTF8.GetString(Convert.FromBase64String(file)).Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1);
-            Assert.Equal(new[] { "Also", "Yes" }, rows.Select(r => r.Split(',')[2]));
+            Assert.Equal(new[] { "No,No", "Yes,Yes" }, rows.Select(r => r.Split(',')[2] + "," + r.Split(',')[4]));
         }
     }
 }
