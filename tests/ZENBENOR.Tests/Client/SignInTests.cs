@@ -7,6 +7,7 @@ using Xunit;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Pages.Admin;
 using ZENBENOR.Client.Shared;
+using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.Auth;
 using ZENBENOR.Tests.Server;
 using static ZENBENOR.Shared.Functions.Enums;
@@ -74,6 +75,26 @@ namespace ZENBENOR.Tests.Client
         }
 
         private string ApiSession() => _app.Db(db => db.Logins.Single(x => x.Username == "admin").SessionId);
+
+        /// <summary>
+        /// After a sign-out the bookings page goes to the sign-in form at "/": at once in the tab
+        /// that signed out, which keeps no session, or after the server's answer in another tab,
+        /// which still holds the session that ended.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task AfterASignOutTheBookingsPageShowsTheSignInForm(bool otherTab)
+        {
+            await ApiLogin(Pwd);
+            var session = (await ApiLogin(Pwd, MailedCode())).SessionID;
+            await _http.Post<ResponseBase>("api/auth/logout", null, session);
+            if (otherTab) JSInterop.Setup<string>("localStorage.getItem", "zenbenorSession").SetResult(session);
+            Services.GetRequiredService<NavigationManager>().NavigateTo("/oraadmin");
+            var cut = Render<ZENBENOR.Client.App>();
+            cut.WaitForElement("input[placeholder='Username/Email']", TimeSpan.FromSeconds(15));
+            Assert.EndsWith("/", Services.GetRequiredService<NavigationManager>().Uri);
+        }
 
         [Fact]
         public void ABlankFieldIsRefusedBeforeAnyCall()

@@ -17,6 +17,7 @@ namespace ZENBENOR.Client.Pages.Admin {
     /// </summary>
     [Authorize]
     [Route("/admin")]
+    [Route("/")]
     public class Login : ComponentBase {
 
         [Inject] ZENBENOR ZENBENOR { get; set; }

@@ -635,6 +635,13 @@ public partial class BookingsLanding
     private void SortBy(SortByEnum direction)
     {
         currentSortSelection = direction;
+        // The Search tab shows FilteredBookings, so that list is sorted in the place of Bookings
+        // and the two are swapped back after.
+        bool searchShown = CurrentBookingOverviewTab == Enums.BookingOverviewTab.Search;
+        if (searchShown)
+        {
+            (Bookings, FilteredBookings) = (FilteredBookings, Bookings);
+        }
         switch (direction)
         {
             case SortByEnum.CreatedByAsc:
@@ -696,6 +703,10 @@ public partial class BookingsLanding
                 break;
             default:
                 break;
+        }
+        if (searchShown)
+        {
+            (Bookings, FilteredBookings) = (FilteredBookings, Bookings);
         }
     }
 }

@@ -129,6 +129,7 @@ public partial class BookingsLanding : IDisposable
                 ZENBENOR.Nav.NavigateTo("/oraadmin/calview", true);
                 return;
             }
+            if (!ZENBENOR.IsLoggedIn) { ZENBENOR.Nav.NavigateTo("/"); return; }
             if (!ZENBENOR.HasRole(Role.BookingManagement)) { ZENBENOR.Base.SetAccessDenied(true); return; }
 
             /// Get option values
@@ -168,6 +169,7 @@ public partial class BookingsLanding : IDisposable
             // Customer detail edits are copied onto the open booking through ClientDetialsUpdated.
             ZENBENOR.Base.Selrora.CustomerDetails.ClientDetailsUpdated = EventCallback.Factory.Create<Customer>(this, ClientDetialsUpdated);
 
+            Bookings = await ZENBENOR.API.BookingManagement.GetBookingsByFilter(CurrentBookingOverviewTab);
             TabCounts = await ZENBENOR.API.BookingManagement.GetTabCountsAsync();
         }
         catch (Exception ex) { Ext.Log(ex); ZENBENOR.Base.SetIsError(true); }
@@ -245,6 +247,7 @@ public partial class BookingsLanding : IDisposable
             _hub.Reconnected += _hub_Reconnected;
             _hub.Closed += _hub_Closed;
 
+            await _hub.StartAsync();
 
         }
         catch (Exception ex)
@@ -391,6 +394,7 @@ public partial class BookingsLanding : IDisposable
         // itself. AutoSaveRunning is true only while the save is in progress.
         if (_autoSave != null) { _autoSave.Stop(); }
         AutoSaveRunning = true;
+        StateHasChanged();
 
         try
         {
@@ -401,6 +405,7 @@ public partial class BookingsLanding : IDisposable
         {
             if (_autoSave != null) { _autoSave.Start(); }
             AutoSaveRunning = false;
+            StateHasChanged();
         }
     }
 
@@ -563,6 +568,9 @@ public partial class BookingsLanding : IDisposable
                 GoToOverview();
                 ZENBENOR.Base.SetActionBarBookingID((int)bookingID);
                 ZENBENOR.Base.ToggleActionBar(true, showTaskManager);
+                // Taken off first, so a booking shown again is not handled twice.
+                Model.ChangeTabEvent -= ChangeTabEvent;
+                Model.CloseTabEvent -= CloseTab;
                 Model.ChangeTabEvent += ChangeTabEvent;
                 Model.CloseTabEvent += CloseTab;
                 Model.StartCheckTimer();
@@ -638,6 +646,15 @@ public partial class BookingsLanding : IDisposable
 
     private void CloseTab()
     {
+        // The booking kicked out is the one another login took, which may not be the one shown.
+        var kicked = Models.First(x => !String.IsNullOrEmpty(x.BookingAccessRemovedBy));
+        if (kicked != Model)
+        {
+            Models.Remove(kicked);
+            kicked.Dispose();
+            StateHasChanged();
+            return;
+        }
         ChangeTab(null);
         StateHasChanged();
         /// Remove the booking from Models

@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using AngleSharp.Dom;
@@ -8,9 +9,12 @@ using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Client.Pages.Bookings;
+using ZENBENOR.Client.Pages.Bookings.BookingManagement;
 using ZENBENOR.Client.Shared;
+using ZENBENOR.Shared.API;
 using ZENBENOR.Shared.API.Auth;
 using ZENBENOR.Shared.API.BookingManagement;
+using ZENBENOR.Shared.API.Enquiry;
 using ZENBENOR.Shared.Models;
 using ZENBENOR.Tests.Server;
 using static ZENBENOR.Shared.Functions.Enums;
@@ -45,6 +49,9 @@ namespace ZENBENOR.Tests.Client.Pages
 
         protected override void Dispose(bool disposing)
         {
+            // The action bar checks an open booking every 30 s on a timer that outlives the test;
+            // with no booking set it stops.
+            Renderer.Dispatcher.InvokeAsync(() => Services.GetRequiredService<ZENBENOR.Client.Functions.ZENBENOR>().Base.SetActionBarBookingID(0)).Wait();
             base.Dispose(disposing);
             _app.Dispose();
             System.IO.File.Delete(_db);
@@ -94,10 +101,10 @@ namespace ZENBENOR.Tests.Client.Pages
 
         private static Task Pick(IRenderedComponent<MainLayout> cut, string selector, object value) => cut.Find(selector).ChangeAsync(new() { Value = value });
 
-        /// <summary>Opens the new-booking modal on a new customer and fills every field Validate asks for.</summary>
-        private static async Task FillNewCustomer(IRenderedComponent<MainLayout> cut, string surname)
+        /// <summary>Opens the new-booking modal, unless open already, on a new customer and fills every field Validate asks for.</summary>
+        private static async Task FillNewCustomer(IRenderedComponent<MainLayout> cut, string surname, bool open = false)
         {
-            await Click(cut, ".landingMenu span", "New Booking");
+            if (!open) await Click(cut, ".landingMenu span", "New Booking");
             await Fill(cut, "Customer name, e-mail or postcode", surname);
             await Click(cut, "button", "Search");
             await Click(cut, "button", "New Customer");
@@ -157,12 +164,45 @@ namespace ZENBENOR.Tests.Client.Pages
             }
         }
 
+        /// <summary>Another staff login takes the booking, as the page does when it kicks its holder out.</summary>
+        private void OtherTakes(int id)
+        {
+            Db(db => { db.Logins.Add(new Login { Id = 2, Username = "other", DisplayName = "Other Staff", EmailAddress = "other@zenbenor.local", StatusId = 10, AccessGroupId = 2, AddedById = 1, Code = "", Pwd = "", Salt = "", SessionId = "other", SessionExpiry = DateTime.Now.AddHours(1) }); return db.SaveChanges(); });
+            Post<APIRespRemoveLockOnBooking>("api/bookingmanagement/RemoveLockOnBooking", new APIReqRemoveLockOnBooking { BookingID = id }, "other");
+            Assert.Equal(LockBookingOutcome.Locked, Post<APIRespLockBooking>("api/bookingmanagement/LockBooking", new APIReqLockBooking { BookingID = id }, "other").LockOutcome);
+        }
+
+        private static string[] Refs(IRenderedComponent<MainLayout> cut) => cut.FindAll(".bookingsTable tbody tr").Select(r => r.Children[0].TextContent).ToArray();
+
+        [Fact]
+        public void ThePageOpensOnReadyToStartWithItsBookingsListed()
+        {
+            var id = NewBooking("Ready");
+            NewBooking("Waiting");
+            Db(db => { db.VehicleBookings.Add(new VehicleBooking { BookingId = id, VehicleId = 5, ReasonId = (int)VehicleBookingReason.Hire, StartDate = DateTime.Today, CreatedStamp = DateTime.Now }); return db.SaveChanges(); });
+            var cut = RenderPage();
+            Assert.Equal(new[] { id.ToString() }, Refs(cut));
+        }
+
+        [Fact]
+        public async Task SortingSearchResultsOrdersTheRowsShown()
+        {
+            var first = NewBooking("Sortwell").ToString();
+            var second = NewBooking("Sortwell").ToString();
+            var cut = RenderPage();
+            await Fill(cut, "Search by reference, name, postcode, e-mail or phone", "sortwell");
+            await Click(cut, ".landingSearch span", "Search");
+            await Click(cut, ".bookingsTable th", "Created");
+            Assert.Equal(new[] { second, first }, Refs(cut));
+            await Click(cut, ".bookingsTable th", "Created");
+            Assert.Equal(new[] { first, second }, Refs(cut));
+        }
+
         [Fact]
         public async Task ABookingLockedByOneLoginAnswersAlreadyLockedToAnother()
         {
             var id = NewBooking("Locked");
-            Db(db => { db.Logins.Add(new Login { Id = 2, Username = "other", DisplayName = "Other Staff", EmailAddress = "other@zenbenor.local", StatusId = 10, AccessGroupId = 2, AddedById = 1, Code = "", Pwd = "", Salt = "", SessionId = "other", SessionExpiry = DateTime.Now.AddHours(1) }); return db.SaveChanges(); });
-            Assert.Equal(LockBookingOutcome.Locked, Post<APIRespLockBooking>("api/bookingmanagement/LockBooking", new APIReqLockBooking { BookingID = id }, "other").LockOutcome);
+            OtherTakes(id);
 
             var cut = RenderPage();
             await Click(cut, ".landingMenu li", "All");
@@ -191,6 +231,64 @@ namespace ZENBENOR.Tests.Client.Pages
             await Click(cut, ".landingMenu li", "All");
             ByText(cut, ".landingMenu li", "Review For Closure (0)");
             Assert.Equal(("Customer came back", (DateTime?)null), Db(db => db.Bookings.AsEnumerable().Select(b => (b.ReverseClosureNotes, b.ClosureRequstedOn)).Single()));
+        }
+
+        /// <summary>
+        /// A booking shown twice is taken by another login while a second one is in view: its tab
+        /// alone closes, once, with the message. Its check, made every 30 s, is made at once here.
+        /// </summary>
+        [Fact]
+        public async Task ABookingShownTwiceThenKickedOutClosesItsOwnTabOnce()
+        {
+            var kicked = NewBooking("Kicked");
+            var kept = NewBooking("Kept");
+            var cut = RenderPage();
+            await Click(cut, ".landingMenu li", "All");
+            await Click(cut, ".bookingsTable tbody tr", kicked.ToString());
+            var model = cut.FindComponent<BookingOverview>().Instance.Model;
+            await Click(cut, ".bookingTab", "Bookings");
+            await Click(cut, ".bookingsTable tbody tr", kept.ToString());
+            await Click(cut, ".bookingTab", kicked.ToString());
+            await Click(cut, ".bookingTab", kept.ToString());
+
+            OtherTakes(kicked);
+            await cut.InvokeAsync(() => typeof(ModelBooking).GetMethod("_checkTimer_Elapsed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(model, new object[] { null, null }));
+            cut.WaitForAssertion(() => Assert.Contains("You were kicked out of the booking by Other Staff", cut.Markup), Wait);
+            Assert.Equal(new[] { "Bookings", kept + " Ann Kept" }, cut.FindAll(".bookingTab").Select(x => x.TextContent.Trim()));
+            Assert.Equal(kept, cut.FindComponent<BookingOverview>().Instance.Model.Booking.Id);
+        }
+
+        [Fact]
+        public async Task CreateProclaimCaseAsksForTheBookingsCase()
+        {
+            var id = NewBooking("Proclaim");
+            var cut = RenderPage();
+            await Click(cut, ".landingMenu li", "All");
+            await Click(cut, ".bookingsTable tbody tr", id.ToString());
+            await Click(cut, ".bookingMenu button", "Create Proclaim Case");
+            Assert.True(Db(db => db.Bookings.Single().CreateProclaimCase));
+            Assert.DoesNotContain("Create Proclaim Case", cut.Markup);
+        }
+
+        /// <summary>The public site's form sends the enquiry with no session; the enquiry is then booked with its lead category.</summary>
+        [Fact]
+        public async Task AnEnquirySubmittedIsListedUnderInitialContactAndConverted()
+        {
+            var enquiry = new Enquiry { FullName = "Eve Enquirer", EmailAddress = "eve@example.test", PhoneNumber = "07700900001" };
+            Assert.Equal(APIResponse.Success, Post<ResponseBase>("api/enquiry/SubmitEnquiry", new APIReqSubmitEnquiry { Enquiry = enquiry }).Outcome);
+            var cut = RenderPage();
+            await Click(cut, ".landingMenu li", "Initial Contact (1)");
+            await Click(cut, ".bookingsTable tbody tr", "Enquiry");
+            Assert.Contains("Eve Enquirer, eve@example.test, 07700900001", cut.Markup);
+
+            await Click(cut, "button", "Hot");
+            var converting = ByText(cut, "button", "Convert To Booking").ClickAsync(new());
+            cut.WaitForAssertion(() => Assert.Contains("convert this enquiry to a booking", cut.Markup), Wait);
+            await Click(cut, "button", "Yes");
+            await converting;
+            await FillNewCustomer(cut, "Enquirer", open: true);
+            await Click(cut, "button", "Save");
+            Assert.Equal((1, (int)LeadCategory.Hot, 121), Db(db => db.Bookings.AsEnumerable().Select(b => (b.EnqiuryId.Value, b.LeadCategoryId.Value, b.InquiryPathId.Value)).Single()));
         }
 
         [Fact]
