@@ -69,6 +69,8 @@ public class ZENBENOREditableDoc : ComponentBase
         builder.AddAttribute(4, "ShowModalChanged", EventCallback.Factory.Create<bool>(this, value => ShowEditor = value));
         builder.AddAttribute(5, "ModalContent", (RenderFragment)(content =>
         {
+            // The modal keeps its content while hidden; the editor's page is framed only while it shows.
+            if (!ShowEditor) return;
             content.OpenElement(6, "iframe");
             content.AddAttribute(7, "src", EditorURL + Doc?.Id);
             content.AddAttribute(8, "title", "Document editor");

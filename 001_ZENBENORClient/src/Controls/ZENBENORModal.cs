@@ -6,52 +6,65 @@ using Microsoft.AspNetCore.Components.Web;
 namespace ZENBENOR.Client.Controls;
 
 /// <summary>
-/// A Bootstrap modal dialog. Its content is rendered only while it is shown.
+/// A Bootstrap modal dialog. Its content stays rendered while it is hidden, as the layouts' modals do.
 /// </summary>
 public class ZENBENORModal : ComponentBase
 {
-    #region Parameters
+    #region Public props
 
-    [Parameter] public bool ShowModal { get; set; }
+    [Parameter]
+    public bool ShowModal { get; set; }
 
-    [Parameter] public EventCallback<bool> ShowModalChanged { get; set; }
+    [Parameter]
+    public EventCallback<bool> ShowModalChanged { get; set; }
 
-    [Parameter] public string HeaderText { get; set; }
+    [Parameter]
+    public string HeaderText { get; set; }
 
-    [Parameter] public EventCallback<string> HeaderTextChanged { get; set; }
+    [Parameter]
+    public EventCallback<string> HeaderTextChanged { get; set; }
 
     /// <summary>
     /// Shown in the header instead of HeaderText.
     /// </summary>
-    [Parameter] public RenderFragment HeaderContent { get; set; }
+    [Parameter]
+    public RenderFragment HeaderContent { get; set; }
 
-    [Parameter] public RenderFragment ModalContent { get; set; }
+    [Parameter]
+    public RenderFragment ModalContent { get; set; }
 
-    [Parameter] public RenderFragment FooterContent { get; set; }
+    [Parameter]
+    public RenderFragment FooterContent { get; set; }
 
-    [Parameter] public bool ShowCloseButton { get; set; } = true;
+    [Parameter]
+    public bool ShowCloseButton { get; set; } = true;
 
     /// <summary>
     /// Puts the modal above every other modal and the layout's spinner, as the message boxes
     /// need: a question asked while the spinner shows must still take its answer.
     /// </summary>
-    [Parameter] public bool AlwaysDisplayOnTop { get; set; }
+    [Parameter]
+    public bool AlwaysDisplayOnTop { get; set; }
 
     /// <summary>
     /// The dialog can be moved by its header.
     /// </summary>
-    [Parameter] public bool Draggable { get; set; }
+    [Parameter]
+    public bool Draggable { get; set; }
 
-    [Parameter] public bool ShowMinimizeButton { get; set; }
+    [Parameter]
+    public bool ShowMinimizeButton { get; set; }
 
-    [Parameter] public EventCallback MinimizeEvent { get; set; }
+    [Parameter]
+    public EventCallback MinimizeEvent { get; set; }
 
     /// <summary>
     /// Extra CSS classes for the modal-content element.
     /// </summary>
-    [Parameter] public string ModalConentCSS { get; set; }
+    [Parameter]
+    public string ModalConentCSS { get; set; }
 
-    #endregion
+    #endregion // End Public props
 
     private double _offsetX, _offsetY, _startX, _startY;
     private bool _dragging;
@@ -78,16 +91,17 @@ public class ZENBENORModal : ComponentBase
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        if (!ShowModal) return;
-
         long zIndex = AlwaysDisplayOnTop ? 1000000000000 : 1050;
-        builder.AddMarkupContent(0, $"<div class=\"modal-backdrop fade show\" style=\"z-index: {zIndex - 1};\"></div>");
+        if (ShowModal)
+        {
+            builder.AddMarkupContent(0, $"<div class=\"modal-backdrop fade show\" style=\"z-index: {zIndex - 1};\"></div>");
+        }
 
         builder.OpenElement(1, "div");
-        builder.AddAttribute(2, "class", "modal fade show");
+        builder.AddAttribute(2, "class", "modal fade " + (ShowModal ? "show" : ""));
         builder.AddAttribute(3, "tabindex", "-1");
         builder.AddAttribute(4, "role", "dialog");
-        builder.AddAttribute(5, "style", $"display: block; z-index: {zIndex};");
+        builder.AddAttribute(5, "style", $"display: {(ShowModal ? "block" : "none")}; z-index: {zIndex};");
         builder.AddAttribute(6, "onmousemove", EventCallback.Factory.Create<MouseEventArgs>(this, Drag));
         builder.AddAttribute(7, "onmouseup", EventCallback.Factory.Create<MouseEventArgs>(this, () => _dragging = false));
 

@@ -61,11 +61,11 @@ namespace ZENBENOR.Tests.Client
             var cut = RenderInLayout<Login>();
             Fill(cut, "Username/Email", "admin");
             Fill(cut, "Password", Pwd);
-            cut.Find("button.btn-success").Click();
+            cut.Find("main button.btn-success").Click();
             cut.WaitForAssertion(() => cut.Find("input[placeholder='Code']"), TimeSpan.FromSeconds(10));
 
             Fill(cut, "Code", MailedCode());
-            cut.Find("button.btn-success").Click();
+            cut.Find("main button.btn-success").Click();
 
             var nav = Services.GetRequiredService<NavigationManager>();
             cut.WaitForAssertion(() => Assert.EndsWith("/oraadmin", nav.Uri), TimeSpan.FromSeconds(10));
@@ -80,7 +80,7 @@ namespace ZENBENOR.Tests.Client
         {
             var cut = RenderInLayout<Login>();
             Fill(cut, "Username/Email", "admin");
-            cut.Find("button.btn-success").Click();
+            cut.Find("main button.btn-success").Click();
             cut.WaitForAssertion(() => Assert.Equal("Username/Email and/or Password required", Error(cut)));
         }
 
@@ -90,7 +90,7 @@ namespace ZENBENOR.Tests.Client
             var cut = RenderInLayout<Login>();
             Fill(cut, "Username/Email", "admin");
             Fill(cut, "Password", "Wrong#Password1");
-            cut.Find("button.btn-success").Click();
+            cut.Find("main button.btn-success").Click();
             cut.WaitForAssertion(() => Assert.Equal("Please try again", Error(cut)), TimeSpan.FromSeconds(15));
         }
 
@@ -106,12 +106,12 @@ namespace ZENBENOR.Tests.Client
 
             Fill(cut, "Password", "weakpass");
             Fill(cut, "Confirm Password", "weakpass");
-            cut.Find("button.btn-success").Click();
+            cut.Find("main button.btn-success").Click();
             cut.WaitForAssertion(() => Assert.Equal("Password does not meet the strength criteria", Error(cut)));
 
             Fill(cut, "Password", "New#Password2026");
             Fill(cut, "Confirm Password", "New#Password2026");
-            cut.Find("button.btn-success").Click();
+            cut.Find("main button.btn-success").Click();
             var nav = Services.GetRequiredService<NavigationManager>();
             cut.WaitForAssertion(() => Assert.EndsWith("/oraadmin", nav.Uri), TimeSpan.FromSeconds(10));
             Assert.Equal(LoginOutcome.Ok, (await ApiLogin("New#Password2026")).LoginOutcome);

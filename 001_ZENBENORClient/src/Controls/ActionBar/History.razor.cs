@@ -69,8 +69,8 @@ namespace ZENBENOR.Client.Controls.ActionBar
 
             try
             {
-                // reset the file viewer, which the modal holds only once it has been shown
-                this._fileViewer?.Reset();
+                // reset the file viewer
+                this._fileViewer.Reset();
 
                 // fetch
                 this.Histories = await this.ZENBENOR.API.ActionBar.GetHistoryAsync(this.BookingID);

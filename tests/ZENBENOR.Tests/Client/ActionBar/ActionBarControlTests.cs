@@ -38,7 +38,7 @@ namespace ZENBENOR.Tests.Client
             Assert.Equal(("07700900123", "Your van comes on Monday", CustomerID), (sms.ToNumber, sms.Message, sms.CustomerId.Value));
         }
 
-        private const string TaskList = ".modal-content:has(.taskListHeader)", EditTask = ".modal-content:has(.editTaskWrapper)";
+        private const string TaskList = ".modal.show .modal-content:has(.taskListHeader)", EditTask = ".modal.show .modal-content:has(.editTaskWrapper)";
 
         private void AddTask(string notes, TaskType type = TaskType.AddCar)
         {

@@ -20,7 +20,7 @@ namespace ZENBENOR.Tests.Client
                 x => x.QuerySelectorAll("td").Skip(2).Select(td => td.TextContent.Trim()).SequenceEqual(new[] { "Customer - Surname", "Sample", "Example" })));
         }
 
-        private const string EditContact = ".modal-content:has(.editModal)";
+        private const string EditContact = ".modal.show .modal-content:has(.editModal)";
 
         [Fact]
         public void AnAuthorisedContactIsAdded()
