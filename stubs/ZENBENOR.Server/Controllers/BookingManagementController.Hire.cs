@@ -171,7 +171,7 @@ public partial class BookingManagementController
     public ResponseBase EndHire([FromBody] APIReqEndHire req) =>
         SavedBooking(req.BookingID, b => (b.HireEndedDate, b.HireEndedById, b.HiredEndedOn) = (req.HireEndDate, Me.Id, DateTime.Now));
 
-    /// <summary>Asks for the vehicle booking's pre-delivery document, which becomes its pre-delivery document, and sets a task to send it.</summary>
+    /// <summary>Asks for the vehicle booking's pre-delivery document, which becomes its pre-delivery document once saved to its file (SaveEditableDoc), and sets a task to send it.</summary>
     [HttpPost("RequestPreDelivery")]
     public ResponseBase RequestPreDelivery([FromBody] APIReqRequestPreDelivery req)
     {
@@ -180,7 +180,6 @@ public partial class BookingManagementController
         var vb = Db.VehicleBookings.Find(req.VehicleBookingID);
         using (var vhm = new VehicleHireManager(Me.Id, Db, vb.BookingId.Value))
             if (!vhm.AddEditableDoc(EditableDocType.Pre_Start_Delivery, vb.Id)) { resp.SetError(); return resp; }
-        vb.PreDeliveryEditableDocId = Db.EditableDocs.Where(x => x.RelationId == vb.Id && x.DocTypeId == (int)EditableDocType.Pre_Start_Delivery).Max(x => x.Id);
         Db.TaskLists.Add(new TaskList { BookingId = vb.BookingId.Value, TaskTypeId = (int)TaskType.PreDelivery, Notes = "Pre-delivery document to send", DueDate = vb.StartDate, SetById = Me.Id, SetStamp = DateTime.Now });
         if (!Db.Save(Me.Id, vb.BookingId.Value)) { resp.SetError(); return resp; }
         return Done(resp);

@@ -34,10 +34,12 @@ public partial class BookingManagementController
         if (!SignedIn(resp)) return resp;
         var b = Db.Bookings.AsNoTracking().Include(x => x.Customer).Include(x => x.Vehicle).Include(x => x.Rate).Include(x => x.ClosureReason).Include(x => x.ClosureRequestReason)
             .Include(x => x.ClosedBy).Include(x => x.ClosureRequestedBy).Include(x => x.HandlerReviewRequestedBy).Include(x => x.HandlerReviewReviewedBy).Include(x => x.ReverseClosureBy)
+            .Include(x => x.ReverseCeaseBy).Include(x => x.HireCeasedBy).Include(x => x.HireEndedBy).Include(x => x.InsurnaceCheckCompletedBy)
             .FirstOrDefault(x => x.Id == req.BookingID);
         if (b == null) { resp.SetError("Not found"); return resp; }
         (b.ClosedBy, b.ClosureRequestedBy, b.HandlerReviewRequestedBy, b.HandlerReviewReviewedBy, b.ReverseClosureBy) =
             (Named(b.ClosedBy), Named(b.ClosureRequestedBy), Named(b.HandlerReviewRequestedBy), Named(b.HandlerReviewReviewedBy), Named(b.ReverseClosureBy));
+        (b.ReverseCeaseBy, b.HireCeasedBy, b.HireEndedBy, b.InsurnaceCheckCompletedBy) = (Named(b.ReverseCeaseBy), Named(b.HireCeasedBy), Named(b.HireEndedBy), Named(b.InsurnaceCheckCompletedBy));
         resp.Booking = b;
         resp.Rate = b.Rate;
         resp.Vehicles = Db.GetVehicleTypes();
@@ -82,6 +84,7 @@ public partial class BookingManagementController
         if (b.StatusId != n.StatusId) b.StatusChangedStamp = DateTime.Now;
         (b.VehicleId, b.StartDate, b.EndDate, b.StatusId, b.OnHoldReasonId, b.FileTypeId) = (n.VehicleId, n.StartDate, n.EndDate, n.StatusId, n.OnHoldReasonId, n.FileTypeId);
         (b.ApplySpecialRates, b.SpecialRatesAppliedById, b.SpecialRatesAppliedStamp, b.SpecialRatesAppliedNotes) = (n.ApplySpecialRates, n.SpecialRatesAppliedById, n.SpecialRatesAppliedStamp, n.SpecialRatesAppliedNotes);
+        (b.InsuranceChecksCompleted, b.InsuranceCheckCompletedStamp, b.InsurnaceCheckCompletedById) = (n.InsuranceChecksCompleted, n.InsuranceCheckCompletedStamp, n.InsurnaceCheckCompletedById);
         if (Db.Entry(b).Properties.Any(p => p.IsModified)) (b.EditedById, b.EditedStamp) = (Me.Id, DateTime.Now);
     });
 

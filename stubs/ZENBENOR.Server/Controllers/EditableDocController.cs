@@ -16,29 +16,35 @@ namespace ZENBENOR.Server.Controllers;
 [Route("api/editabledoc")]
 public class EditableDocController(ORADB db, Files files, IConfiguration config, IWebHostEnvironment env) : ApiBase(db)
 {
-    /// <summary>The opening line of each type of document, from its booking.</summary>
-    static string Opening(EditableDocType type, Booking b, string vehicle, string address) => type switch
+    /// <summary>The opening line of each type of document, from its booking and its vehicle booking.</summary>
+    static string Opening(EditableDocType type, Booking b, string vehicle, VehicleBooking vb) => type switch
     {
-        EditableDocType.Pre_Start_Delivery => $"{vehicle} will be delivered to {address} on {b.StartDate:dd/MM/yyyy}.",
+        EditableDocType.Pre_Start_Delivery => $"{vehicle} will be delivered to {vb.ToDeliveryAddressLine()} on {vb.StartDate:dd/MM/yyyy}.",
         EditableDocType.Pre_Collection or EditableDocType.Pre_Swap_Collection or EditableDocType.Collection or EditableDocType.SwapCollection
-            => $"{vehicle} will be collected from {address} on {b.EndDate:dd/MM/yyyy}.",
+            => $"{vehicle} will be collected from {vb.ToCollectionAddressLine()} on {vb.EndDate:dd/MM/yyyy}.",
         EditableDocType.RentalAgreement or EditableDocType.SubscriptionRentalAgreement
-            => $"{b.Customer.ToCustomersName()} of {address} hires {vehicle} from {b.StartDate:dd/MM/yyyy} on the terms below.",
+            => $"{b.Customer.ToCustomersName()} of {b.Customer.ToAddressLine()} hires {vehicle} from {vb.StartDate:dd/MM/yyyy} on the terms below.",
         _ => $"Please invoice the hire of {vehicle} from {b.StartDate:dd/MM/yyyy} to {b.EndDate:dd/MM/yyyy}."
     };
 
-    /// <summary>Writes the document's html from its booking and notes where it is kept.</summary>
+    /// <summary>
+    /// Writes the document's html from its booking and its active vehicle booking (the vehicle reserved or on hire,
+    /// its addresses and dates; a booking without one gives its own) and notes where it is kept.
+    /// </summary>
     void Make(EditableDoc doc)
     {
-        var b = Db.Bookings.Include(x => x.Customer).Include(x => x.Vehicle).First(x => x.Id == doc.BookingId);
+        var b = Db.Bookings.Include(x => x.Customer).First(x => x.Id == doc.BookingId);
+        var vb = Db.GetActiveVehicleBooking(b.Id) ?? new VehicleBooking { VehicleId = b.VehicleId, StartDate = b.StartDate, EndDate = b.EndDate,
+            DeliveryAddressLine1 = b.Customer.ToAddressLine(), CollecttionAddressLine1 = b.Customer.ToAddressLine() };
+        var v = Db.Vehicles.Find(vb.VehicleId);
         string E(string s) => WebUtility.HtmlEncode(s);
-        var vehicle = $"{b.Vehicle.VehicleMake} {b.Vehicle.VehicleModel} ({b.Vehicle.Vrn})";
+        var vehicle = $"{v.VehicleMake} {v.VehicleModel} ({v.Vrn})";
         var folder = Path.Combine(env.ContentRootPath, config["EditableDocs"]);
         Directory.CreateDirectory(folder);
         doc.LocalPath = Path.Combine(folder, $"{doc.Id}.html");
         doc.Attempts++;
         System.IO.File.WriteAllText(doc.LocalPath, $"<h1>{E(doc.DocType.DisplayValue)}</h1><p>Booking {b.Id}, {E(b.Customer.ToCustomersName())}</p>"
-            + $"<p>{E(Opening((EditableDocType)doc.DocTypeId, b, vehicle, b.Customer.ToAddressLine()))}</p><p></p>");
+            + $"<p>{E(Opening((EditableDocType)doc.DocTypeId, b, vehicle, vb))}</p><p></p>");
         Db.SaveChanges();
     }
 
@@ -75,6 +81,8 @@ public class EditableDocController(ORADB db, Files files, IConfiguration config,
         await blob.UploadAsync(doc.BookingId, await System.IO.File.ReadAllBytesAsync(doc.LocalPath), doc.DocType.DisplayValue + ".html");
         doc.FileId = files.Add(doc.BookingId, blob.LastUploadFileName, Me.Id).Id;
         doc.CompletedStamp = DateTime.Now;
+        // The vehicle booking a pre-delivery document was asked for takes it now that it has its file.
+        if (doc.DocTypeId == (int)EditableDocType.Pre_Start_Delivery && Db.VehicleBookings.FirstOrDefault(x => x.Id == doc.RelationId && x.BookingId == doc.BookingId) is VehicleBooking vb) vb.PreDeliveryEditableDocId = doc.Id;
         Db.SaveChanges();
         return Done(resp);
     }

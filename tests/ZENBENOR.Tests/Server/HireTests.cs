@@ -52,7 +52,8 @@ namespace ZENBENOR.Tests.Server
             var data = await Call<APIRespGetHireData>("api/bookingmanagement/GetHireData", new APIReqGetHireData { BookingID = 1 });
             Assert.Equal(new[] { vb.Id }, data.PreDeliveriesDone);
             Assert.Equal(111, data.VehicleBookings.Single().ReasonId);
-            Assert.NotNull(data.VehicleBookings.Single().PreDeliveryEditableDocId);
+            // Not its pre-delivery document until written (saved to its file).
+            Assert.Null(data.VehicleBookings.Single().PreDeliveryEditableDocId);
             Assert.Equal((int)HireType.InitialHire, (await Call<APIRespStartHire>("api/bookingmanagement/StartHire", new APIReqStartHire { VehicleBookingID = vb.Id })).Hire.HireTypeId);
 
             // Booking 2 reserves the vehicle after the hire: the extension check names it, and the extension takes the vehicle from it.

@@ -15,6 +15,7 @@ namespace ZENBENOR.Tests.Client.Controls
         {
             var docID = Server.Db(db =>
             {
+                db.VehicleBookings.Add(new VehicleBooking { BookingId = Server.BookingID, VehicleId = 6, ReasonId = 111, StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(7), DeliveryAddressLine1 = "2 Side Road", DeliveryAddressLinePostcode = "ZZ2 3BB", CreateById = 1, CreatedStamp = DateTime.Now });
                 var doc = db.EditableDocs.Add(new EditableDoc { BookingId = Server.BookingID, DocTypeId = (int)EditableDocType.Pre_Start_Delivery, RequestedById = 1, RequestedOn = DateTime.Now }).Entity;
                 db.SaveChanges();
                 return doc.Id;
@@ -33,7 +34,8 @@ namespace ZENBENOR.Tests.Client.Controls
             // The editor page in the frame shows the document and writes back what is typed.
             var page = await Server.Http.GetStringAsync(editor.Find("iframe").GetAttribute("src"));
             Assert.Contains("Ms Alex Sample", page);
-            Assert.Contains("will be delivered to 1 Example Court, Sampleton, ZZ1 1AA", page);
+            // The vehicle booked, to the booking's delivery address.
+            Assert.Contains("(LE23 WAV) will be delivered to 2 Side Road, ZZ2 3BB", page);
             await Server.Http.PutAsync(editor.Find("iframe").GetAttribute("src"), new StringContent("<p>Deliver to the side door.</p>"));
             await editor.Find(".modal-footer button").ClickAsync(new());
 

@@ -1,5 +1,6 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using ZENBENOR.Client.Controls.ActionBar;
@@ -14,8 +15,9 @@ using Auth = ZENBENOR.Client.API.Controllers.Auth;
 namespace ZENBENOR.Tests.Client.Panels
 {
     /// <summary>
-    /// Renders booking panels against the server on a database of its own, signed in as the
-    /// seeded staff login; the layout answers yes to every question and keeps the errors shown.
+    /// Renders booking panels against the server on a database, documents folder and blob
+    /// container of its own, signed in as the seeded staff login; the layout answers yes to every
+    /// question and keeps the errors shown.
     /// Customer 1 holds booking 1 (closure and handler review requested) and, opened later, booking 2.
     /// </summary>
     public abstract class PanelTestBase : BunitContext, ILayout
@@ -30,7 +32,7 @@ namespace ZENBENOR.Tests.Client.Panels
         protected PanelTestBase()
         {
             Services.AddSingleton(Zen);
-            _app = TestServer.OnDatabase(_db);
+            _app = TestServer.OnDatabase(_db).WithWebHostBuilder(b => b.UseSetting("EditableDocs", _db + ".docs").UseSetting("Blob:Container", "test" + Guid.NewGuid().ToString("N")));
             using var scope = _app.Services.CreateScope();
             var db = scope.ServiceProvider.GetRequiredService<ORADB>();
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", EmailAddress = "ann@example.com", MobileNumber = "07000 000001", AddressLine1 = "1 High St", Postcode = "M1 1AA" };
@@ -76,6 +78,7 @@ namespace ZENBENOR.Tests.Client.Panels
             base.Dispose(disposing);
             _app.Dispose();
             System.IO.File.Delete(_db);
+            if (Directory.Exists(_db + ".docs")) Directory.Delete(_db + ".docs", true);
         }
 
         #region ILayout

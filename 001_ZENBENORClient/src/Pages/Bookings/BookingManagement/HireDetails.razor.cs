@@ -706,7 +706,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             {
                 Hire h = await ZENBENOR.API.BookingManagement.StartHireAsync(Model.ActiveVehicleBooking!.Id);
                 // Success is read from Outcome, as with reservations.
-                if (ZENBENOR.API.BookingManagement.Outcome == APIResponse.Success) { Model.Hires.Add(h); success = true; }
+                if (ZENBENOR.API.BookingManagement.Outcome == APIResponse.Success) { Model.Hires.Add(h); Model.ActiveHire = h; success = true; }
             }
             catch (Exception ex)
             {
