@@ -1,6 +1,6 @@
 // Stands in for the online document editor in which staff edit a booking's editable documents:
 // it shows the html file made for an EditableDoc row as an editable page and writes each change
-// back to that file, which api/editabledoc/SaveEditableDoc then stores.
+// back to that file, one write after another in the order typed, which api/editabledoc/SaveEditableDoc then stores.
 using Microsoft.AspNetCore.Mvc;
 using ZENBENOR.Shared.Models;
 
@@ -13,7 +13,7 @@ public class DocEditorStandIn(ORADB db) : ControllerBase
 
     [HttpGet("{id:int}")]
     public IActionResult Edit(int id) => PathOf(id) is string path
-        ? Content("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><script>addEventListener('input', () => fetch(location.href, { method: 'PUT', body: document.body.innerHTML }));</script></head>"
+        ? Content("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><script>let put = () => fetch(location.href, { method: 'PUT', body: document.body.innerHTML }), last = Promise.resolve(); addEventListener('input', () => last = last.then(put, put));</script></head>"
             + $"<body contenteditable=\"true\">{System.IO.File.ReadAllText(path)}</body></html>", "text/html")
         : NotFound();
 
