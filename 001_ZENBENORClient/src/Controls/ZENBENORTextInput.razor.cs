@@ -371,6 +371,7 @@ public class ZENBENORTextInput : ZENBENORControlBase
             builder.AddAttribute(5, "class", "input-group-text");
             builder.OpenElement(6, "span");
             builder.AddAttribute(7, "class", IconClass);
+            builder.AddAttribute(10, "onclick", EventCallback.Factory.Create(this, SearchIconClicked));
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();

@@ -62,8 +62,8 @@ namespace ZENBENOR.Client.Controls
             get => _nonNullableValue;
             set
             {
-                //Leave if the value hasn't changed
-                if (_nonNullableValue == value) return;
+                //Leave if the value hasn't changed, showing it if nothing was shown yet
+                if (_nonNullableValue == value) { _value = value; return; }
 
                 //Else update the value and notify of a change
                 _nonNullableValue = value;

@@ -8,6 +8,7 @@ using ZENBENOR.Client.Shared;
 using ZENBENOR.Server;
 using ZENBENOR.Shared.Models;
 using ZENBENOR.Tests.Client.Controls;
+using ZENBENOR.Tests.Server;
 using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Tests.Client.Panels
@@ -70,6 +71,11 @@ namespace ZENBENOR.Tests.Client.Panels
         private static string[] Row(IRenderedComponent<MainLayout> cut, int i) =>
             cut.FindAll(".subPaymentsWrapper tbody tr")[i].Children.Select(x => x.TextContent).ToArray();
 
+        /// <summary>Clicks Take Payment, whose handler runs on while its questions wait for an answer.</summary>
+        private static Task TakePayment(IRenderedComponent<MainLayout> cut) => cut.InvokeAsync(() => { _ = cut.Find("[title='Take Payment']").ClickAsync(new()); });
+
+        private static Task Yes(IRenderedComponent<MainLayout> cut) => cut.InvokeAsync(() => cut.FindAll(".modal.show button").Single(x => x.TextContent == "Yes").ClickAsync(new()));
+
         [Fact]
         public async Task ADepositLoggedLowersTheOutstandingChargesAndItsRemovalRestoresThem()
         {
@@ -98,8 +104,8 @@ namespace ZENBENOR.Tests.Client.Panels
             Assert.Equal("£1150", Row(cut, 0)[1]);
 
             await cut.Find("[title='Edit Amount']").ClickAsync(new());
-            await cut.Find(".modal input").InputAsync(new ChangeEventArgs { Value = "999.5" });
-            await cut.FindAll(".modal button").Single(x => x.TextContent == "Save").ClickAsync(new());
+            await cut.Find(".modal.show input").InputAsync(new ChangeEventArgs { Value = "999.5" });
+            await cut.FindAll(".modal.show button").Single(x => x.TextContent == "Save").ClickAsync(new());
             cut.WaitForAssertion(() => Assert.Equal("£999.5", Row(cut, 0)[1]));
             Assert.Equal(999.5, Server.Db(db => db.SubscriptionPayments.Single().Amount));
         }
@@ -119,20 +125,47 @@ namespace ZENBENOR.Tests.Client.Panels
 
             async Task TakeOnLastCard()
             {
-                await cut.InvokeAsync(() => cut.Find("[title='Take Payment']").ClickAsync(new()));
-                cut.WaitForAssertion(() => Assert.Contains("The card ended in 4242.", cut.Find(".modal-body").TextContent));
-                await cut.InvokeAsync(() => cut.FindAll(".modal button").Single(x => x.TextContent == "Yes").ClickAsync(new()));
+                await TakePayment(cut);
+                cut.WaitForAssertion(() => Assert.Contains("The card ended in 4242.", cut.Find(".modal.show .modal-body").TextContent));
+                await Yes(cut);
             }
             await TakeOnLastCard();
-            cut.WaitForAssertion(() => Assert.Contains("Transaction has been rejected by the card issuer", cut.Find(".modal-body").TextContent));
+            cut.WaitForAssertion(() => Assert.Contains("Transaction has been rejected by the card issuer", cut.Find(".modal.show .modal-body").TextContent));
             Assert.Null(Server.Db(db => db.SubscriptionPayments.OrderBy(x => x.DueOn).Last().TakenStamp));
 
-            await cut.InvokeAsync(() => cut.Find(".modal button[aria-label='Close']").ClickAsync(new()));
+            await cut.InvokeAsync(() => cut.Find(".modal.show button[aria-label='Close']").ClickAsync(new()));
             gateway.Accept = true;
             await TakeOnLastCard();
             cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll(".subPaymentsWrapper tbody tr").Count));
             Assert.Equal(new[] { DateTime.Today.ToShortDateString(), "£1150", DateTime.Today.ToString("dd/MM/yyyy"), "4242" }, Row(cut, 1));
             Assert.Equal(DateTime.Today.AddMonths(1).ToShortDateString(), Row(cut, 2)[0]);
+        }
+
+        [Fact]
+        public async Task APaymentNotDueYetOpensTheCardFormOnceConfirmed()
+        {
+            Server.Db(db => { db.VehicleBookings.Single().StartDate = DateTime.Today.AddDays(5); return db.SaveChanges(); });
+            var cut = await Subs();
+            await TakePayment(cut);
+            cut.WaitForAssertion(() => Assert.Contains("The payment is not due yet", cut.Find(".modal.show .modal-body").TextContent));
+            await Yes(cut);
+            // At once, not at some later render.
+            cut.WaitForElement(".modal.show .cardPaymentForm", TimeSpan.FromSeconds(5));
+        }
+
+        [Fact]
+        public async Task ASentInvoiceIsViewed()
+        {
+            var cut = await Panel<Payments>(async m =>
+            {
+                var t = await API.BookingManagement.LogPaymentAsync(new MoneyTransaction { BookingId = Server.BookingID, Amount = 200, TransactionsForId = (int)TransactionFor.HireCharges, TransactionId = "SAGE-1" });
+                await API.BookingManagement.SendClientInvoiceAsync(t.Id);
+                await ActionBarTests.SaveDoc(Server, Server.Db(db => db.EditableDocs.Single().Id));
+                await m.LoadPayments();
+            });
+            await cut.Find("[title^='Sent on']").ClickAsync(new());
+            var link = cut.WaitForElement(".modal.show .invoiceViewWrapper iframe").GetAttribute("src");
+            Assert.Contains("Please invoice the hire", await new HttpClient().GetStringAsync(link));
         }
     }
 }

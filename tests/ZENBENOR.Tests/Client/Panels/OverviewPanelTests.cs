@@ -27,6 +27,14 @@ namespace ZENBENOR.Tests.Client.Panels
         }
     
         [Fact]
+        public async Task AStoredNoIsShownAsNo()
+        {
+            await SignIn();
+            var cut = Show<BookingOverview>(await Open(2));
+            Assert.Equal(new[] { false, true }, cut.FindAll(".zenbenorYesNoRadio input[type=radio]").Select(x => x.HasAttribute("checked")));
+        }
+
+        [Fact]
         public async Task AnApprovedClosureRequestClosesTheBooking()
         {
             await SignIn();

@@ -53,6 +53,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 }
 
                 Model.ChargesCalc = charges;
+                Model.Rate = charges.Rate;
             }
             catch (Exception ex)
             {

@@ -137,8 +137,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             // on them either, and the component defaults apply.
             AddDecimalInput(builder, 50, ZENBENORTextInput.InputStyle.NullableDecimal, Model.Requirements.WidthBetweenSeats, value => Model.Requirements.WidthBetweenSeats = value);
             AddIntInput(builder, 51, Model.Requirements.NoOfPassengers, value => Model.Requirements.NoOfPassengers = value);
-            AddDecimalInput(builder, 52, ZENBENORTextInput.InputStyle.NullableNumeric, Model.Requirements.LengthBehindRearSeats, value => Model.Requirements.LengthBehindRearSeats = value);
-            AddDecimalInput(builder, 53, ZENBENORTextInput.InputStyle.NullableNumeric, Model.Requirements.WidthBehindRearSeats, value => Model.Requirements.WidthBehindRearSeats = value);
+            AddDecimalInput(builder, 52, ZENBENORTextInput.InputStyle.NullableDecimal, Model.Requirements.LengthBehindRearSeats, value => Model.Requirements.LengthBehindRearSeats = value);
+            AddDecimalInput(builder, 53, ZENBENORTextInput.InputStyle.NullableDecimal, Model.Requirements.WidthBehindRearSeats, value => Model.Requirements.WidthBehindRearSeats = value);
             builder.CloseElement();
 
             builder.AddMarkupContent(54, "\n<hr b-3swzbwxzfn>\n");
@@ -251,8 +251,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 builder.AddAttribute(2, "TabIndex", 0);
                 builder.AddAttribute(3, "AriaLabel", ariaLabel);
             }
-            // style only sets the input type. The value always goes through the NullableDecimal
-            // pair, even when NullableNumeric is passed in.
+            // The value goes through the NullableDecimal pair, which the input binds only when
+            // style is NullableDecimal.
             builder.AddAttribute(4, "NullableDecimal", value);
             builder.AddAttribute(5, "NullableDecimalChanged", EventCallback.Factory.Create<decimal?>(this, setValue));
             builder.CloseComponent();

@@ -138,7 +138,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         /// card prompt falls through to the next option. The repeat-card paths charge directly and
         /// never open the modal or set _paymentProcess.
         /// </summary>
-        public async void TakeSubscriptionPayment(SubscriptionPayment payment)
+        public async Task TakeSubscriptionPayment(SubscriptionPayment payment)
         {
             // Compares dates only, so a payment due today counts as due and needs no confirmation.
             if (DateTime.Now.Date < payment.DueOn.Date)
