@@ -40,7 +40,7 @@ namespace ZENBENOR.Tests.Client
             Cut.WaitForElement(".editCustomerBody div:contains('Ms Alex Sample')");
         }
 
-        private const string EditContact = ".modal-content:has(.editModal)";
+        private const string EditContact = ".modal.show .modal-content:has(.editModal)";
 
         [Fact]
         public void AnAuthorisedContactIsAdded()
