@@ -38,13 +38,13 @@ namespace ZENBENOR.Tests.Client.Panels
             cut.WaitForElement(".questionLayout input[type='text']", Wait);
             await cut.InvokeAsync(() => cut.Find(".questionLayout input[type='text']").Input("RAY99901015BB9AA"));
             cut.Find(".questionLayout select").Change("1");
-            await cut.Find(".modal-footer .btn-success").ClickAsync(new());
+            await cut.WaitForElement(".modal.show .modal-footer .btn-success", Wait).ClickAsync(new());
             Assert.Contains("Email only", cut.Find("table").TextContent);
 
             cut.Find("table .editIcon").Click();
-            cut.Find(".modal-body .editIcon").Click();
+            cut.Find(".modal.show .modal-body .editIcon").Click();
             Form(cut, 3).Input("Rayner");
-            await cut.Find(".modal-footer .btn-success").ClickAsync(new());
+            await cut.WaitForElement(".modal.show .modal-footer .btn-success", Wait).ClickAsync(new());
             await Search(cut, "Rayner");
             cut.WaitForAssertion(() => Assert.Contains("Bob Rayner", cut.Find(".newDriverTable").TextContent), Wait);
             await cut.InvokeAsync(() => cut.Find("table .sendIcon").ClickAsync(new()));
