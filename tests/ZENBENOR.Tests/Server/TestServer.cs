@@ -10,8 +10,10 @@ namespace ZENBENOR.Tests.Server
     /// <summary>The server on a database file of its own, and the ways the tests reach it.</summary>
     public static class TestServer
     {
+        /// <summary>Its documents folder is the database file's name plus .docs; its blob container is its own too.</summary>
         public static WebApplicationFactory<Program> OnDatabase(string file) =>
-            new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + file));
+            new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:ORADB", "Data Source=" + file)
+                .UseSetting("EditableDocs", file + ".docs").UseSetting("Blob:Container", "test" + Guid.NewGuid().ToString("N")));
 
         /// <summary>Reads or changes the server's database in a scope of its own.</summary>
         public static T Db<T>(this WebApplicationFactory<Program> app, Func<ORADB, T> read)

@@ -25,11 +25,7 @@ namespace ZENBENOR.Tests.Client.Controls
 
         public ServerApp()
         {
-            App = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b
-                .UseSetting("Urls", "http://127.0.0.1:0")
-                .UseSetting("ConnectionStrings:ORADB", "Data Source=" + Path.Combine(_dir, "test.db"))
-                .UseSetting("EditableDocs", Path.Combine(_dir, "docs"))
-                .UseSetting("Blob:Container", "test" + Guid.NewGuid().ToString("N")));
+            App = TestServer.OnDatabase(Path.Combine(_dir, "test.db")).WithWebHostBuilder(b => b.UseSetting("Urls", "http://127.0.0.1:0"));
             App.UseKestrel();
             App.StartServer();
             Http = App.CreateClient();

@@ -1,6 +1,5 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using ZENBENOR.Client.Controls.ActionBar;
@@ -32,7 +31,7 @@ namespace ZENBENOR.Tests.Client.Panels
         protected PanelTestBase()
         {
             Services.AddSingleton(Zen);
-            _app = TestServer.OnDatabase(_db).WithWebHostBuilder(b => b.UseSetting("EditableDocs", _db + ".docs").UseSetting("Blob:Container", "test" + Guid.NewGuid().ToString("N")));
+            _app = TestServer.OnDatabase(_db);
             using var scope = _app.Services.CreateScope();
             var db = scope.ServiceProvider.GetRequiredService<ORADB>();
             var customer = new Customer { Forenames = "Ann", Surname = "Lee", EmailAddress = "ann@example.com", MobileNumber = "07000 000001", AddressLine1 = "1 High St", Postcode = "M1 1AA" };
