@@ -37,7 +37,8 @@ namespace ZENBENOR.Client.Controls
 
         /// <summary>
         /// A caller binds Value or NonNullableValue; an unbound NonNullableValue of 0 is not shown,
-        /// nor is a null Value: the browser would show the first option without it being picked.
+        /// nor is a null Value: it shows the empty option, else the browser would show the first
+        /// option without it being picked.
         /// </summary>
         private int? Selected => NonNullableValueChanged.HasDelegate ? NonNullableValue : Value;
 

@@ -33,8 +33,8 @@ namespace ZENBENOR.Tests.Client.Controls
         public void DropdownOffersABlankOptionOnlyWhenAskedAndItPicksNull()
         {
             var unpicked = Render<ZENBENORDropdown>(p => p.Add(x => x.Options, Directions()));
-            Assert.Empty(unpicked.FindAll("option[value='']"));
-            // Nothing is picked, so no option is shown as if it were.
+            // Nothing is picked, so the empty option is shown, and it cannot be picked.
+            Assert.True(unpicked.Find("option[value='']").HasAttribute("disabled"));
             Assert.Equal("", unpicked.Find("select").GetAttribute("value"));
 
             int? branch = 96;
