@@ -105,7 +105,7 @@ namespace ZENBENOR.Tests.Client.Panels
             var calendar = Render<VehicleCalendar>();
             calendar.WaitForElement("#mainDataLeft label.dataCell", Wait);
             calendar.Instance.CurrentMonth = new DateTime(Start.Year, Start.Month, 1);
-            Act(calendar, () => calendar.Find("[title='Refresh']").Click());
+            await calendar.InvokeAsync(() => calendar.Find("[title='Refresh']").ClickAsync(new()));
             string[] Vrns() => calendar.FindAll("#mainDataLeft label.dataCell").Select(x => x.TextContent).ToArray();
             calendar.WaitForAssertion(() => Assert.Contains("bookedPill", calendar.FindAll("#mainData .dataCell")[Array.IndexOf(Vrns(), "LE23 WAV") * calendar.Instance.DaysInCurrentMonth + Start.Day - 1].ClassName), Wait);
             Act(calendar, () => calendar.Find(".bookedPill[title='Ann Lee']").Click());
