@@ -37,10 +37,10 @@ namespace ZENBENOR.Client.Controls
 
         /// <summary>
         /// A caller binds Value or NonNullableValue; an unbound NonNullableValue of 0 is not shown,
-        /// nor is a null Value: it shows the empty option, else the browser would show the first
-        /// option without it being picked.
+        /// nor is a null Value or one that no option holds: it shows the empty option, else the
+        /// browser would show the first option without it being picked.
         /// </summary>
-        private int? Selected => NonNullableValueChanged.HasDelegate ? NonNullableValue : Value;
+        private int? Selected => (NonNullableValueChanged.HasDelegate ? NonNullableValue : Value) is int id && Options.Exists(o => o.Id == id) ? id : null;
 
         private async Task Pick(ChangeEventArgs e)
         {

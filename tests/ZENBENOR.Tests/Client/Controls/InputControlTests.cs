@@ -36,6 +36,12 @@ namespace ZENBENOR.Tests.Client.Controls
             // Nothing is picked, so the empty option is shown, and it cannot be picked.
             Assert.True(unpicked.Find("option[value='']").HasAttribute("disabled"));
             Assert.Equal("", unpicked.Find("select").GetAttribute("value"));
+            // A bound 0 that no option holds is nothing picked too.
+            int taskTypeId = 0;
+            var unheld = Render<ZENBENORDropdown>(p => p
+                .Add(x => x.Options, Directions())
+                .Bind(x => x.NonNullableValue, taskTypeId, value => taskTypeId = value));
+            Assert.Equal("", unheld.Find("select").GetAttribute("value"));
 
             int? branch = 96;
             var cut = Render<ZENBENORDropdown>(p => p
