@@ -130,7 +130,7 @@ namespace ZENBENOR.Shared
                 "[",
                 "]",
                 ":",
-                "; ",
+                ";",
                 " ",
                 "\"",
                 "'",
@@ -142,8 +142,6 @@ namespace ZENBENOR.Shared
                 "/",
                 ")"
             };
-            // Each char is tested on its own, so an entry in the list that is longer than one
-            // character can never match.
             foreach(char c in pwd.ToArray())
             {
                 if (Char.IsUpper(c))
@@ -289,8 +287,7 @@ namespace ZENBENOR.Shared
 
         /// <summary>
         /// Yields one comma-joined line per customer: email, forenames, surname, birthday as dd/MM,
-        /// then consent as Yes/No. Values are not quoted, so a comma inside a field shifts the
-        /// columns after it.
+        /// then consent as Yes/No. A value holding a comma, quote or line break is quoted.
         /// </summary>
         public static IEnumerable<string> ToMailChimpCSVRow(this IEnumerable<Customer> customers)
         {
@@ -302,7 +299,7 @@ namespace ZENBENOR.Shared
                     c.Surname ?? "",
                     c.Dob.ToMailChimpBirthdayFormat() ?? "",
                     c.MarketingConsent.ToYesNoString()
-                });
+                }.Select(Functions.CSVBuilder.Quote));
             }
         }
         public static string ToDeliveryAddressLine(this VehicleBooking vb)
@@ -520,9 +517,9 @@ namespace ZENBENOR.Shared
                 {
                     return new DateTime(DateTime.Now.AddDays(1).Year, DateTime.Now.AddDays(1).Month, (DateTime.Now.AddDays(1)).Day, 9, 30, 0);
                 }
-                else if (DateTime.Now.DayOfWeek == DayOfWeek.Saturday)
+                else if (DateTime.Now.DayOfWeek == DayOfWeek.Friday)
                 {
-                    return new DateTime(DateTime.Now.AddDays(2).Year, DateTime.Now.AddDays(2).Month, DateTime.Now.AddDays(2).Day, 9, 30, 0);
+                    return new DateTime(DateTime.Now.AddDays(3).Year, DateTime.Now.AddDays(3).Month, DateTime.Now.AddDays(3).Day, 9, 30, 0);
                 }
                 else
                 {
@@ -568,9 +565,9 @@ namespace ZENBENOR.Shared
                 {
                     return new DateTime(DateTime.Now.AddDays(1).Year, DateTime.Now.AddDays(1).Month, (DateTime.Now.AddDays(1)).Day, 9, 30, 0);
                 }
-                else if (DateTime.Now.DayOfWeek == DayOfWeek.Saturday)
+                else if (DateTime.Now.DayOfWeek == DayOfWeek.Friday)
                 {
-                    return new DateTime(DateTime.Now.AddDays(2).Year, DateTime.Now.AddDays(2).Month, DateTime.Now.AddDays(2).Day, 9, 30, 0);
+                    return new DateTime(DateTime.Now.AddDays(3).Year, DateTime.Now.AddDays(3).Month, DateTime.Now.AddDays(3).Day, 9, 30, 0);
                 }
                 else
                 {
@@ -612,9 +609,8 @@ namespace ZENBENOR.Shared
             var lastSuccessLog = logs.OrderBy(x => x.Stamp).LastOrDefault(x => x.Succesful == true);
             if (lastSuccessLog != null)
             {   
-                // Uses >= so failures with the same Stamp as the last success are included; a null
-                // Succesful here throws on .Value.
-                return logs.Where(x => (!x.Succesful.Value && x.Direction.DisplayValue == "Outbound") && x.Stamp >= lastSuccessLog.Stamp);
+                // Uses >= so failures with the same Stamp as the last success are included.
+                return logs.Where(x => (x.Succesful == false && x.Direction.DisplayValue == "Outbound") && x.Stamp >= lastSuccessLog.Stamp);
             }
             else
             {

@@ -49,7 +49,8 @@ public class OpayoStandIn(OpayoStandIn.Gateway gateway) : ControllerBase
     /// <summary>
     /// Takes a card identifier with the session key it was made under, or for a repeat the id of
     /// an earlier transaction that went through. The answer is declined (NotAuthed) unless Accept
-    /// is set, when a payment is Ok and an authentication Registered.
+    /// is set, when a payment is Ok and an authentication Registered, with the bank's authorisation
+    /// code, which may hold letters as an issuer's can.
     /// </summary>
     [HttpPost("transactions")]
     public IActionResult Transaction([FromBody] JObject body)
@@ -73,6 +74,7 @@ public class OpayoStandIn(OpayoStandIn.Gateway gateway) : ControllerBase
         {
             transactionId, transactionType = type, status, statusCode = gateway.Accept ? 0 : 2000,
             statusDetail = gateway.Accept ? "The Authorisation was Successful." : "The Authorisation was Declined by the bank.",
+            bankAuthorisationCode = gateway.Accept ? "T0412A" : null,
             avsCvcCheck = new { status = "AllMatched", address = "Matched", postalCode = "Matched", securityCode = "Matched" },
             paymentMethod = new { card = new { lastFourDigits = lastFour, cardIdentifier = id } },
             amount = new { totalAmount = (int)body["amount"], saleAmount = (int)body["amount"], surchargeAmount = 0 }, currency = "GBP"

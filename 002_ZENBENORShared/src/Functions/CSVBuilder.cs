@@ -34,11 +34,14 @@ namespace ZENBENOR.Shared.Functions
         /// <returns>This</returns>
         public CSVBuilder AddRow(params string[] data)
         {
-            // Values are joined as given, with no quoting, so a value holding a comma or newline
-            // adds extra columns or rows.
-            output.AppendLine(String.Join(',', data));
+            output.AppendLine(String.Join(',', data.Select(Quote)));
             return this; 
         }
+
+        /// <summary>
+        /// A value holding a comma, quote or line break is put in quotes, its quotes doubled.
+        /// </summary>
+        public static string Quote(string value) => value != null && value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? $"\"{value.Replace("\"", "\"\"")}\"" : value;
 
         /// <summary>
         /// Overload to add multiple rows from a list

@@ -48,7 +48,7 @@ namespace ZENBENOR.Tests.Shared
             var customers = new List<Customer>
             {
                 new Customer { EmailAddress = "ann@example.com", Forenames = "Ann", Surname = "Lee", Dob = new DateTime(1980, 3, 7), MarketingConsent = true },
-                new Customer { Forenames = "Bob", Surname = "Ray", MarketingConsent = false }
+                new Customer { Forenames = "Bob", Surname = "Ray, Jr", MarketingConsent = false }
             };
 
             byte[] csv = new CSVBuilder()
@@ -56,7 +56,15 @@ namespace ZENBENOR.Tests.Shared
                 .AddRows(Ext.ToMailChimpCSVRow(customers))
                 .Build();
 
-            Assert.Equal("Email,FirstName,LastName,Birthday,Consent\nann@example.com,Ann,Lee,07/03,Yes\n,Bob,Ray,,No\n", Encoding.UTF8.GetString(csv));
+            Assert.Equal("Email,FirstName,LastName,Birthday,Consent\nann@example.com,Ann,Lee,07/03,Yes\n,Bob,\"Ray, Jr\",,No\n", Encoding.UTF8.GetString(csv));
+        }
+
+        [Fact]
+        public void AddRowQuotesAValueHoldingACommaQuoteOrLineBreak()
+        {
+            byte[] csv = new CSVBuilder().AddRow("1 High St, Leeds", "The \"Van\"", "Line 1\nLine 2", "Plain").Build();
+
+            Assert.Equal("\"1 High St, Leeds\",\"The \"\"Van\"\"\",\"Line 1\nLine 2\",Plain" + Environment.NewLine, Encoding.UTF8.GetString(csv));
         }
     }
 }

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Xunit;
+using ZENBENOR.Shared;
 using ZENBENOR.Shared.Functions;
 using ZENBENOR.Shared.Models;
 using static ZENBENOR.Tests.Shared.TestDb;
@@ -90,6 +91,16 @@ namespace ZENBENOR.Tests.Shared
 
             Assert.Equal(latest.Id, db.GetActiveVehicleBooking(1).Id);
             Assert.Equal(reservation.Id, db.GetActiveVehicleBooking(2).Id);
+        }
+
+        [Fact]
+        public void GetLatestFailedLogsSkipsALogWithNoOutcome()
+        {
+            var outbound = new OptionValue { DisplayValue = "Outbound" };
+            var failed = new CallLog { Stamp = Day.AddHours(2), Succesful = false, Direction = outbound };
+            var logs = new List<CallLog> { new CallLog { Stamp = Day, Succesful = true, Direction = outbound }, new CallLog { Stamp = Day.AddHours(1), Direction = outbound }, failed };
+
+            Assert.Equal(new[] { failed }, logs.GetLatestFailedLogs());
         }
 
         [Fact]

@@ -27,6 +27,8 @@ namespace ZENBENOR.Tests.Shared
             using (var manager = new SubscriptionManager(1, db))
             {
                 Assert.True(manager.AddNextMonthsPayment(1));
+                // After a short month the payment goes back to the first payment's day.
+                Assert.Equal(new DateTime(2027, 3, 31), manager.GetNextPaymentDate(new DateTime(2027, 2, 28), 31));
             }
 
             var next = db.SubscriptionPayments.OrderBy(x => x.Id).Last();

@@ -29,17 +29,17 @@ namespace ZENBENOR.Shared.Opayo.Models
         [JsonProperty("additionalDeclineDetail")]
         internal AdditionalDeclineDetail AdditionalDeclineDetail { get; set; }
         /// <summary>
-        /// These fields are ints, so a value that is not numeric or is out of Int32 range makes
-        /// deserialization fail.
+        /// An int, so a value that is not numeric or is out of Int32 range makes deserialization
+        /// fail. The bank's codes are strings: they can hold letters and leading zeros.
         /// </summary>
         [JsonProperty("retrievalReference")]
         public int RetrievalReference { get; set; }
         [JsonProperty("settlementReferenceText")]
         public string SettlementReferenceText { get; set; }
         [JsonProperty("bankResponseCode")]
-        public int BankResponseCode { get; set; }
+        public string BankResponseCode { get; set; }
         [JsonProperty("bankAuthorisationCode")]
-        public int BankAuthorisationCode { get; set; }
+        public string BankAuthorisationCode { get; set; }
         [JsonProperty("avsCvcCheck")]
         internal AvsCvcCheck AvsCvcCheck { get; set; }
         [JsonProperty("paymentMethod")]
