@@ -120,7 +120,7 @@ namespace ZENBENOR.Shared.Functions
         {
             if (!_disposedValue)
             {
-                if (disposing)
+                if (disposing && _db.Database.CurrentTransaction != null)
                 {
                     if (_lastRunSuccess)
                     {

@@ -202,7 +202,8 @@ namespace ZENBENOR.Shared.Functions
 
         /// <summary>
         /// Only the reason changes, from reservation to hire. Dates, group and buffer bookings stay
-        /// as they were reserved. The create job is queued only after the save succeeds.
+        /// as they were reserved. The create job is queued only after the save succeeds, and only
+        /// when the booking has a case.
         /// </summary>
         public bool ConvertReservationToBooking(int vehicleBookingID)
         {
@@ -215,7 +216,7 @@ namespace ZENBENOR.Shared.Functions
                 vb.ReasonId = (int)Enums.VehicleBookingReason.Hire;
                 _db.VehicleBookings.Attach(vb).State = EntityState.Modified;
                 _result = _db.Save(_loginID, _bookingID);
-                if (_result)
+                if (_result && _updateProclaim)
                 {
                     _result = AddToWorkQueue(Enums.WQJobType.ProclaimCreateVehicleBooking, vb.Id);
                 }
@@ -809,9 +810,9 @@ namespace ZENBENOR.Shared.Functions
                 booking.HireCeasedOn = null;
                 _db.Bookings.Attach(booking).State = EntityState.Modified;
                 _result = _db.Save(_loginID, _bookingID);
-                if (_updateProclaim)
+                if (_result && _updateProclaim)
                 {
-                    if (!AddToWorkQueue(Enums.WQJobType.ProclaimReverseCeaseDate, booking.Id)) { return _result; }
+                    _result = AddToWorkQueue(Enums.WQJobType.ProclaimReverseCeaseDate, booking.Id);
                 }
             }
             catch (Exception ex)

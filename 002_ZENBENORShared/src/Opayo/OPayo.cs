@@ -348,6 +348,7 @@ namespace ZENBENOR.Shared.Opayo
             errors = new List<string>();
             LastTransactionID = null;
             LastTranstionFourDigits = null;
+            Errors = new APIRespError();
 
             try
             {
@@ -464,6 +465,7 @@ namespace ZENBENOR.Shared.Opayo
             errors = new List<string>();
             LastTransactionID = null;
             LastTranstionFourDigits = null;
+            Errors = new APIRespError();
 
             try
             {
