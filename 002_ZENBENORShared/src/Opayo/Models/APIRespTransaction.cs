@@ -96,7 +96,7 @@ namespace ZENBENOR.Shared.Opayo.Models
         [JsonProperty("lastFourDigits")]
         public string LastFourDigits { get; set; }
         [JsonProperty("expiry")]
-        public DateTime? Expiry { get; set; }
+        public string Expiry { get; set; }
         [JsonProperty("cardIdentifier")]
         public string? CardIdentifier { get; set; }
         [JsonProperty("reusable")]
