@@ -3,6 +3,7 @@ using Bunit;
 using Microsoft.AspNetCore.Components.Web;
 using Xunit;
 using ZENBENOR.Client.Pages.Bookings.BookingManagement;
+using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Tests.Client.Panels
 {
@@ -58,6 +59,35 @@ namespace ZENBENOR.Tests.Client.Panels
             Assert.True(reopened.Booking.ClientConfirmedTheirLicence);
             Assert.Contains("/licencecheck/", Db(db => db.Emails.Single(x => x.BookingId == 2).EmailBody));
             Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public async Task AnEditFailingValidationKeepsTheFormAndALicenceWithNoInsurabilityAnswerIsAnsweredAndSaved()
+        {
+            await SignIn();
+            Db(db =>
+            {
+                db.Drivers.Add(new Driver { BookingId = 2, Title = "Mr", Forenames = "Bob", Surname = "Ray", AddressLine1 = "2 Low Rd", Postcode = "LS1 1AA", Active = true, CreatedById = 1, CreatedStamp = DateTime.Now,
+                    LicData = new LicDatum { BookingId = 2, Forenames = "BOB", Surname = "RAY", Stamp = DateTime.Now, ExpiryDate = DateTime.Today.AddYears(5) } });
+                return db.SaveChanges();
+            });
+            var model = await Open(2);
+            await model.LoadDrivers();
+            var cut = Show<Drivers>(model);
+
+            // No relationship or licence number is stored, so the edit fails validation.
+            cut.Find("table .editIcon").Click();
+            await cut.Find(".modal.show [aria-label='Select to save driver']").ClickAsync(new());
+            Assert.Contains("- Relationship", Errors.Single());
+            Assert.Equal("Edit Driver", cut.Find(".modal.show .modal-title").TextContent);
+            Assert.Equal("Bob", cut.Find(".modal.show input[aria-label='Addtional driver forenames']").GetAttribute("value"));
+            await cut.Find(".modal.show [aria-label='Select to cancel new driver']").ClickAsync(new());
+
+            await cut.Find("table .licenceCard").ClickAsync(new());
+            cut.FindAll(".modal.show .zenbenorYesNoRadio").Last().QuerySelector("input[type='radio']").Click();
+            await cut.Find(".modal.show [aria-label='Select to save']").ClickAsync(new());
+            Assert.Empty(cut.FindAll(".modal.show"));
+            Assert.True(Db(db => db.Drivers.Single().InsuranceCriteriaPassed));
         }
     }
 }

@@ -1,5 +1,6 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using ZENBENOR.Client.Pages.Bookings;
@@ -98,6 +99,18 @@ namespace ZENBENOR.Tests.Client.Panels
         }
 
         [Fact]
+        public async Task EnterOnAFullDepositRowRequestsNoInvoice()
+        {
+            var cut = await Panel<Payments>(async m =>
+            {
+                await API.BookingManagement.LogPaymentAsync(new MoneyTransaction { BookingId = Server.BookingID, Amount = 500, TransactionsForId = (int)TransactionFor.FullDeposit, TransactionId = "SAGE-1" });
+                await m.LoadPayments();
+            });
+            await cut.FindAll("tr").Single(r => r.QuerySelector(".removeIcon") != null).KeyUpAsync(new KeyboardEventArgs { Code = "Enter" });
+            Assert.False(Server.Db(db => db.MoneyTransactions.Single().InvoiceRequested));
+        }
+
+        [Fact]
         public async Task ASubscriptionPaymentsAmountIsEdited()
         {
             var cut = await Subs();
@@ -146,6 +159,14 @@ namespace ZENBENOR.Tests.Client.Panels
         {
             Server.Db(db => { db.VehicleBookings.Single().StartDate = DateTime.Today.AddDays(5); return db.SaveChanges(); });
             var cut = await Subs();
+            // The next month is scheduled too, and neither has been taken, so there is no last card.
+            Server.Db(db =>
+            {
+                var p = db.SubscriptionPayments.Single();
+                db.SubscriptionPayments.Add(new SubscriptionPayment { BookingId = p.BookingId, SubscriptionId = p.SubscriptionId, DueOn = p.DueOn.AddMonths(1), Amount = p.Amount });
+                return db.SaveChanges();
+            });
+            await cut.InvokeAsync(() => _model.LoadSubscriptions(true));
             await TakePayment(cut);
             cut.WaitForAssertion(() => Assert.Contains("The payment is not due yet", cut.Find(".modal.show .modal-body").TextContent));
             await Yes(cut);

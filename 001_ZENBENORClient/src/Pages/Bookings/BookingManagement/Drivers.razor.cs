@@ -347,9 +347,11 @@ public class Drivers : Base
         finally
         {
             ZENBENOR.Base.CloseLoadingSpinner();
-            // Runs on every path, including after a failed validation, so the draft, stage and
-            // mode return to their defaults.
-            ResetAddNewDriver();
+            // Skipped only when a failed validation has reopened the modal, so the draft, stage
+            // and mode stay for the user to complete; every other path returns them to their
+            // defaults.
+            if (!ShowAddNewDriverModal)
+                ResetAddNewDriver();
         }
     }
 
@@ -669,7 +671,7 @@ public class Drivers : Base
                 builder.CloseElement();
 
                 builder.OpenElement(37, "td");
-                if (driver.LicenceDataId.HasValue)
+                if (driver.LicDataId.HasValue)
                 {
                     builder.OpenElement(38, "span");
                     builder.AddAttribute(39, "class", "fal fa-id-card faLink licenceCard");
@@ -942,6 +944,9 @@ public class Drivers : Base
             builder.CloseElement();
 
             builder.AddMarkupContent(206, "<hr>\r\n<h2 style=\"padding-top: 3vh;\">Insurance questions</h2>");
+            // The answer Save needs before it sends anything and closes the modal.
+            builder.AddMarkupContent(207, "<div class=\"handlerInstruction\">Handler, does the driver pass the insurance criteria?</div>");
+            RenderYesNoRadio(builder, 208, DriverInfo.InsuranceCriteriaPassed, value => DriverInfo.InsuranceCriteriaPassed = value);
         }
 
         builder.CloseElement();

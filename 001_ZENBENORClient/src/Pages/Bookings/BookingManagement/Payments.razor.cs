@@ -673,8 +673,9 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                     builder.OpenElement(83, "tr");
                     builder.AddAttribute(84, "tabindex", "0");
                     // Keyboard activation views the invoice once one has been requested and
-                    // requests one otherwise, matching the icon shown in the invoice column.
-                    builder.AddAttribute(85, "onkeyup", EventCallback.Factory.Create<KeyboardEventArgs>(this, e => m.InvoiceRequested ? ViewInvoiceKeyboardInput(e, m.Id) : RequestInvoiceKeyboardInput(e, m.Id)));
+                    // requests one otherwise, matching the icon shown in the invoice column; a
+                    // full-deposit row, which shows no invoice action, does neither.
+                    builder.AddAttribute(85, "onkeyup", EventCallback.Factory.Create<KeyboardEventArgs>(this, e => m.TransactionsForId == (int)TransactionFor.FullDeposit ? Task.CompletedTask : m.InvoiceRequested ? ViewInvoiceKeyboardInput(e, m.Id) : RequestInvoiceKeyboardInput(e, m.Id)));
 
                     builder.OpenElement(87, "td");
                     // When a hire is linked, its VehicleBooking and Vehicle must be loaded for the

@@ -134,9 +134,9 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 
         /// <summary>
         /// Offers these steps in order: a not-yet-due confirmation, the last taken payment's card
-        /// (only with two or more rows), the deposit card, then the manual card form. Declining a
-        /// card prompt falls through to the next option. The repeat-card paths charge directly and
-        /// never open the modal or set _paymentProcess.
+        /// (only with two or more rows, one of them taken), the deposit card, then the manual card
+        /// form. Declining a card prompt falls through to the next option. The repeat-card paths
+        /// charge directly and never open the modal or set _paymentProcess.
         /// </summary>
         public async Task TakeSubscriptionPayment(SubscriptionPayment payment)
         {
@@ -152,11 +152,11 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             }
 
             //attempt to use the last card if existing payment
-            if (Model.SubscriptionPayments.Count >= 2)
+            if (Model.SubscriptionPayments.Count >= 2 && Model.SubscriptionPayments.Any(x => x.TakenStamp.HasValue))
             {
                 // Picks the most recently taken payment and reuses its transaction. Having two or
-                // more rows does not guarantee that one is taken; if none has a TakenStamp, Last
-                // throws before any prompt is shown.
+                // more rows does not guarantee that one is taken, so with none taken this step is
+                // skipped and the next option is offered.
                 MoneyTransaction lastTransaction = Model.SubscriptionPayments.Where(x => x.TakenStamp.HasValue).OrderBy(x => x.TakenStamp!.Value).Last().MoneyTransaction!;
                 if (Convert.ToBoolean(await ZENBENOR.ShowYesNoModal($"Do you want to process this payment on the last payments card? The card ended in {lastTransaction.Last4Digits}.")))
                 {
