@@ -91,7 +91,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                     ZENBENOR.Base.ShowErrorMessage("Please provide the cloure notes");
                     return;
                 }
-                if (SelectedClosureReason == null) {
+                if (SelectedClosureReason is null or 0) {
                     ZENBENOR.Base.ShowErrorMessage("Please provide the closure reason");
                     return;
                 }

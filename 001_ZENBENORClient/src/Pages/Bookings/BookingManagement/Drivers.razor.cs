@@ -438,6 +438,7 @@ public class Drivers : Base
         {
             // On failure the previous list and stage are left unchanged.
             Ext.Log(ex);
+            ZENBENOR.Base.ShowErrorMessage();
             return;
         }
         finally
@@ -546,7 +547,7 @@ public class Drivers : Base
 
     /// <summary>
     /// The modal is opened before the load, so it first shows whatever history is held. On failure
-    /// it stays open with that list.
+    /// it stays open with that list and the error is shown.
     /// </summary>
     private async Task ShowLicenceHistory()
     {
@@ -560,6 +561,7 @@ public class Drivers : Base
         catch (Exception ex)
         {
             Ext.Log(ex);
+            ZENBENOR.Base.ShowErrorMessage();
             return;
         }
         finally

@@ -48,12 +48,12 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 // Rows that meet the most requirements come first. Ties are ordered by the numeric
                 // value of IsSuitable, lowest first.
                 VehicleSearchData = data.OrderByDescending(x => x.Rating.RequirementsGot).ThenBy(x => (int)x.IsSuitable).ToList();
+                ShowVehicleSearchModal = true;
             }
             catch (Exception ex) { Ext.Log(ex); ZENBENOR.Base.ShowErrorMessage(); }
             finally
             {
                 ZENBENOR.Base.CloseLoadingSpinner();
-                ShowVehicleSearchModal = true;
             }
         }
 
@@ -802,8 +802,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         ZENBENORFileViewer? _fileViwer;
 
         /// <summary>
-        /// The file is loaded before the modal opens. On failure the error is only logged and the
-        /// viewer stays closed.
+        /// The file is loaded before the modal opens. On failure the error is logged and shown, and
+        /// the viewer stays closed.
         /// </summary>
         async Task DisplayDocViewer(int fileID, string docName)
         {
@@ -817,6 +817,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             catch (Exception ex)
             {
                 Ext.Log(ex);
+                ZENBENOR.Base.ShowErrorMessage();
             }
             finally
             {

@@ -450,6 +450,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             catch (Exception ex)
             {
                 Ext.Log(ex);
+                ShowErrorMessage();
             }
             finally
             {

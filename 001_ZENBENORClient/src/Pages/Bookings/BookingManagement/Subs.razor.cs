@@ -926,6 +926,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 content.AddMarkupContent(176, "<label>Does the customer verbally consent to these terms and conditions</label>");
                 content.CloseElement();
                 content.OpenComponent<ZENBENORCheckbox>(177);
+                content.AddAttribute(190, "Value", TermsAndConditions);
+                content.AddAttribute(191, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => TermsAndConditions = value));
                 content.CloseComponent();
                 content.AddMarkupContent(178, "<label>Does the customer verbally consent to these terms and conditions</label>");
             }));
