@@ -347,9 +347,11 @@ public class Drivers : Base
         finally
         {
             ZENBENOR.Base.CloseLoadingSpinner();
-            // Runs on every path, including after a failed validation, so the draft, stage and
-            // mode return to their defaults.
-            ResetAddNewDriver();
+            // Skipped only when a failed validation has reopened the modal, so the draft, stage
+            // and mode stay for the user to complete; every other path returns them to their
+            // defaults.
+            if (!ShowAddNewDriverModal)
+                ResetAddNewDriver();
         }
     }
 
@@ -436,6 +438,7 @@ public class Drivers : Base
         {
             // On failure the previous list and stage are left unchanged.
             Ext.Log(ex);
+            ZENBENOR.Base.ShowErrorMessage();
             return;
         }
         finally
@@ -544,7 +547,7 @@ public class Drivers : Base
 
     /// <summary>
     /// The modal is opened before the load, so it first shows whatever history is held. On failure
-    /// it stays open with that list.
+    /// it stays open with that list and the error is shown.
     /// </summary>
     private async Task ShowLicenceHistory()
     {
@@ -558,6 +561,7 @@ public class Drivers : Base
         catch (Exception ex)
         {
             Ext.Log(ex);
+            ZENBENOR.Base.ShowErrorMessage();
             return;
         }
         finally
@@ -669,7 +673,7 @@ public class Drivers : Base
                 builder.CloseElement();
 
                 builder.OpenElement(37, "td");
-                if (driver.LicenceDataId.HasValue)
+                if (driver.LicDataId.HasValue)
                 {
                     builder.OpenElement(38, "span");
                     builder.AddAttribute(39, "class", "fal fa-id-card faLink licenceCard");
@@ -942,6 +946,9 @@ public class Drivers : Base
             builder.CloseElement();
 
             builder.AddMarkupContent(206, "<hr>\r\n<h2 style=\"padding-top: 3vh;\">Insurance questions</h2>");
+            // The answer Save needs before it sends anything and closes the modal.
+            builder.AddMarkupContent(207, "<div class=\"handlerInstruction\">Handler, does the driver pass the insurance criteria?</div>");
+            RenderYesNoRadio(builder, 208, DriverInfo.InsuranceCriteriaPassed, value => DriverInfo.InsuranceCriteriaPassed = value);
         }
 
         builder.CloseElement();
