@@ -137,5 +137,13 @@ namespace ZENBENOR.Tests.Client
             cut.WaitForAssertion(() => Assert.EndsWith("/oraadmin", nav.Uri), TimeSpan.FromSeconds(10));
             Assert.Equal(LoginOutcome.Ok, (await ApiLogin("New#Password2026")).LoginOutcome);
         }
+
+        [Fact]
+        public async Task SetAuthTokenKeepsTheToken()
+        {
+            var api = new ZENBENOR.Client.API.Controllers.Auth(_http, Services.GetRequiredService<AuthStateProvider>(), null, Services.GetRequiredService<NavigationManager>());
+            await api.SetAuthToken("a-session");
+            Assert.Equal("a-session", JSInterop.Invocations["localStorage.setItem"].First().Arguments[1]);
+        }
     }
 }

@@ -195,7 +195,7 @@ public class CBase
 	public async Task SetAuthToken(string token)
 	{
 		_authToken = token;
-		await _auth.SetTokenAsync(null, default(DateTime));
+		await _auth.SetTokenAsync(token, default(DateTime));
 		// Only an empty token navigates, and it does so without a forced reload.
 		if (string.IsNullOrEmpty(_authToken))
 		{
