@@ -14,7 +14,7 @@ namespace ZENBENOR.Client.Controls.Selrora
         [Parameter] public bool ShowCustomerDetails { get; set; } = false;
         [Parameter] public EventCallback<bool> ShowCustomerDetailsChanged { get; set; }
         [CascadingParameter] public int BookingID { get; set; }
-        public EventCallback<Customer> ClientDetailsUpdated { get; set; }
+        [Parameter] public EventCallback<Customer> ClientDetailsUpdated { get; set; }
         private bool EditingForm { get; set; } = false;
 
         private Customer Customer { get; set; } = new Customer();

@@ -199,7 +199,7 @@ namespace ZENBENOR.Client.Controls.Selrora
                     // If cached customer is not null, check db fetched customer isnt same as cached, plak the initial one in
                     if (_cachedCustomer != null)
                     {
-                        if (_cachedCustomer.Id == Booking.Customer.Id)
+                        if (_cachedCustomer.Id == Booking.Customer?.Id)
                             Booking.Customer = _cachedCustomer;
                         else
                             _cachedCustomer = null;

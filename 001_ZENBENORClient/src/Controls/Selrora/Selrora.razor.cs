@@ -139,6 +139,11 @@ namespace ZENBENOR.Client.Controls.Selrora
             await _authContacts.LoadAuthContacts();
             ShowAuthContacts = true;   
         }
+        private async Task DisplayAuthContactsKeyboardInput(KeyboardEventArgs e)
+        {
+            if (e.Code == "Enter" || e.Code == "Space")
+                await DisplayAuthContacts();
+        }
 
         /// <summary>
         /// Sequence numbers must stay fixed per source position and increase. The diff matches
@@ -165,6 +170,7 @@ namespace ZENBENOR.Client.Controls.Selrora
             builder.AddAttribute(8, "role", "button");
             builder.AddAttribute(9, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DisplayAuthContacts));
             builder.AddAttribute(10, CssScope);
+            builder.AddAttribute(70, "onkeyup", EventCallback.Factory.Create<KeyboardEventArgs>(this, DisplayAuthContactsKeyboardInput));
             builder.CloseElement();
             builder.AddMarkupContent(11, "\r\n    ");
 

@@ -1,5 +1,6 @@
 using Bunit;
 using Xunit;
+using ZENBENOR.Client.Controls.Selrora;
 using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Tests.Client
@@ -40,12 +41,27 @@ namespace ZENBENOR.Tests.Client
             Cut.WaitForElement(".editCustomerBody div:contains('Ms Alex Sample')");
         }
 
+        [Fact]
+        public void ASavedCustomerIsPassedToTheParent()
+        {
+            Customer updated = null;
+            var details = Render<EditCustomerDetails>(p => p
+                .AddCascadingValue(Server.BookingID)
+                .Add(x => x.ShowCustomerDetails, true)
+                .Add(x => x.ClientDetailsUpdated, c => updated = c));
+            details.InvokeAsync(details.Instance.Load).Wait();
+            details.Find(".btn-primary").Click();
+            details.FindAll(".editCustomerBody input")[3].Input("Example");
+            details.Find(".editCustomerMainWrapper .btn-success").Click();
+            details.WaitForAssertion(() => Assert.Equal("Example", updated?.Surname));
+        }
+
         private const string EditContact = ".modal.show .modal-content:has(.editModal)";
 
         [Fact]
         public void AnAuthorisedContactIsAdded()
         {
-            Open("Authorised Contacts");
+            Cut.Find("[title='Authorised Contacts']").KeyUp(Key.Enter);
             In("Authorised Contacts", ".btn-success").Click();
             void Fill(string placeholder, string value) => Cut.WaitForElement($"{EditContact} input[placeholder='{placeholder}']").Input(value);
             Fill("Joe", "Sam");
