@@ -61,7 +61,7 @@ namespace ZENBENOR.Client.Controls
 		private async Task FilesSelected(InputFileChangeEventArgs e)
 		{
 			// With no files this returns before the splash is shown, so nothing needs resetting.
-			int fileCount = e.GetMultipleFiles().Count;
+			int fileCount = e.FileCount;
 			if (fileCount == 0) return;
 
 			ShowUploadingSplash = true;

@@ -34,5 +34,20 @@ namespace ZENBENOR.Tests.Client.Controls
             Assert.Equal("text/html", shown.Content.Headers.ContentType.MediaType);
             Assert.Equal(html, await shown.Content.ReadAsByteArrayAsync());
         }
+
+        [Fact]
+        public void ElevenFilesPickedAtOnceAreAllUploaded()
+        {
+            var uploads = new List<ZENBENORUploader.ModelZENBENORUpload>();
+            var cut = RenderInLayout(b =>
+            {
+                b.OpenComponent<ZENBENORUploader>(0);
+                b.AddAttribute(1, "BookingID", Server.BookingID);
+                b.AddAttribute(2, "UploadComplete", EventCallback.Factory.Create<ZENBENORUploader.ModelZENBENORUpload>(this, uploads.Add));
+                b.CloseComponent();
+            });
+            cut.FindComponent<InputFile>().UploadFiles(Enumerable.Range(1, 11).Select(i => InputFileContent.CreateFromText("note", $"note{i}.txt")).ToArray());
+            cut.WaitForState(() => uploads.Count == 11);
+        }
     }
 }
