@@ -494,18 +494,19 @@ public class ZENBENORDateRangePicker : ComponentBase
                 }
             case "pagedown":
                 {
-                    PreviousMonth();
+                    NextMonth();
                     break;
                 }
             case "pageup":
                 {
-                    NextMonth();
+                    PreviousMonth();
                     break;
                 }
             case "enter":
             case " ":
                 {
-                    PickDate(dt.Date);
+                    // The first and last days keep the browser's key handling, whose click picks.
+                    if (dt != lst[0] && dt != lst[^1]) PickDate(dt.Date);
                     break;
                 }
             case "escape":
@@ -530,6 +531,8 @@ public class ZENBENORDateRangePicker : ComponentBase
         //Inputs
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "zenbenorDatePickerInputWrapper");
+        // Focus on either date input shows the picker again after Escape or ClosePicker hid it.
+        builder.AddAttribute(95, "onfocusin", EventCallback.Factory.Create<FocusEventArgs>(this, () => ShowPicker = true));
         //
         builder.OpenElement(2, "div");
         builder.AddAttribute(3, "class", "toFromLabel");
@@ -635,12 +638,13 @@ public class ZENBENORDateRangePicker : ComponentBase
         foreach (var dt in MonthOneDates)
         {
             builder.OpenElement(66, "button");
-            builder.AddAttribute(67, "aria-describedby", Ext.ToAriaLabel(dt.Date));
+            builder.AddAttribute(67, "aria-label", Ext.ToAriaLabel(dt.Date));
             builder.AddAttribute(68, "class", DateClasses(dt) + " " + (dt.ShowAsSelected(FromDate, ToDate) ? "zenbenorDatePickerHover" : ""));
             builder.AddAttribute(69, "id", dt.UID);
-            // Default browser handling is blocked for every key, including Tab and the arrow keys.
-            // Focus therefore moves only through the setFocus calls in OnKeyDown.
-            builder.AddEventPreventDefaultAttribute(70, "onkeydown", true);
+            // Default browser handling is blocked for every key, including Tab and the arrow keys,
+            // except on the first day of month one and the last of month two, so that Shift+Tab
+            // and Tab there leave the grid. Focus otherwise moves only through OnKeyDown's setFocus.
+            builder.AddEventPreventDefaultAttribute(70, "onkeydown", dt != MonthOneDates[0]);
             builder.AddAttribute(71, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => PickDate(dt.Date)));
             builder.AddAttribute(72, "onmouseover", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs e) => OnDateHover(e, dt.Date)));
             builder.AddAttribute(73, "role", "button");
@@ -661,10 +665,10 @@ public class ZENBENORDateRangePicker : ComponentBase
         foreach (var dt in MonthTwoDates)
         {
             builder.OpenElement(84, "button");
-            builder.AddAttribute(85, "aria-describedby", Ext.ToAriaLabel(dt.Date));
+            builder.AddAttribute(85, "aria-label", Ext.ToAriaLabel(dt.Date));
             builder.AddAttribute(86, "class", DateClasses(dt) + " " + (dt.ShowAsSelected(FromDate, ToDate) ? "zenbenorDatePickerHover" : ""));
             builder.AddAttribute(87, "id", dt.UID);
-            builder.AddEventPreventDefaultAttribute(88, "onkeydown", true);
+            builder.AddEventPreventDefaultAttribute(88, "onkeydown", dt != MonthTwoDates[^1]);
             builder.AddAttribute(89, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => PickDate(dt.Date)));
             builder.AddAttribute(90, "onmouseover", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs e) => OnDateHover(e, dt.Date)));
             builder.AddAttribute(91, "role", "button");

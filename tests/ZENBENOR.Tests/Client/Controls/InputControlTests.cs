@@ -134,6 +134,22 @@ namespace ZENBENOR.Tests.Client.Controls
         }
 
         [Fact]
+        public void DateRangePickerLetsTabLeaveAtItsEndsAndShowsAgainAfterEscape()
+        {
+            var cut = Render<ZENBENORDateRangePicker>();
+            var days = cut.FindAll("button");
+            // The browser moves on from Shift+Tab on the first day and Tab on the last.
+            Assert.False(days[0].HasAttribute("blazor:onkeydown:preventdefault"));
+            Assert.True(days[1].HasAttribute("blazor:onkeydown:preventdefault"));
+            Assert.False(days[^1].HasAttribute("blazor:onkeydown:preventdefault"));
+
+            days[10].KeyDown(Key.Escape);
+            Assert.Contains("display: none", cut.Find("#zenbenorDatePicker").GetAttribute("style"));
+            cut.Find("input[aria-label='Start Date']").FocusIn();
+            Assert.Contains("display: grid", cut.Find("#zenbenorDatePicker").GetAttribute("style"));
+        }
+
+        [Fact]
         public void MailingListAddsAndRemovesAnAddress()
         {
             var list = new List<string> { "ops@example.com" };
