@@ -253,7 +253,7 @@ namespace ZENBENOR.Client.Controls
         {
             if (branchID == null)
             {
-                return "#454545";
+                return "linear-gradient(#454545, #454545);";
             }
             
             // Returns a CSS background-image value that is placed as-is in the pill's style

@@ -393,9 +393,11 @@ public class ZENBENORTextInput : ZENBENORControlBase
     public void OnInputChanged(ChangeEventArgs e)
     {
         // e.Value must be a string; any other payload type throws on this cast.
+        // A changed value raises HandleInput in the setter, so only an unchanged one raises it here.
+        bool unchanged = Value == (string)e.Value;
         Value = (string)e.Value;
 
-        if (HandleInput.HasDelegate)
+        if (unchanged && HandleInput.HasDelegate)
         {
             HandleInput.InvokeAsync(Value);
         }
