@@ -31,7 +31,6 @@ namespace ZENBENOR.Client.Pages
         protected override async Task OnInitializedAsync()
         {
             await ZENBENOR.Base.Init();
-            ZENBENOR.Nav.NavigateTo("www.rentals.example");
         }
         private async Task Login()
         {
@@ -54,7 +53,7 @@ namespace ZENBENOR.Client.Pages
                     var random = new Random();
                     // Next's upper bound is exclusive, so the pause is a whole 2 to 8 seconds
                     // before the message shows.
-                    Thread.Sleep(new TimeSpan(0, 0, random.Next(2, 9)));
+                    await Task.Delay(new TimeSpan(0, 0, random.Next(2, 9)));
                     return;
                 }
 

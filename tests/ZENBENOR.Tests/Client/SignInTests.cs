@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Text.RegularExpressions;
 using Bunit;
 using Microsoft.AspNetCore.Components;
@@ -56,6 +57,19 @@ namespace ZENBENOR.Tests.Client
 
         private static string Error(IRenderedComponent<MainLayout> cut) => cut.Find(".errorMessage").TextContent.Trim();
 
+        /// <summary>Asks the renderer for a turn while waiting holds, for at most 15 s, and gives the longest it took to answer.</summary>
+        internal static async Task<TimeSpan> SlowestAnswer<T>(IRenderedComponent<T> cut, Func<bool> waiting) where T : IComponent
+        {
+            var slowest = TimeSpan.Zero;
+            for (var all = Stopwatch.StartNew(); waiting() && all.Elapsed < TimeSpan.FromSeconds(15); await Task.Delay(100))
+            {
+                var one = Stopwatch.StartNew();
+                await cut.InvokeAsync(() => { });
+                if (one.Elapsed > slowest) slowest = one.Elapsed;
+            }
+            return slowest;
+        }
+
         [Fact]
         public void LoginAsksForTheMailedCodeThenKeepsTheSessionAndGoesToTheBookings()
         {
@@ -105,13 +119,15 @@ namespace ZENBENOR.Tests.Client
             cut.WaitForAssertion(() => Assert.Equal("Username/Email and/or Password required", Error(cut)));
         }
 
+        /// <summary>The page keeps answering through the 2 to 8 s pause before the message.</summary>
         [Fact]
-        public void AWrongPasswordAsksToTryAgain()
+        public async Task AWrongPasswordAsksToTryAgain()
         {
             var cut = RenderInLayout<Login>();
             Fill(cut, "Username/Email", "admin");
             Fill(cut, "Password", "Wrong#Password1");
             cut.Find("main button.btn-success").Click();
+            Assert.True(await SlowestAnswer(cut, () => Error(cut) == "") < TimeSpan.FromSeconds(1.5));
             cut.WaitForAssertion(() => Assert.Equal("Please try again", Error(cut)), TimeSpan.FromSeconds(15));
         }
 

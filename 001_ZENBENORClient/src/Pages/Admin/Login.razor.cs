@@ -15,7 +15,7 @@ namespace ZENBENOR.Client.Pages.Admin {
     /// <summary>
     /// Admin sign-in page. An emailed code may be requested before a session is issued.
     /// </summary>
-    [Authorize]
+    [AllowAnonymous]
     [Route("/admin")]
     [Route("/")]
     public class Login : ComponentBase {
@@ -76,7 +76,7 @@ namespace ZENBENOR.Client.Pages.Admin {
                     Random random = new Random();
                     // The upper bound of Next is exclusive, so 9 gives at most 8 seconds.
                     TimeSpan ts = new TimeSpan(0, 0, random.Next(2, 9));
-                    Thread.Sleep((int) ts.TotalMilliseconds);
+                    await Task.Delay(ts);
                 }
             } catch (Exception ex) {
                 Ext.Log(ex);

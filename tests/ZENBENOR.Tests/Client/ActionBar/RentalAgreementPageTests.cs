@@ -38,6 +38,8 @@ namespace ZENBENOR.Tests.Client
         public async Task TheCustomerSignsInAndConsentsAndAWrongPostcodeIsRefused()
         {
             await SendAgreement();
+            var nav = Services.GetRequiredService<NavigationManager>();
+            var opened = nav.Uri;
             // Signed out, the layout starts without a login.
             var login = Render<ClientLayout>(p => p.Add(x => x.Body, Page<RentalAgreementLogin>()));
             login.WaitForState(() => Services.GetRequiredService<ZENBENOR.Client.Functions.ZENBENOR>().API != null);
@@ -45,10 +47,12 @@ namespace ZENBENOR.Tests.Client
             login.Find("input[type=date]").Change("1980-05-01");
             login.Find("input[placeholder='Postcode']").Input("ZZ9 9ZZ");
             login.Find("button.btn-success").Click();
+            // The page stays where it was opened and keeps answering through the pause before the message.
+            Assert.True(await SignInTests.SlowestAnswer(login, () => login.FindAll("p:contains('We could not find')").Count == 0) < TimeSpan.FromSeconds(1.5));
             login.WaitForElement("p:contains('We could not find a rental agreement for these details')");
+            Assert.Equal(opened, nav.Uri);
             login.Find("input[placeholder='Postcode']").Input("zz1 1aa");
             login.Find("button.btn-success").Click();
-            var nav = Services.GetRequiredService<NavigationManager>();
             login.WaitForAssertion(() => Assert.EndsWith("/RentalAgreementDoc", nav.Uri));
             var session = (string)JSInterop.Invocations["localStorage.setItem"].First().Arguments[1];
 
