@@ -88,6 +88,7 @@ public class ClientLayout : LayoutComponentBase, ILayout
       await API.Init( Client, Nav, Auth );
 
       ZENBENOR.Init( Nav, API, JS );
+      _initialized = true;
     }
     catch ( Exception ex )
     {
@@ -97,7 +98,6 @@ public class ClientLayout : LayoutComponentBase, ILayout
     finally
     {
       StateHasChanged();
-      _initialized = true;
       IsLoading = false;
     }
   }

@@ -81,6 +81,8 @@ namespace ZENBENOR.Client.Pages.Admin {
                 Vehicles = vehicleResult.Vehicles;
             } catch (Exception ex) {
                 Ext.Log(ex);
+                // No other page was shown, so the index goes back to the page still shown.
+                CurrentIndex--;
                 ZENBENOR.Base.ShowErrorMessage();
             } finally {
                 // Runs on success and on failure, so the spinner is always closed.
@@ -105,6 +107,8 @@ namespace ZENBENOR.Client.Pages.Admin {
                 Vehicles = vehicleResult.Vehicles;
             } catch (Exception ex) {
                 Ext.Log(ex);
+                // No other page was shown, so the index goes back to the page still shown.
+                CurrentIndex++;
                 ZENBENOR.Base.ShowErrorMessage();
             } finally {
                 ZENBENOR.CloseLoadingSpinner();

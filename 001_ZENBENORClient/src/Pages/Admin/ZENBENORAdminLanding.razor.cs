@@ -71,11 +71,12 @@ namespace ZENBENOR.Client.Pages.Admin
                 // null.
                 if (Bookings is null) Bookings = new List<Booking>();
 
-                // The counters use only the rows returned for the current page (at most
-                // RecordsPerPages), and they are computed only here.
-                BookingsToday = Bookings.Where(x => x.CreatedStamp.Date == DateTime.Now.Date).Count();
-                BookingsThisWeek = Bookings.Where(x => x.CreatedStamp.Date >= Ext.StartOfWeek().Date && x.CreatedStamp.Date <= Ext.EndOfWeek().Date).Count();
-                BookingsThisMonth = Bookings.Where(x => x.CreatedStamp.Date >= Ext.BOMonth().Date && x.CreatedStamp.Date <= Ext.EOMonth().Date).Count();
+                // The counters count every booking, asked for as one page of them all, not only
+                // the rows of the current page. A booking pushed later adds one to each.
+                var counted = (await ZENBENOR.API.Landing.GetLandingPageAsync(0, TotalRecords))?.Bookings ?? Bookings;
+                BookingsToday = counted.Where(x => x.CreatedStamp.Date == DateTime.Now.Date).Count();
+                BookingsThisWeek = counted.Where(x => x.CreatedStamp.Date >= Ext.StartOfWeek().Date && x.CreatedStamp.Date <= Ext.EndOfWeek().Date).Count();
+                BookingsThisMonth = counted.Where(x => x.CreatedStamp.Date >= Ext.BOMonth().Date && x.CreatedStamp.Date <= Ext.EOMonth().Date).Count();
 
                 _hub = new HubConnectionBuilder().WithUrl(ZENBENOR.Nav.ToAbsoluteUri("/bookingHub")).Build();
 
@@ -84,15 +85,28 @@ namespace ZENBENOR.Client.Pages.Admin
                 _hub.On<int>("NewBooking", async bookingRef =>
                 {
                     ZENBENOR.DisplayLoadingSpinner();
+                    // The booking was made just now, so it counts for today, this week and this month.
+                    BookingsToday++;
+                    BookingsThisWeek++;
+                    BookingsThisMonth++;
+                    try
+                    {
+                        await ZENBENOR.JS.InvokeVoidAsync("sendNotification", "ZENBENOR - New Booking", bookingRef.ToString());
 
-                    await ZENBENOR.JS.InvokeVoidAsync("sendNotification", "ZENBENOR - New Booking", bookingRef.ToString());
-
-                    var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPages);
-                    Bookings = getBookingsResult.Bookings;
-                    TotalRecords = getBookingsResult.TotalRecords;
-
-                    ZENBENOR.CloseLoadingSpinner();
-                    StateHasChanged();
+                        var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPages);
+                        Bookings = getBookingsResult.Bookings ?? new List<Booking>();
+                        TotalRecords = getBookingsResult.TotalRecords;
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.Log();
+                        ZENBENOR.Base.ShowErrorMessage();
+                    }
+                    finally
+                    {
+                        ZENBENOR.CloseLoadingSpinner();
+                        StateHasChanged();
+                    }
                 });
 
                 // Handlers are attached before StartAsync so events raised right after connecting
@@ -112,10 +126,11 @@ namespace ZENBENOR.Client.Pages.Admin
 
         /// <summary>
         /// Disposing the hub stops NewBooking callbacks from reaching a component that is no longer
-        /// rendered.
+        /// rendered. The close that disposing causes is not restarted.
         /// </summary>
         public void Dispose()
         {
+            if (_hub != null) _hub.Closed -= _hub_Closed;
             _hub?.DisposeAsync();
         }
 
@@ -137,7 +152,14 @@ namespace ZENBENOR.Client.Pages.Admin
         /// </summary>
         private async Task _hub_Closed(Exception arg)
         {
-            await _hub.StartAsync();
+            try
+            {
+                await _hub.StartAsync();
+            }
+            catch (Exception ex)
+            {
+                ex.Log();
+            }
 
             if (_hub.State != HubConnectionState.Connected)
             {
@@ -157,12 +179,14 @@ namespace ZENBENOR.Client.Pages.Admin
             try
             {
                 var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPages);
-                Bookings = getBookingsResult.Bookings;
+                Bookings = getBookingsResult.Bookings ?? new List<Booking>();
                 TotalRecords = getBookingsResult.TotalRecords;
             }
             catch (Exception ex)
             {
                 ex.Log();
+                // No other page was shown, so the index goes back to the page still shown.
+                CurrentIndex--;
                 ZENBENOR.Base.ShowErrorMessage();
             }
             finally
@@ -181,12 +205,14 @@ namespace ZENBENOR.Client.Pages.Admin
             try
             {
                 var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPages);
-                Bookings = getBookingsResult.Bookings;
+                Bookings = getBookingsResult.Bookings ?? new List<Booking>();
                 TotalRecords = getBookingsResult.TotalRecords;
             }
             catch (Exception ex)
             {
                 ex.Log();
+                // No other page was shown, so the index goes back to the page still shown.
+                CurrentIndex++;
                 ZENBENOR.Base.ShowErrorMessage();
             }
             finally
