@@ -293,9 +293,9 @@ namespace ZENBENOR.Client.Shared
                 // and YesNoModalPicked then cancels only the newest wait.
                 using (_yesNoModalCanceToken = new CancellationTokenSource())
                 {
-                    // Waits with no timeout until YesNoModalPicked cancels this token. The
-                    // resulting TaskCanceledException is the normal way out of the wait, so it is
-                    // swallowed below.
+                    // Waits with no timeout until YesNoModalPicked, or the modal's close control,
+                    // cancels this token. The resulting TaskCanceledException is the normal way
+                    // out of the wait, so it is swallowed below.
                     await Task.Delay(-1, _yesNoModalCanceToken.Token);
                 }
             }
@@ -442,7 +442,8 @@ namespace ZENBENOR.Client.Shared
                 builder.AddAttribute(17, "HeaderText", YesNoModalHeader);
                 builder.AddAttribute(18, "HeaderTextChanged", EventCallback.Factory.Create<string>(this, value => { YesNoModalHeader = value; }));
                 builder.AddAttribute(19, "ShowModal", DisplayYesNoModal);
-                builder.AddAttribute(20, "ShowModalChanged", EventCallback.Factory.Create<bool>(this, value => { DisplayYesNoModal = value; }));
+                // Closed by its own close control, the question is answered with null.
+                builder.AddAttribute(20, "ShowModalChanged", EventCallback.Factory.Create<bool>(this, value => { DisplayYesNoModal = value; if (!value) { YesNoModalAnswer = null; ShowFade = false; _yesNoModalCanceToken.Cancel(); } }));
                 // The question text is inserted as raw HTML without encoding, so callers may pass
                 // markup, and any plain text has to be encoded by the caller.
                 builder.AddAttribute(21, "ModalContent", (RenderFragment)(content => content.AddContent(0, (MarkupString)YesNoModalText)));

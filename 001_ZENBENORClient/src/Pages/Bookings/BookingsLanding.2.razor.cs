@@ -268,10 +268,10 @@ public partial class BookingsLanding
             ZENBENOR.Base.CloseLoadingSpinner();
             if (success)
             {
-                Model.Booking.ClosureReasonId = SelectedClosureReason;
+                Model.Booking.ClosureRequestReasonId = SelectedClosureReason;
                 // First throws if the selected id is not in ClosureReasons, so the selected reason
                 // must come from that list.
-                Model.Booking.ClosureReason = ClosureReasons.First(x => x.Id == SelectedClosureReason);
+                Model.Booking.ClosureRequestReason = ClosureReasons.First(x => x.Id == SelectedClosureReason);
                 Model.Booking.ClosureRequestedBy = ZENBENOR.API.Login;
                 Model.Booking.ClosureRequestedById = ZENBENOR.API.Login.Id;
                 Model.Booking.ClosureRequestNotes = ClosureRequestNotes;
@@ -317,7 +317,7 @@ public partial class BookingsLanding
             Bookings = await ZENBENOR.API.BookingManagement.GetBookingsByFilter(selected);
             // With a search term or user set, this replaces the view with search results; with
             // neither, it returns at once.
-            SearchBookings();
+            await SearchBookings();
             // The sort is reset because the freshly loaded list is in server order.
             currentSortSelection = SortByEnum.None;
             TabCounts = await ZENBENOR.API.BookingManagement.GetTabCountsAsync();

@@ -92,7 +92,10 @@ namespace ZENBENOR.Client.Pages.Bookings
             return direction.isOneOf(
             SortByEnum.CreatedByAsc,
             SortByEnum.UpdatedByAsc,
-            SortByEnum.CeaseDateAsc);
+            SortByEnum.CeaseDateAsc,
+            SortByEnum.TaskSetOnAsc,
+            SortByEnum.TaskDueOnAsc,
+            SortByEnum.LeadCatAsc);
         }
 
         private void ResetEnquiryLog()

@@ -278,17 +278,20 @@ public partial class BookingsLanding : IDisposable
             _alertsTimer.Stop();
             _alertsTimer.Elapsed -= _alertsTimer_Elapsed;
             _alertsTimer.Dispose();
+            _alertsTimer = null;
         }
         if (_autoSave != null)
         {
             _autoSave.Stop();
             _autoSave.Elapsed -= _autoSave_Elapsed;
             _autoSave.Dispose();
+            _autoSave = null;
         }
         if (_hub != null)
         {
             _hub.DisposeAsync();
         }
+        Models.ForEach(x => x.Dispose());
     }
 
     private Task _hub_Reconnecting(Exception? arg)
@@ -454,8 +457,8 @@ public partial class BookingsLanding : IDisposable
             APIRespLockBooking lockOutcome = await ZENBENOR.API.BookingManagement.LockBookingAsync(bookingID);
 
 
-            // Only Error and AlreadyLocked are handled. Any other outcome, and an AlreadyLocked
-            // prompt answered with neither yes nor no, falls through and opens the booking.
+            // Only Error and AlreadyLocked are handled. Any other outcome falls through and opens
+            // the booking; an AlreadyLocked prompt opens it only when answered yes.
             switch (lockOutcome.LockOutcome)
             {
                 /// Error, something went wrong locking the booking
@@ -473,7 +476,7 @@ public partial class BookingsLanding : IDisposable
                         await ZENBENOR.API.BookingManagement.LockBookingAsync(bookingID);
                         ZENBENOR.Base.ShowMessageBox(lockOutcome.LockedBy.DisplayName + " will be kicked out!");
                     }
-                    else if (outcome == false)
+                    else
                     {
                         /// Take no action
                         return;

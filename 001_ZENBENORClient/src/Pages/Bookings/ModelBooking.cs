@@ -205,6 +205,7 @@ namespace ZENBENOR.Client.Pages.Bookings
                 _checkTimer.Stop();
                 _checkTimer.Elapsed -= _checkTimer_Elapsed;
                 _checkTimer.Dispose();
+                _checkTimer = null;
             }
         }
 
@@ -279,7 +280,7 @@ namespace ZENBENOR.Client.Pages.Bookings
                 {
                     if (CheckTimerNeeded() == true)
                     {
-                        _checkTimer.Start();
+                        _checkTimer?.Start();
                     }
                 }
             }
@@ -490,7 +491,7 @@ namespace ZENBENOR.Client.Pages.Bookings
 
                 if (this.Hires.Any())
                 {
-                    this.ActiveHire = response.Hires.OrderBy(x => x.StartDate).Last();
+                    this.ActiveHire = this.Hires.Last();
                 }
 
                 PreDeliveiresDone = response.PreDeliveriesDone;

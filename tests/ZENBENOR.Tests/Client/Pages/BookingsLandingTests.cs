@@ -162,6 +162,11 @@ namespace ZENBENOR.Tests.Client.Pages
                 Assert.Equal("Search Results", cut.Find(".landingBody h2").TextContent);
                 Assert.Equal(new[] { id.ToString() }, cut.FindAll(".bookingsTable tbody tr").Select(r => r.Children[0].TextContent));
             }
+
+            // A tab picked while the term stands shows its search's results too.
+            await Click(cut, ".landingMenu li", "All");
+            Assert.Equal("Search Results", cut.Find(".landingBody h2").TextContent);
+            Assert.Equal(new[] { id.ToString() }, cut.FindAll(".bookingsTable tbody tr").Select(r => r.Children[0].TextContent));
         }
 
         /// <summary>Another staff login takes the booking, as the page does when it kicks its holder out.</summary>
@@ -206,10 +211,15 @@ namespace ZENBENOR.Tests.Client.Pages
 
             var cut = RenderPage();
             await Click(cut, ".landingMenu li", "All");
-            var opening = cut.Find(".bookingsTable tbody tr").ClickAsync(new());
-            cut.WaitForAssertion(() => Assert.Contains("The booking is locked by Other Staff", cut.Markup), Wait);
-            await Click(cut, "button", "No");
-            await opening;
+            // Answered No, or closed with no answer, the prompt leaves the booking shut.
+            foreach (var (button, text) in new[] { ("button", "No"), (".modal.show button.close", "") })
+            {
+                var opening = cut.Find(".bookingsTable tbody tr").ClickAsync(new());
+                cut.WaitForAssertion(() => Assert.Contains("The booking is locked by Other Staff", cut.Find(".modal.show .modal-body").TextContent), Wait);
+                await Click(cut, button, text);
+                await opening.WaitAsync(Wait);
+                Assert.Equal(new[] { "Bookings" }, cut.FindAll(".bookingTab").Select(x => x.TextContent.Trim()));
+            }
             Assert.Equal(new[] { 2 }, Db(db => db.BookingLocks.Select(x => x.LockedById).ToArray()));
         }
 
@@ -256,6 +266,40 @@ namespace ZENBENOR.Tests.Client.Pages
             cut.WaitForAssertion(() => Assert.Contains("You were kicked out of the booking by Other Staff", cut.Markup), Wait);
             Assert.Equal(new[] { "Bookings", kept + " Ann Kept" }, cut.FindAll(".bookingTab").Select(x => x.TextContent.Trim()));
             Assert.Equal(kept, cut.FindComponent<BookingOverview>().Instance.Model.Booking.Id);
+        }
+
+        /// <summary>The booking's one hire is cancelled elsewhere, then its hire details are reloaded.</summary>
+        [Fact]
+        public async Task HireDetailsReloadedAfterTheHireIsCancelledShowNoError()
+        {
+            var id = NewBooking("Hired");
+            Db(db => { db.Hires.Add(new Hire { BookingId = id, CreatedById = 1, CreatedStamp = DateTime.Now, StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(7), StatusId = (int)HireStatus.Hired, HireTypeId = (int)HireType.InitialHire,
+                VehicleBooking = new VehicleBooking { BookingId = id, VehicleId = 5, ReasonId = (int)VehicleBookingReason.Hire, StartDate = DateTime.Today, CreatedStamp = DateTime.Now } }); return db.SaveChanges(); });
+            var cut = RenderPage();
+            await Click(cut, ".landingMenu li", "All");
+            await Click(cut, ".bookingsTable tbody tr", id.ToString());
+            await Click(cut, ".bookingMenu span", "Hire Details");
+            Db(db => { db.Hires.Single().Cancelled = true; return db.SaveChanges(); });
+            await cut.InvokeAsync(() => cut.FindComponent<HireDetails>().Instance.Model.LoadHireDetails(true));
+            Assert.DoesNotContain("Oops, something went wrong!", cut.Markup);
+        }
+
+        /// <summary>The page is left while its alerts are asked for: their answer comes to a page gone, and nothing throws.</summary>
+        [Fact]
+        public async Task LeavingThePageWhileItsAlertsAreAskedForThrowsNothing()
+        {
+            NewBooking("Alerted");
+            var cut = RenderPage();
+            var page = cut.FindComponent<BookingsLanding>().Instance;
+            // What an async handler throws after its awaits goes to the renderer's dispatcher.
+            var thrown = new List<object>();
+            typeof(Microsoft.AspNetCore.Components.Dispatcher).GetEvent("UnhandledException", BindingFlags.NonPublic | BindingFlags.Instance).AddMethod.Invoke(Renderer.Dispatcher, new object[] { (UnhandledExceptionEventHandler)((_, e) => thrown.Add(e.ExceptionObject)) });
+            await cut.InvokeAsync(() => { typeof(BookingsLanding).GetMethod("_alertsTimer_Elapsed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { null, null }); cut.Render(p => p.Add(x => x.Body, b => { })); });
+            Assert.True(SpinWait.SpinUntil(() => (bool)typeof(BookingsLanding).GetProperty("OutstandingIntialContacts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page), Wait));
+            // The answer's handler ends, then what it threw, if anything, runs on the renderer.
+            await cut.InvokeAsync(() => { });
+            await cut.InvokeAsync(() => { });
+            Assert.Empty(thrown);
         }
 
         [Fact]
