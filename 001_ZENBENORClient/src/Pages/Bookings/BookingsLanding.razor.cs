@@ -289,6 +289,8 @@ public partial class BookingsLanding : IDisposable
         }
         if (_hub != null)
         {
+            // The close that disposing causes is not restarted.
+            _hub.Closed -= _hub_Closed;
             _hub.DisposeAsync();
         }
         Models.ForEach(x => x.Dispose());
@@ -310,7 +312,14 @@ public partial class BookingsLanding : IDisposable
     {
         // One restart is attempted after the connection closes. If it is not connected afterwards,
         // the user is asked to refresh.
-        await _hub.StartAsync();
+        try
+        {
+            await _hub.StartAsync();
+        }
+        catch (Exception ex)
+        {
+            Ext.Log(ex);
+        }
         if (_hub.State != HubConnectionState.Connected)
         {
             ZENBENOR.Base.ShowErrorMessage("Connection lost, please refresh");
