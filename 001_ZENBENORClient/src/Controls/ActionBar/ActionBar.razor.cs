@@ -12,7 +12,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
     /// cascades.
     /// </summary>
     [Authorize]
-    public class ActionBar : ComponentBase
+    public class ActionBar : ComponentBase, IDisposable
     {
         /// <summary>
         /// Added to every element so the isolated stylesheet's selectors match. It must equal the
@@ -92,6 +92,15 @@ namespace ZENBENOR.Client.Controls.ActionBar
         }
         private System.Timers.Timer _checkTimer;
         /// <summary>
+        /// Releases the timer with the bar. With no booking set, a check still awaited does not
+        /// start it again.
+        /// </summary>
+        public void Dispose()
+        {
+            BookingID = 0;
+            _checkTimer?.Dispose();
+        }
+        /// <summary>
         /// The timer is stopped while the request is awaited, so a slow call never overlaps the
         /// next tick.
         /// </summary>
@@ -147,13 +156,13 @@ namespace ZENBENOR.Client.Controls.ActionBar
             // Clears the phone icon's glow, which marks a minimised call log.
             CallLogOnMinimize = false;
         }
-        private void DisplayCallLogKeyboardInput(KeyboardEventArgs e)
+        private async Task DisplayCallLogKeyboardInput(KeyboardEventArgs e)
         {
             // Enter and Space mirror a native button's keyboard activation for these role="button"
             // spans. Other key codes are ignored.
             if (e.Code == "Enter" || e.Code == "Space")
             {
-                DisplayCallLog();
+                await DisplayCallLog();
             }
         }
         private void CallLogMinimized()

@@ -177,8 +177,12 @@ namespace ZENBENOR.Client.Controls.ActionBar
             }
             finally
             {
-                // The form and the editor are cleared whether or not the save succeeded.
-                await ResetData();
+                // The form and the editor are cleared once the save succeeded; a failed save
+                // shows the dialog again with its entries, so it can be saved again.
+                if (success)
+                    await ResetData();
+                else
+                    ShowCallLog = true;
                 ZENBENOR.Base.CloseLoadingSpinner();
                 if (success)
                     await ZENBENOR.Base.DisplaySaved();

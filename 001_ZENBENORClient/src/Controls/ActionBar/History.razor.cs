@@ -246,13 +246,20 @@ namespace ZENBENOR.Client.Controls.ActionBar
 
                     // notes
                     builder.OpenElement(29, "td");
+                    // Call notes and added notes are the HTML of their editors; who the call was
+                    // with, a text message and an email's note are plain text.
                     if (h.HistoryTypeID == 26 || h.HistoryTypeID == 27)
                     {
-                        builder.AddContent(30, new MarkupString(h.CallCommWith + " - " + h.ActualNotes));
+                        builder.AddContent(30, h.CallCommWith + " - ");
+                        builder.AddContent(46, new MarkupString(h.ActualNotes));
+                    }
+                    else if (h.HistoryTypeID == 25)
+                    {
+                        builder.AddContent(31, new MarkupString(h.ActualNotes));
                     }
                     else
                     {
-                        builder.AddContent(31, new MarkupString(h.ActualNotes));
+                        builder.AddContent(47, h.ActualNotes);
                     }
                     builder.CloseElement();
 
@@ -325,7 +332,12 @@ namespace ZENBENOR.Client.Controls.ActionBar
 
             builder.OpenElement(11, "div");
             builder.AddAttribute(12, "class", "emailBody");
-            builder.AddContent(13, new MarkupString(this.Email.EmailBody));
+            // The body is the sender's HTML, shown in a sandboxed frame so none of its script runs.
+            builder.OpenElement(13, "iframe");
+            builder.AddAttribute(14, "sandbox", "");
+            builder.AddAttribute(15, "srcdoc", this.Email.EmailBody);
+            builder.AddAttribute(16, "style", "width: 100%; height: 60vh; border: none;");
+            builder.CloseElement();
             builder.CloseElement();
 
             builder.CloseElement();

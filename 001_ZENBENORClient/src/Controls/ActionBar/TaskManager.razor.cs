@@ -275,7 +275,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
             ZENBENOR.Base.DisplayLoadingSpinner();
 
             // Hidden before the await so the Add button cannot be pressed again while the request
-            // runs. On failure, neither this form nor the task list is reopened.
+            // runs. On failure this form, not the task list, is shown again with its entries.
             ShowAddTaskModal = false;
 
             bool success = false;
@@ -311,6 +311,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
                 }
                 else
                 {
+                    ShowAddTaskModal = true;
                     ZENBENOR.Base.CloseLoadingSpinner();
                     ZENBENOR.Base.ShowErrorMessage();
                 }
@@ -324,8 +325,8 @@ namespace ZENBENOR.Client.Controls.ActionBar
             Reset();
 
             // Ids come from rows rendered out of Tasks, which is always drawn from _tasks. First
-            // throws if the Id is missing.
-            Model = _tasks.First(x => x.Id == taskID);
+            // throws if the Id is missing. A copy, so the form's edits stay off the list until saved.
+            Model = _tasks.First(x => x.Id == taskID).Clone();
 
             int editableDocID = 0;
 
@@ -571,6 +572,8 @@ namespace ZENBENOR.Client.Controls.ActionBar
                 }
                 else
                 {
+                    // The form is shown again with its entries, so the update can be saved again.
+                    ShowEditTaskModal = true;
                     ZENBENOR.Base.CloseLoadingSpinner();
                     ZENBENOR.Base.ShowErrorMessage();
                 }
@@ -578,9 +581,9 @@ namespace ZENBENOR.Client.Controls.ActionBar
 
             // SelectedUpdateType cannot be null here, because validation returned early when it
             // was null. LoadTaskManager does not call Reset, so the selection survives the reload.
-            // Only Complete updates raise the event, and it carries the booking and task type from
-            // Model.
-            if (SelectedUpdateType.Value == (int)UpdateType.Complete)
+            // Only Complete updates that succeeded raise the event, and it carries the booking and
+            // task type from Model.
+            if (success && SelectedUpdateType.Value == (int)UpdateType.Complete)
             {
                 if (TaskCompletedEvent.HasDelegate)
                     await TaskCompletedEvent.InvokeAsync(new TaskCompletedEventData
@@ -626,9 +629,10 @@ namespace ZENBENOR.Client.Controls.ActionBar
         #endregion
 
         /// <summary>
-        /// Raised after a Complete update and after a document send, with the booking and task type
-        /// taken from Model.
+        /// Raised after a Complete update and after a document send that succeeded, with the
+        /// booking and task type taken from Model.
         /// </summary>
+        [Parameter]
         public EventCallback<TaskCompletedEventData> TaskCompletedEvent { get; set; }
 
         #region EditableDoc
@@ -888,7 +892,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
 
             // Model still holds the task chosen in EditTask, because nothing on this path calls
             // Reset.
-            if (TaskCompletedEvent.HasDelegate)
+            if (success && TaskCompletedEvent.HasDelegate)
                 await TaskCompletedEvent.InvokeAsync(new TaskCompletedEventData
                 {
                     BookingID = Model.BookingId,

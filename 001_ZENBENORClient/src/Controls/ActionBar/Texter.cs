@@ -206,6 +206,8 @@ namespace ZENBENOR.Client.Controls.ActionBar
                 // "Other".
                 Contacts.Add(new() {Id = -1, DisplayValue = "Other"});
                 Model = new Sm();
+                // The fresh message has no number, so no contact is shown picked for it.
+                SelectedContact = null;
             }
             catch (Exception e)
             {
@@ -268,7 +270,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
             if (Errors.Any()) return;
 
             // The dialog closes before the send. The result is reported afterwards through
-            // DisplaySaved or ShowErrorMessage.
+            // DisplaySaved or ShowErrorMessage, and a failed send shows the dialog again.
             ShowSMS = false;
 
             var success = false;
@@ -295,7 +297,11 @@ namespace ZENBENOR.Client.Controls.ActionBar
                 // This runs on every path, so each send attempt that passed validation reports
                 // success or failure.
                 if (success) await ZENBENOR.Base.DisplaySaved();
-                else ZENBENOR.Base.ShowErrorMessage();
+                else
+                {
+                    ShowSMS = true;
+                    ZENBENOR.Base.ShowErrorMessage();
+                }
             }
         }
 
