@@ -143,6 +143,8 @@ namespace ZENBENOR.Client.Controls.ActionBar
             bool success = false;
             try
             {
+                // A save again after a failed one sends only the contact now picked.
+                Model.AuthroisedContactId = Model.DriverId = Model.CustomerId = null;
                 // -1 is the "Other" entry added in Load. Any other value must be the ID of a
                 // loaded contact, or First throws and the save is reported as failed.
                 if (SelectedContact != -1)
