@@ -143,6 +143,8 @@ namespace ZENBENOR.Client.Controls.ActionBar
             bool success = false;
             try
             {
+                // A save again after a failed one sends only the contact now picked.
+                Model.AuthroisedContactId = Model.DriverId = Model.CustomerId = null;
                 // -1 is the "Other" entry added in Load. Any other value must be the ID of a
                 // loaded contact, or First throws and the save is reported as failed.
                 if (SelectedContact != -1)
@@ -177,8 +179,12 @@ namespace ZENBENOR.Client.Controls.ActionBar
             }
             finally
             {
-                // The form and the editor are cleared whether or not the save succeeded.
-                await ResetData();
+                // The form and the editor are cleared once the save succeeded; a failed save
+                // shows the dialog again with its entries, so it can be saved again.
+                if (success)
+                    await ResetData();
+                else
+                    ShowCallLog = true;
                 ZENBENOR.Base.CloseLoadingSpinner();
                 if (success)
                     await ZENBENOR.Base.DisplaySaved();
