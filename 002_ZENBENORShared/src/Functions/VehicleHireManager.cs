@@ -460,7 +460,7 @@ namespace ZENBENOR.Shared.Functions
                     if (!AddToHistory(Enums.HistoryType.Notes, $"{vrn} booking cancelled for ZENBENOR booking {_bookingID}", vb.BookingId.Value)) { return _result; }
                     if (!AddTask(Enums.TaskType.ReArrangeVehicle, $"Vehicle is now being used for {_bookingID}.", vb.BookingId.Value, null)) { return _result; }
                 }
-                if (!AddToHistory(Enums.HistoryType.Notes, vrn + " booking cancelled - " + cancelledNotes)) { return _result; }
+                if (!AddToHistory(Enums.HistoryType.Notes, vrn + " booking cancelled - " + System.Net.WebUtility.HtmlEncode(cancelledNotes))) { return _result; }
 
                 _result = true;
             }

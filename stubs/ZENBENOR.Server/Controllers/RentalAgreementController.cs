@@ -72,7 +72,7 @@ public class RentalAgreementController(ORADB db) : ApiBase(db)
             return resp;
         }
         (agreement.ClientAgreedStamp, agreement.FullNameTyped) = (DateTime.Now, $"{req.FirstName} {req.Surname}");
-        Db.Histories.Add(new History { BookingId = agreement.BookingId, Stamp = agreement.ClientAgreedStamp.Value, HistoryTypeId = (int)HistoryType.Notes, Notes = "Rental agreement agreed by " + agreement.FullNameTyped });
+        Db.Histories.Add(new History { BookingId = agreement.BookingId, Stamp = agreement.ClientAgreedStamp.Value, HistoryTypeId = (int)HistoryType.Notes, Notes = "Rental agreement agreed by " + System.Net.WebUtility.HtmlEncode(agreement.FullNameTyped) });
         Db.SaveChanges();
         return Done(resp);
     }
