@@ -20,8 +20,8 @@ namespace ZENBENOR.Shared.Functions
         /// different places.
         /// </summary>
         private const int OffRoadReasonID = 115;
-        private const int CounterBeforeReasonID = 1183;
-        private const int CounterAfterReasonID = 1184;
+        private const int CounterBeforeReasonID = (int)Enums.VehicleBookingReason.DeliveryBuffer;
+        private const int CounterAfterReasonID = (int)Enums.VehicleBookingReason.CollectionBuffer;
 
         private int _loginID;
         private ORADB _db;

@@ -1,11 +1,8 @@
 using Microsoft.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore.ChangeTracking;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
-using System.Net.Http.Json;
+using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Shared.Models
 {
@@ -169,7 +166,7 @@ namespace ZENBENOR.Shared.Models
         {
             // Ids 2, 3 and 4 are excluded here and returned by GetVehicleTypes, so the two lists
             // never overlap.
-            return db.Vehicles.Where(x => x.Active && x.Id != 2 && x.Id != 3 && x.Id != 4).ToList();
+            return db.Vehicles.Where(x => x.Active && x.Id != (int)VehicleSize.SmallWAV && x.Id != (int)VehicleSize.MediumWAV && x.Id != (int)VehicleSize.LargeWAV).ToList();
         }
         public static List<Vehicle> GetActiveVehicles(this ORADB db, bool includeBranch)
         {
@@ -178,12 +175,12 @@ namespace ZENBENOR.Shared.Models
                 return GetActiveVehicles(db);
             }
             else
-                return db.Vehicles.Include(x => x.CurrentBranch).Where(x => x.Active && x.Id != 2 && x.Id != 3 && x.Id != 4).ToList();
+                return db.Vehicles.Include(x => x.CurrentBranch).Where(x => x.Active && x.Id != (int)VehicleSize.SmallWAV && x.Id != (int)VehicleSize.MediumWAV && x.Id != (int)VehicleSize.LargeWAV).ToList();
         }
 
         public static List<Vehicle> GetVehicleTypes(this ORADB db)
         {
-            return db.Vehicles.Where(x => x.Id == 2 || x.Id == 3 || x.Id == 4).ToList();
+            return db.Vehicles.Where(x => x.Id == (int)VehicleSize.SmallWAV || x.Id == (int)VehicleSize.MediumWAV || x.Id == (int)VehicleSize.LargeWAV).ToList();
         }
 
         /// <summary>
@@ -268,21 +265,21 @@ namespace ZENBENOR.Shared.Models
         }
 
         /// <summary>
-        /// Prefers the latest-starting active booking with reason 111; only if none exists does it
-        /// use reason 1177, otherwise null. Cancelled bookings are ignored.
+        /// Prefers the latest-starting active hire booking; only if none exists does it use the
+        /// reservation, otherwise null. Cancelled bookings are ignored.
         /// </summary>
         public static VehicleBooking GetActiveVehicleBooking(this ORADB db, int bookingID)
         {
             var bookings = db.VehicleBookings.Where(x => x.BookingId == bookingID && !x.Cancelled).ToList();
             if (bookings == null || !bookings.Any()) return null;
 
-            if (bookings.Any(x => x.ReasonId == 111))
+            if (bookings.Any(x => x.ReasonId == (int)VehicleBookingReason.Hire))
             {
-                return bookings.Where(x => x.ReasonId == 111).OrderBy(x => x.StartDate).Last();
+                return bookings.Where(x => x.ReasonId == (int)VehicleBookingReason.Hire).OrderBy(x => x.StartDate).Last();
             }
-            else if (bookings.Any(x => x.ReasonId == 1177))
+            else if (bookings.Any(x => x.ReasonId == (int)VehicleBookingReason.Reservation))
             {
-                return bookings.Where(x => x.ReasonId == 1177).OrderBy(x => x.StartDate).Last();
+                return bookings.Where(x => x.ReasonId == (int)VehicleBookingReason.Reservation).OrderBy(x => x.StartDate).Last();
             }
             else
                 return null;
