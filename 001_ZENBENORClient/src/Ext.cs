@@ -64,7 +64,7 @@ namespace ZENBENOR.Client
         /// <summary>
         /// The suffix of the day of the month, e.g. "st" for the 21st; callers put the day before it.
         /// </summary>
-        public static string GetDayOridinal(this DateTime dt) => dt.GetDayOrifinal();
+        public static string GetDayOrdinal(this DateTime dt) => SharedExt.GetDayOrdinal(dt);
 
         public static string ToDateTimeString(this DateTime dt) => dt.ToString("dd/MM/yyyy HH:mm", UK);
 
@@ -103,7 +103,7 @@ namespace ZENBENOR.Client
 
         public static string ToCustomerName(this Customer customer) => customer.ToCustomersName();
 
-        public static string ToName(this Driver driver) => driver.ToDispalyName();
+        public static string ToName(this Driver driver) => driver.ToDisplayName();
 
         public static string ToName(this AuthorisedContact contact) => contact.ToDisplayName();
 

@@ -73,8 +73,7 @@ namespace ZENBENOR.Shared
             string generatedCodes = "";
             while (generatedCodes.Length < length)
             {
-                var potentialChar = RandomNumberGenerator.GetInt32(0, 10);
-                generatedCodes += potentialChar;
+                generatedCodes += RandomNumberGenerator.GetInt32(0, 10);
 
             }
             return generatedCodes;
@@ -377,7 +376,7 @@ namespace ZENBENOR.Shared
         /// <summary>
         /// Suffix for the day of the month, e.g. 1 gives "st", 22 gives "nd", 11 to 13 give "th".
         /// </summary>
-        public static string GetDayOrifinal(this DateTime dt)
+        public static string GetDayOrdinal(this DateTime dt)
         {
             switch (dt.Day)
             {
@@ -503,7 +502,7 @@ namespace ZENBENOR.Shared
         /// two moments. On a weekday from 09:00 to 17:59 the call is due 30 minutes from now; other
         /// times move it to 09:30 or 09:20 on a later day.
         /// </summary>
-        public static DateTime IntitalContactDue()
+        public static DateTime InitialContactDue()
         {
 
             if (DateTime.Now.DayOfWeek != DayOfWeek.Saturday && DateTime.Now.DayOfWeek != DayOfWeek.Sunday)
@@ -670,7 +669,7 @@ namespace ZENBENOR.Shared
         /// <summary>
         /// Same layout as the contact display name, but for a driver; a null driver throws.
         /// </summary>
-        public static string ToDispalyName(this Models.Driver driver)
+        public static string ToDisplayName(this Driver driver)
         {
             List<string> name = new List<string>();
             if (!String.IsNullOrEmpty(driver.Title.NullTrim()))

@@ -19,42 +19,42 @@ namespace ZENBENOR.Shared
         {
             get
             {
-                string add = "";
+                string address = "";
                 if (!String.IsNullOrEmpty(AddressLine1))
                 {
-                    add += AddressLine1 + ", ";
+                    address += AddressLine1 + ", ";
                 }
                 
                 if (!String.IsNullOrEmpty(AddressLine2?.Trim()))
                 {
-                    add += AddressLine2 + ", ";
+                    address += AddressLine2 + ", ";
                 }
                 
                 if (!String.IsNullOrEmpty(AddressLine3?.Trim()))
                 {
-                    add += AddressLine3 + ", ";
+                    address += AddressLine3 + ", ";
                 }
                 
                 if (!String.IsNullOrEmpty(AddressLine4?.Trim()))
                 {
-                    add += AddressLine4 + ", ";
+                    address += AddressLine4 + ", ";
                 }
                 
                 if (!String.IsNullOrEmpty(AddressLine5?.Trim()))
                 {
-                    add += AddressLine5 + ", ";
+                    address += AddressLine5 + ", ";
                 }
                 
                 if (!String.IsNullOrEmpty(Town))
                 {
-                    add += Town + ", ";
+                    address += Town + ", ";
                 }
                 if (!String.IsNullOrEmpty(County))
                 {
-                    add += County;
+                    address += County;
                 }
 
-                return add;
+                return address;
             }
         }
     }

@@ -77,7 +77,7 @@ namespace ZENBENOR.Shared
         {
             this.DriverID = driver.Id;
             this.Driver = driver;
-            this.Name = driver.ToDispalyName();
+            this.Name = driver.ToDisplayName();
             this.EmailAddress = driver.EmailAddress;
             this.LandlineNo = driver.LandlineNumber;
             this.MobileNo = driver.MobileNumber;

@@ -35,7 +35,7 @@ namespace ZENBENOR.Shared
             /// Every call raises the wanted count. Calling twice with the same name counts it twice
             /// and lists it twice.
             /// </summary>
-            public void AddRequirment(bool conditionMet, string requirementName)
+            public void AddRequirement(bool conditionMet, string requirementName)
             {
                 RequirementsWanted++;
                 if (conditionMet)

@@ -365,7 +365,7 @@ namespace ZENBENOR.Client.Controls
             builder.OpenElement(13, "label");
             builder.AddAttribute(14, "style", "text-align: center;");
             builder.AddAttribute(15, CssScope);
-            builder.AddContent(16, $"{today.DayOfWeek} {today.Day}{today.GetDayOridinal()} {today.ToMonthName()} {today.Year}");
+            builder.AddContent(16, $"{today.DayOfWeek} {today.Day}{today.GetDayOrdinal()} {today.ToMonthName()} {today.Year}");
             builder.CloseElement();
 
             builder.OpenElement(17, "div");

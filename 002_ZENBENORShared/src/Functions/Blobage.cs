@@ -121,14 +121,14 @@ namespace ZENBENOR.Shared.Functions
             return result;
         }
 
-        public bool BeginUpload(byte[] base64Data, string fileName)
+        public bool BeginUpload(byte[] data, string fileName)
         {
             bool result = false;
 
             try
             {
                 // No file data?
-                if (base64Data == null || base64Data.Length == 0)
+                if (data == null || data.Length == 0)
                     return result;
 
                 // No file name?
@@ -146,7 +146,7 @@ namespace ZENBENOR.Shared.Functions
                     {
                         // The counter is applied to the name as already changed, so repeats stack,
                         // e.g. "a_1.txt" then "a_1_2.txt".
-                        fileName = Path.Combine(Path.GetFileNameWithoutExtension(fileName) + "_" + duplicateCtr.ToString() + Path.GetExtension(fileName));
+                        fileName = Path.GetFileNameWithoutExtension(fileName) + "_" + duplicateCtr.ToString() + Path.GetExtension(fileName);
                         blobClient = _container.GetBlockBlobClient(fileName);
                         duplicateCtr++;
                     }
@@ -155,17 +155,17 @@ namespace ZENBENOR.Shared.Functions
 
 
                 // Get the appended blob
-                AppendBlobClient v3Media = container.GetAppendBlobClient(fileName);
+                AppendBlobClient appendBlob = container.GetAppendBlobClient(fileName);
 
                 // If not create it...
-                v3Media.CreateIfNotExists();
+                appendBlob.CreateIfNotExists();
 
                 // Append the upload
                 int HTTPRespStatus;
-                using (Stream mf = new MemoryStream(base64Data))
+                using (Stream ms = new MemoryStream(data))
                 {
                     // Only the status of this first append decides the result.
-                    HTTPRespStatus = v3Media.AppendBlock(mf).GetRawResponse().Status;
+                    HTTPRespStatus = appendBlob.AppendBlock(ms).GetRawResponse().Status;
                 }
 
                 // Append may return 201 Created, so both 200 and 201 count as success.
@@ -188,33 +188,33 @@ namespace ZENBENOR.Shared.Functions
         /// Adds a chunk to an append blob that BeginUpload created; returns false when the blob is
         /// missing.
         /// </summary>
-        public bool AppendUpload(string fileName, byte[] base64Data)
+        public bool AppendUpload(string fileName, byte[] data)
         {
             bool result = false;
 
             try
             {
                 // No file data?
-                if (base64Data == null || base64Data.Length == 0)
+                if (data == null || data.Length == 0)
                     return result;
 
                 // Get the container
-                BlobContainerClient _container = new BlobServiceClient(_cs).GetBlobContainerClient(_containerName);
+                BlobContainerClient container = new BlobServiceClient(_cs).GetBlobContainerClient(_containerName);
 
                 // Get the appended blob
-                AppendBlobClient v3Media = _container.GetAppendBlobClient(fileName);
-                if (v3Media == null)
+                AppendBlobClient appendBlob = container.GetAppendBlobClient(fileName);
+                if (appendBlob == null)
                     return result;
 
                 // Make sure it exists
-                if (!v3Media.Exists())
+                if (!appendBlob.Exists())
                     return result;
 
                 // Append 
-                using (Stream mf = new MemoryStream(base64Data))
+                using (Stream ms = new MemoryStream(data))
                 {
-                    v3Media.AppendBlock(mf);
-                };
+                    appendBlob.AppendBlock(ms);
+                }
 
                 result = true;
             }

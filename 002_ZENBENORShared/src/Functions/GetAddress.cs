@@ -66,9 +66,9 @@ namespace ZENBENOR.Shared.Functions
                 if (string.IsNullOrEmpty(query)) { return result; }
 
                 //Build the full URL from the base url and the key
-                string urlProfile = string.Format(_getAddressURL, query) + _getAddressKey;
+                string requestURL = string.Format(_getAddressURL, query) + _getAddressKey;
 
-                if (!GetJSONData(urlProfile))
+                if (!GetJSONData(requestURL))
                 {
                     return result;
                 }
@@ -125,9 +125,9 @@ namespace ZENBENOR.Shared.Functions
                 if (string.IsNullOrEmpty(searchTerm)) { return result; }
 
                 //Build the full URL from the base url and the key
-                string urlProfile = string.Format(_autoCompleteSearchURL, searchTerm) + _getAddressKey;
+                string requestURL = string.Format(_autoCompleteSearchURL, searchTerm) + _getAddressKey;
 
-                if (!GetJSONData(urlProfile))
+                if (!GetJSONData(requestURL))
                 {
                     return result;
                 }
@@ -156,9 +156,9 @@ namespace ZENBENOR.Shared.Functions
                 if (string.IsNullOrEmpty(id)) { return result; }
 
                 //Build the full URL from the base url and the key
-                string urlProfile = string.Format(_autoCompleteGetURL, id) + _getAddressKey;
+                string requestURL = string.Format(_autoCompleteGetURL, id) + _getAddressKey;
 
-                if (!GetJSONData(urlProfile))
+                if (!GetJSONData(requestURL))
                 {
                     return result;
                 }

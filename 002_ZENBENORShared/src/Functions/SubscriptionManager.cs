@@ -11,7 +11,7 @@ namespace ZENBENOR.Shared.Functions
     /// </summary>
     public class SubscriptionManager : IDisposable
     {
-        public static readonly int SubscriptionPaymentStartOffeset = 4;
+        public static readonly int SubscriptionPaymentStartOffset = 4;
 
         private int _loginID;
         private ORADB _db;

@@ -34,17 +34,17 @@ namespace ZENBENOR.Shared.Functions
         /// This maps CancellationFailureReason to display text. None means the cancel went through,
         /// and Error is also returned for any value not listed.
         /// </summary>
-        public string VehiceBookingCancelFailureText
+        public string VehicleBookingCancelFailureText
         {
             get
             {
                 switch (CancellationFailureReason)
                 {
-                    case VehicleBookingCancelFailedRreason.AlreadyInHire: return "Already in hire";
-                    case VehicleBookingCancelFailedRreason.MOT: return "Due a MOT";
-                    case VehicleBookingCancelFailedRreason.Service: return "Due a service";
-                    case VehicleBookingCancelFailedRreason.OffRoad: return "Off the road";
-                    case VehicleBookingCancelFailedRreason.None: return "OK";
+                    case VehicleBookingCancelFailedReason.AlreadyInHire: return "Already in hire";
+                    case VehicleBookingCancelFailedReason.MOT: return "Due a MOT";
+                    case VehicleBookingCancelFailedReason.Service: return "Due a service";
+                    case VehicleBookingCancelFailedReason.OffRoad: return "Off the road";
+                    case VehicleBookingCancelFailedReason.None: return "OK";
                     default: return "Error";
                 }
             }
@@ -55,7 +55,7 @@ namespace ZENBENOR.Shared.Functions
         /// resets it to None, while CancelVehicleBookingGroup only writes it on the already-in-hire
         /// path.
         /// </summary>
-        public VehicleBookingCancelFailedRreason CancellationFailureReason { get; private set; } = VehicleBookingCancelFailedRreason.Error;
+        public VehicleBookingCancelFailedReason CancellationFailureReason { get; private set; } = VehicleBookingCancelFailedReason.Error;
 
         public Exception LastError { get; private set; }
 
@@ -76,11 +76,11 @@ namespace ZENBENOR.Shared.Functions
         /// before, the reservation itself, and a two-day buffer after. It also marks the booking as
         /// Reserved.
         /// </summary>
-        public bool ReserverVehicle(int vehicleID, DateTime startDate, DateTime endDate, out int reserverationID)
+        public bool ReserveVehicle(int vehicleID, DateTime startDate, DateTime endDate, out int reservationID)
         {
             bool _result = false;
             BeginDBTransaction();
-            reserverationID = 0;
+            reservationID = 0;
             LastError = null;
             try
             {
@@ -138,7 +138,7 @@ namespace ZENBENOR.Shared.Functions
                 _db.VehicleBookings.Add(vbDuring).State = EntityState.Added;
                 _db.VehicleBookings.Add(vbAfter).State = EntityState.Added;
                 // The parameterless Save runs first so vbDuring has its database ID before it is
-                // handed back through reserverationID.
+                // handed back through reservationID.
                 if (!_db.Save())
                 {
                     return _result;
@@ -153,7 +153,7 @@ namespace ZENBENOR.Shared.Functions
                     return _result;
                 }
                 _result = true;
-                reserverationID = vbDuring.Id;
+                reservationID = vbDuring.Id;
             }
             catch (Exception ex)
             {
@@ -373,14 +373,14 @@ namespace ZENBENOR.Shared.Functions
         {
             bool _result = false;
             BeginDBTransaction();
-            CancellationFailureReason = VehicleBookingCancelFailedRreason.None;
+            CancellationFailureReason = VehicleBookingCancelFailedReason.None;
             LastError = null;
             try
             {
                 //check we arent already in hire
                 if(_db.Hires.Any(x => x.VehicleBookingId == vehicleBookingID))
                 {
-                    CancellationFailureReason = VehicleBookingCancelFailedRreason.AlreadyInHire;
+                    CancellationFailureReason = VehicleBookingCancelFailedReason.AlreadyInHire;
                     return _result;
                 }
                 //get this vehicle booking
@@ -402,13 +402,13 @@ namespace ZENBENOR.Shared.Functions
                     switch ((Enums.VehicleBookingReason)vb.ReasonId)
                     {
                         case Enums.VehicleBookingReason.OffRoad:
-                            CancellationFailureReason = VehicleBookingCancelFailedRreason.OffRoad;
+                            CancellationFailureReason = VehicleBookingCancelFailedReason.OffRoad;
                             return _result;
                         case Enums.VehicleBookingReason.Service:
-                            CancellationFailureReason = VehicleBookingCancelFailedRreason.Service;
+                            CancellationFailureReason = VehicleBookingCancelFailedReason.Service;
                             return _result;
                         case Enums.VehicleBookingReason.MOT:
-                            CancellationFailureReason = VehicleBookingCancelFailedRreason.MOT;
+                            CancellationFailureReason = VehicleBookingCancelFailedReason.MOT;
                             return _result;
                         default: break;
                     }
@@ -495,7 +495,7 @@ namespace ZENBENOR.Shared.Functions
                 int vbHireID = vbs.First(x => x.ReasonId == (int)Enums.VehicleBookingReason.Hire).Id;
                 if (_db.Hires.Any(x => x.VehicleBookingId == vbHireID))
                 {
-                    CancellationFailureReason = VehicleBookingCancelFailedRreason.AlreadyInHire;
+                    CancellationFailureReason = VehicleBookingCancelFailedReason.AlreadyInHire;
                     return _result;
                 }
                 foreach (VehicleBooking vb in vbs)
@@ -830,7 +830,7 @@ namespace ZENBENOR.Shared.Functions
 
         /// <summary>
         /// Nested calls, such as BookVehicle from ExtendHire or CancelVehicleBooking from
-        /// ReserverVehicle, reuse the open transaction. Each nested call still sets
+        /// ReserveVehicle, reuse the open transaction. Each nested call still sets
         /// _lastRunSuccess, so the outer call's result must be the last one written.
         /// </summary>
         private void BeginDBTransaction()
@@ -946,7 +946,7 @@ namespace ZENBENOR.Shared.Functions
         /// <summary>
         /// None means the cancel succeeded. Error is the starting value and the fallback text.
         /// </summary>
-        public enum VehicleBookingCancelFailedRreason
+        public enum VehicleBookingCancelFailedReason
         {
             AlreadyInHire, MOT, Service, OffRoad, None,Error
         }

@@ -21,8 +21,8 @@ namespace ZENBENOR.Shared.Opayo
         /// Set only by Init; every API call depends on these, so Init must run before any other
         /// method.
         /// </summary>
-        private string? _intergrationKey = null;
-        private string? _intergrationPassword = null;
+        private string? _integrationKey = null;
+        private string? _integrationPassword = null;
         private string? _vendorName = null;
         private string? _endpoint = null;
         private string? _authKey = null;
@@ -96,7 +96,7 @@ namespace ZENBENOR.Shared.Opayo
         /// </summary>
         public APIRespError? Errors { get; private set; }
         public string? LastTransactionID { get; private set; }
-        public string? LastTranstionFourDigits { get; private set; }
+        public string? LastTransactionFourDigits { get; private set; }
 
         public OPayo(bool useSandbox)
         {
@@ -107,18 +107,18 @@ namespace ZENBENOR.Shared.Opayo
         /// Stores credentials and builds the Basic auth value. No network call is made, so bad
         /// credentials only show up on the first request.
         /// </summary>
-        public bool Init(string intergrationKey, string intergrationPassword, string vendorName, string endpoint)
+        public bool Init(string integrationKey, string integrationPassword, string vendorName, string endpoint)
         {
             var isSuccess = false;
             try
             {
-                _intergrationKey = intergrationKey;
-                _intergrationPassword = intergrationPassword;
+                _integrationKey = integrationKey;
+                _integrationPassword = integrationPassword;
                 _vendorName = vendorName;
                 _endpoint = endpoint;
                 // Basic auth value is base64 of "key:password" in UTF-8, for example "k" and "p"
                 // give base64 of "k:p".
-                _authKey = Convert.ToBase64String(Encoding.UTF8.GetBytes(_intergrationKey + ":" + _intergrationPassword));
+                _authKey = Convert.ToBase64String(Encoding.UTF8.GetBytes(_integrationKey + ":" + _integrationPassword));
                 isSuccess = true;
             }
             catch (Exception ex)
@@ -150,10 +150,9 @@ namespace ZENBENOR.Shared.Opayo
                 };
 
                 string? jsonBody;
-                // Session keys are requested with Basic auth; the session key itself is never sent
-                // as a Bearer token by the shown callers.
-                var isApiCallSuccess = MakeAPICall("merchant-session-keys", JsonConvert.SerializeObject(reqBody), AuthType.Basic, out jsonBody);
-                if (!isApiCallSuccess)
+                // Session keys are requested with Basic auth, as every call here is; none sends a
+                // Bearer token.
+                if (!MakeAPICall("merchant-session-keys", JsonConvert.SerializeObject(reqBody), AuthType.Basic, out jsonBody))
                 {
                     return false;
                 }
@@ -193,7 +192,7 @@ namespace ZENBENOR.Shared.Opayo
             var isSuccess = false;
             errors = new List<string>();
             LastTransactionID = null;
-            LastTranstionFourDigits = null;
+            LastTransactionFourDigits = null;
             // Cleared first so error descriptions from an earlier call cannot leak into this
             // payment's messages.
             Errors = new APIRespError();
@@ -242,8 +241,7 @@ namespace ZENBENOR.Shared.Opayo
                 };
 
                 string? jsonBody;
-                var isApiCallSuccess = MakeAPICall("transactions", JsonConvert.SerializeObject(reqBody), AuthType.Basic, out jsonBody);
-                if (!isApiCallSuccess)
+                if (!MakeAPICall("transactions", JsonConvert.SerializeObject(reqBody), AuthType.Basic, out jsonBody))
                 {
                     if (Errors != null && Errors.Errors != null && Errors.Errors.Any())
                     {
@@ -275,7 +273,7 @@ namespace ZENBENOR.Shared.Opayo
                         LastTransactionID = respBody.TransactionId;
                         // Assumes the gateway always returns card details on success; a missing
                         // card would throw and be wrapped as a payment error.
-                        LastTranstionFourDigits = respBody.PaymentMethod.Card.LastFourDigits;
+                        LastTransactionFourDigits = respBody.PaymentMethod.Card.LastFourDigits;
                         isSuccess = true;
                         break;
                     case "NotAuthed":
@@ -347,7 +345,7 @@ namespace ZENBENOR.Shared.Opayo
             var isSuccess = false;
             errors = new List<string>();
             LastTransactionID = null;
-            LastTranstionFourDigits = null;
+            LastTransactionFourDigits = null;
             Errors = new APIRespError();
 
             try
@@ -381,8 +379,7 @@ namespace ZENBENOR.Shared.Opayo
                 }
 
                 string? jsonBody;
-                var isApiCallSuccess = MakeAPICall("transactions", JsonConvert.SerializeObject(reqBody), AuthType.Basic, out jsonBody);
-                if (!isApiCallSuccess)
+                if (!MakeAPICall("transactions", JsonConvert.SerializeObject(reqBody), AuthType.Basic, out jsonBody))
                 {
                     if (Errors != null && Errors.Errors != null && Errors.Errors.Any())
                     {
@@ -410,7 +407,7 @@ namespace ZENBENOR.Shared.Opayo
                 {
                     case "Ok":
                         LastTransactionID = respBody.TransactionId;
-                        LastTranstionFourDigits = respBody.PaymentMethod.Card.LastFourDigits;
+                        LastTransactionFourDigits = respBody.PaymentMethod.Card.LastFourDigits;
                         isSuccess = true;
                         break;
                     case "NotAuthed":
@@ -464,7 +461,7 @@ namespace ZENBENOR.Shared.Opayo
             var isSuccess = false;
             errors = new List<string>();
             LastTransactionID = null;
-            LastTranstionFourDigits = null;
+            LastTransactionFourDigits = null;
             Errors = new APIRespError();
 
             try
@@ -505,8 +502,7 @@ namespace ZENBENOR.Shared.Opayo
                 };
 
                 string? jsonBody;
-                var isApiCallSuccess = MakeAPICall("transactions", JsonConvert.SerializeObject(reqBody), AuthType.Basic, out jsonBody);
-                if (!isApiCallSuccess)
+                if (!MakeAPICall("transactions", JsonConvert.SerializeObject(reqBody), AuthType.Basic, out jsonBody))
                 {
                     if (Errors != null && Errors.Errors != null && Errors.Errors.Any())
                     {
@@ -534,7 +530,7 @@ namespace ZENBENOR.Shared.Opayo
                 {
                     case "Registered":
                         LastTransactionID = respBody.TransactionId;
-                        LastTranstionFourDigits = respBody.PaymentMethod.Card.LastFourDigits;
+                        LastTransactionFourDigits = respBody.PaymentMethod.Card.LastFourDigits;
                         isSuccess = true;
                         break;
                     case "NotAuthed":

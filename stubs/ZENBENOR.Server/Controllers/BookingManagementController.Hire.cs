@@ -23,7 +23,7 @@ public partial class BookingManagementController
     {
         using var vhm = new VehicleHireManager(Me.Id, Db, bookingID);
         if (job(vhm)) return true;
-        resp.SetError(vhm.LastError?.Message ?? vhm.VehiceBookingCancelFailureText);
+        resp.SetError(vhm.LastError?.Message ?? vhm.VehicleBookingCancelFailureText);
         return false;
     }
 
@@ -81,10 +81,10 @@ public partial class BookingManagementController
             foreach (var p in typeof(BookingVehicleRequirement).GetProperties().Where(p => !p.Name.EndsWith("Id")))
             {
                 object wanted = p.GetValue(req.Requirements), got = typeof(Vehicle).GetProperty(p.Name.StartsWith("Min") ? p.Name[3..] : p.Name)?.GetValue(v);
-                if (wanted is true) found.Rating.AddRequirment(got is true, p.Name.SplitWithSpacesAtUpperChar());
-                else if (wanted is decimal or int) found.Rating.AddRequirment(Convert.ToDecimal(got ?? 0) >= Convert.ToDecimal(wanted), p.Name.SplitWithSpacesAtUpperChar());
+                if (wanted is true) found.Rating.AddRequirement(got is true, p.Name.SplitWithSpacesAtUpperChar());
+                else if (wanted is decimal or int) found.Rating.AddRequirement(Convert.ToDecimal(got ?? 0) >= Convert.ToDecimal(wanted), p.Name.SplitWithSpacesAtUpperChar());
             }
-            if (req.Requirements.TransmissionId != null) found.Rating.AddRequirment(v.TransmissionId == req.Requirements.TransmissionId, "Transmission");
+            if (req.Requirements.TransmissionId != null) found.Rating.AddRequirement(v.TransmissionId == req.Requirements.TransmissionId, "Transmission");
             found.IsNotSuitableReasons.AddRange(found.Rating.RequirementsMissing.Select(x => "Missing " + x));
             found.IsNotSuitableReasons.AddRange(found.Bookings.Select(x => $"{x.Reason.DisplayValue} from {x.StartDate:d}"));
             found.IsSuitable = found.IsNotSuitableReasons.Any() ? VehicleSuitableForHire.Maybe : VehicleSuitableForHire.Yes;
@@ -98,7 +98,7 @@ public partial class BookingManagementController
     {
         var resp = new APIRespReserveVehicle();
         int id = 0;
-        if (!SignedIn(resp) || !HireJob(resp, req.BookingID, m => m.ReserverVehicle(req.VehicleID, req.StartDate, req.EndDate, out id))) return resp;
+        if (!SignedIn(resp) || !HireJob(resp, req.BookingID, m => m.ReserveVehicle(req.VehicleID, req.StartDate, req.EndDate, out id))) return resp;
         resp.Revervation = ShownVehicleBookings(x => x.Id == id).Single();
         return Done(resp);
     }

@@ -35,10 +35,10 @@ namespace ZENBENOR.Tests.Shared
         private int[] Jobs() => db.Wqs.OrderBy(x => x.Id).Select(x => x.JobId).ToArray();
 
         [Fact]
-        public void ReserverVehicleWritesBuffersAroundTheReservationAndMarksTheBookingReserved()
+        public void ReserveVehicleWritesBuffersAroundTheReservationAndMarksTheBookingReserved()
         {
             int id = 0;
-            Assert.True(Run(m => m.ReserverVehicle(1, Day.AddHours(9), Day.AddDays(10), out id)));
+            Assert.True(Run(m => m.ReserveVehicle(1, Day.AddHours(9), Day.AddDays(10), out id)));
 
             var group = Group(id);
             Assert.Equal(new[] { 1183, 1177, 1184 }, group.Select(x => x.ReasonId));
@@ -52,7 +52,7 @@ namespace ZENBENOR.Tests.Shared
         public void CancelReservationCancelsTheWholeGroup()
         {
             int id = 0;
-            Run(m => m.ReserverVehicle(1, Day, Day.AddDays(10), out id));
+            Run(m => m.ReserveVehicle(1, Day, Day.AddDays(10), out id));
             Assert.True(Run(m => m.CancelReservation(db.VehicleBookings.Find(id).BookingGroupId)));
 
             Assert.All(Group(id), x => Assert.True(x.Cancelled && x.CancelledById == 1));
@@ -62,7 +62,7 @@ namespace ZENBENOR.Tests.Shared
         public void ConvertReservationToBookingMakesItAHireAndQueuesTheCase()
         {
             int id = 0;
-            Run(m => m.ReserverVehicle(1, Day, Day.AddDays(10), out id));
+            Run(m => m.ReserveVehicle(1, Day, Day.AddDays(10), out id));
             Assert.True(Run(m => m.ConvertReservationToBooking(id)));
 
             Assert.Equal(111, db.VehicleBookings.Find(id).ReasonId);
@@ -73,7 +73,7 @@ namespace ZENBENOR.Tests.Shared
         public void BookVehicleCancelsAnotherBookingsReservationAndTellsThatBooking()
         {
             int reservation = 0;
-            Run(m => m.ReserverVehicle(1, Day, Day.AddDays(10), out reservation), 2);
+            Run(m => m.ReserveVehicle(1, Day, Day.AddDays(10), out reservation), 2);
             int id = Book();
 
             Assert.All(Group(reservation), x => Assert.True(x.Cancelled));
@@ -180,10 +180,10 @@ namespace ZENBENOR.Tests.Shared
         }
 
         [Theory]
-        [InlineData(112, VehicleBookingCancelFailedRreason.MOT, "Due a MOT")]
-        [InlineData(113, VehicleBookingCancelFailedRreason.Service, "Due a service")]
-        [InlineData(114, VehicleBookingCancelFailedRreason.OffRoad, "Off the road")]
-        public void CancelVehicleBookingRefusesMotServiceAndOffRoad(int reason, VehicleBookingCancelFailedRreason failure, string text)
+        [InlineData(112, VehicleBookingCancelFailedReason.MOT, "Due a MOT")]
+        [InlineData(113, VehicleBookingCancelFailedReason.Service, "Due a service")]
+        [InlineData(114, VehicleBookingCancelFailedReason.OffRoad, "Off the road")]
+        public void CancelVehicleBookingRefusesMotServiceAndOffRoad(int reason, VehicleBookingCancelFailedReason failure, string text)
         {
             var vb = new VehicleBooking { VehicleId = 1, ReasonId = reason, StartDate = Day, CreatedStamp = DateTime.Now };
             db.VehicleBookings.Add(vb);
@@ -192,7 +192,7 @@ namespace ZENBENOR.Tests.Shared
 
             Assert.False(manager.CancelVehicleBooking(vb.Id, "Try"));
             Assert.Equal(failure, manager.CancellationFailureReason);
-            Assert.Equal(text, manager.VehiceBookingCancelFailureText);
+            Assert.Equal(text, manager.VehicleBookingCancelFailureText);
         }
 
         [Fact]
@@ -203,10 +203,10 @@ namespace ZENBENOR.Tests.Shared
             using var manager = new VehicleHireManager(1, db, 2);
 
             Assert.False(manager.CancelVehicleBooking(vb, "Try"));
-            Assert.Equal(VehicleBookingCancelFailedRreason.AlreadyInHire, manager.CancellationFailureReason);
+            Assert.Equal(VehicleBookingCancelFailedReason.AlreadyInHire, manager.CancellationFailureReason);
             Assert.False(manager.CancelVehicleBookingGroup(db.VehicleBookings.Find(vb).BookingGroupId, "Try"));
             Assert.False(manager.BookVehicle(1, Day, Day.AddDays(10), null, true, false, out _));
-            Assert.Equal("Already in hire", manager.VehiceBookingCancelFailureText);
+            Assert.Equal("Already in hire", manager.VehicleBookingCancelFailureText);
         }
     }
 }

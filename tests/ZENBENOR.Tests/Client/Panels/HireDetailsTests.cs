@@ -75,7 +75,7 @@ namespace ZENBENOR.Tests.Client.Panels
             Click(cut, "Reverse Cease");
 
             // Booking 1 has reserved the vehicle after the hire: the extension check names it, and the extension takes the vehicle.
-            Assert.True(Db(db => { using var other = new VehicleHireManager(1, db, 1); return other.ReserverVehicle(6, Start.AddDays(5), Start.AddDays(8), out _); }));
+            Assert.True(Db(db => { using var other = new VehicleHireManager(1, db, 1); return other.ReserveVehicle(6, Start.AddDays(5), Start.AddDays(8), out _); }));
             Click(cut, "Extend Hire");
             PickDates(cut, Start.AddDays(10));
             Click(cut, "Run Extension Check");
