@@ -203,11 +203,11 @@ namespace ZENBENOR.Shared
             switch (part)
             {
                 case AddressPart.Line1:
-                    return FormattedAddress[0]; ;
+                    return FormattedAddress[0];
                 case AddressPart.Line2:
-                    return FormattedAddress[1]; ;
+                    return FormattedAddress[1];
                 case AddressPart.Line3:
-                    return FormattedAddress[2]; ;
+                    return FormattedAddress[2];
                 case AddressPart.Line4:
                     
                     // Line 4 joins positions 3 and 4 with ", " when both are filled; otherwise it

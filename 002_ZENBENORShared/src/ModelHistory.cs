@@ -9,7 +9,7 @@ namespace ZENBENOR.Shared
     /// </summary>
     public class ModelHistory
     {
-        #region Camera
+        #region Files
         public class ModelHistoryFile
         {
             public int ID { get; set; }
@@ -44,7 +44,7 @@ namespace ZENBENOR.Shared
                 }
                 if (CallLog.Driver != null)
                 {
-                    return CallLog.Driver.ToDispalyName();
+                    return CallLog.Driver.ToDisplayName();
                 }
                 if (CallLog.AuthroisedContact != null)
                 {

@@ -98,8 +98,7 @@ namespace ZENBENOR.Shared
             if (TaskDueDate == null) { return; }
 
             // Uses local time, so it assumes TaskDueDate is local too.
-            DateTime currentTime = DateTime.Now;
-            TaskDueLapse = currentTime - TaskDueDate.Value;
+            TaskDueLapse = DateTime.Now - TaskDueDate.Value;
 
             // A due date still to come gives a negative span. It is flipped so only the size of
             // the gap is kept, e.g. due in 2 hours or overdue by 2 hours both give 2:00:00.

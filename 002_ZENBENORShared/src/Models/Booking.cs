@@ -96,9 +96,6 @@ namespace ZENBENOR.Shared.Models
         public int? ReverseCeaseById { get; set; }
         public string ReverseCeaseNotes { get; set; }
         public int? ClosureRequestedById { get; set; }
-        /// <summary>
-        /// The spelling is kept as it appears.
-        /// </summary>
         public DateTime? ClosureRequstedOn { get; set; }
         public int? ClosureRequestReasonId { get; set; }
         public string ClosureRequestNotes { get; set; }

@@ -44,7 +44,7 @@ namespace ZENBENOR.Shared.Models
             Emails = new HashSet<Email>();
             Enquiries = new HashSet<Enquiry>();
             EnquiryContactAttempts = new HashSet<EnquiryContactAttempt>();
-            Files = new HashSet<Models.File>();
+            Files = new HashSet<File>();
             Gdprlogs = new HashSet<Gdprlog>();
             HireCancelledBies = new HashSet<Hire>();
             HireCreatedBies = new HashSet<Hire>();
@@ -170,7 +170,7 @@ namespace ZENBENOR.Shared.Models
         public virtual ICollection<Email> Emails { get; set; }
         public virtual ICollection<Enquiry> Enquiries { get; set; }
         public virtual ICollection<EnquiryContactAttempt> EnquiryContactAttempts { get; set; }
-        public virtual ICollection<Models.File> Files { get; set; }
+        public virtual ICollection<File> Files { get; set; }
         public virtual ICollection<Gdprlog> Gdprlogs { get; set; }
         public virtual ICollection<Hire> HireCancelledBies { get; set; }
         public virtual ICollection<Hire> HireCreatedBies { get; set; }

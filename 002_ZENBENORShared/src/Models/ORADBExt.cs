@@ -202,11 +202,11 @@ namespace ZENBENOR.Shared.Models
             {
                 // Only dates are compared, so a booking that started earlier today still counts as
                 // next.
-                var v = db.VehicleBookings.Include(x => x.Reason).Where(x => x.StartDate.Date >= DateTime.Now.Date).Where(x => x.VehicleId == vehicleID).OrderBy(x => x.StartDate).FirstOrDefault();
+                var nextBooking = db.VehicleBookings.Include(x => x.Reason).Where(x => x.StartDate.Date >= DateTime.Now.Date).Where(x => x.VehicleId == vehicleID).OrderBy(x => x.StartDate).FirstOrDefault();
                 // A null result also passes this check and is returned as null.
-                if (v?.Id != 0)
+                if (nextBooking?.Id != 0)
                 {
-                    return v;
+                    return nextBooking;
                 }
                 else
                     return null;
@@ -271,7 +271,7 @@ namespace ZENBENOR.Shared.Models
         public static VehicleBooking GetActiveVehicleBooking(this ORADB db, int bookingID)
         {
             var bookings = db.VehicleBookings.Where(x => x.BookingId == bookingID && !x.Cancelled).ToList();
-            if (bookings == null || !bookings.Any()) return null;
+            if (!bookings.Any()) return null;
 
             if (bookings.Any(x => x.ReasonId == (int)VehicleBookingReason.Hire))
             {
@@ -293,15 +293,8 @@ namespace ZENBENOR.Shared.Models
         {
             int bookingsCompleted = 0;
 
-            try
-            {
-                // Include loads every booking for the customer before counting happens in memory.
-                bookingsCompleted = db.Customers.Include(x => x.Bookings).Where(x => x.Id == customerId).First().Bookings.Where(x => x.HireEndedDate.HasValue).Count();
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // Include loads every booking for the customer before counting happens in memory.
+            bookingsCompleted = db.Customers.Include(x => x.Bookings).Where(x => x.Id == customerId).First().Bookings.Where(x => x.HireEndedDate.HasValue).Count();
 
             return bookingsCompleted;
         }

@@ -1,5 +1,4 @@
 using ZENBENOR.Shared.Models;
-using System.Reflection.Metadata;
 
 namespace ZENBENOR.Shared.API.OV
 {
