@@ -1,4 +1,3 @@
-using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared;
@@ -10,7 +9,6 @@ using ZENBENOR.Client.Pages.Admin;
 
 namespace ZENBENOR.Client.Pages.Bookings
 {
-    [Authorize]
     public partial class BookingsLanding : ComponentBase, IDisposable
     {
         /// <summary>
