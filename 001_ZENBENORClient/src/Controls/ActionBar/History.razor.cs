@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 using ZENBENOR.Client.Functions;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.Models;
+using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Client.Controls.ActionBar
 {
@@ -253,7 +254,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
                         builder.AddContent(30, h.CallCommWith + " - ");
                         builder.AddContent(46, new MarkupString(h.ActualNotes));
                     }
-                    else if (h.HistoryTypeID == 25)
+                    else if (h.HistoryTypeID == (int)HistoryType.Notes)
                     {
                         builder.AddContent(31, new MarkupString(h.ActualNotes));
                     }

@@ -166,7 +166,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
                 ZENBENOR.Base.CloseLoadingSpinner();
                 // The filter goes back to All because Tasks has just been set to the full list.
                 // Keeping the old filter would leave it shown as selected over unfiltered rows.
-                SelectedFilter = 0;
+                SelectedFilter = (int)FilterType.All;
             }
         }
 

@@ -682,11 +682,11 @@ public partial class BookingsLanding
                 // Bookings is cleared before regrouping, so the groups are read from a clone;
                 // reading Bookings itself after Clear would find nothing. Where keeps list order,
                 // so each group stays in its earlier order.
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == 1285));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == 1286));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == 1287));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == 1288));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == 1289));
+                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Hot));
+                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Warm));
+                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Cold));
+                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Dead));
+                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Disqualified));
                 Bookings.AddRange(list.Where(x => x.LeadCategoryID == null));
                 break;
             case SortByEnum.LeadCatDesc:
@@ -695,11 +695,11 @@ public partial class BookingsLanding
                 var list1 = Ext.Clone(Bookings);
                 Bookings.Clear();
                 Bookings.AddRange(list1.Where(x => x.LeadCategoryID == null));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == 1289));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == 1288));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == 1287));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == 1286));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == 1285));
+                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Disqualified));
+                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Dead));
+                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Cold));
+                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Warm));
+                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Hot));
                 break;
             default:
                 break;

@@ -171,7 +171,7 @@ namespace ZENBENOR.Client.Pages.Bookings
                 {
                     CloseEnquiryModal();
                     // Reloads the list so the closed enquiry reflects its new state.
-                    await FilterBookingsBySelectedTab(default(BookingOverviewTab), true);
+                    await FilterBookingsBySelectedTab(BookingOverviewTab.All, true);
                     await ZENBENOR.Base.DisplaySaved();
                 }
                 else

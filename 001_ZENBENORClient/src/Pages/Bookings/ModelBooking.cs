@@ -473,13 +473,13 @@ namespace ZENBENOR.Client.Pages.Bookings
                     Booking.AnticipatedHireStartDate = Booking.StartDate;
                     Booking.AnticipatedHireEndDate = Booking.EndDate;
                 }
-                else if (this.VehicleBookings.Any(x => x.ReasonId == 111))
+                else if (this.VehicleBookings.Any(x => x.ReasonId == (int)VehicleBookingReason.Hire))
                 {
-                    this.ActiveVehicleBooking = this.VehicleBookings.OrderByDescending(x => x.EndDate).Where(x => x.ReasonId == 111).First();
+                    this.ActiveVehicleBooking = this.VehicleBookings.OrderByDescending(x => x.EndDate).Where(x => x.ReasonId == (int)VehicleBookingReason.Hire).First();
                 }
-                else if (this.VehicleBookings.Any(x => x.ReasonId == 1177))
+                else if (this.VehicleBookings.Any(x => x.ReasonId == (int)VehicleBookingReason.Reservation))
                 {
-                    this.ActiveVehicleBooking = this.VehicleBookings.OrderByDescending(x => x.EndDate).Where(x => x.ReasonId == 1177).First();
+                    this.ActiveVehicleBooking = this.VehicleBookings.OrderByDescending(x => x.EndDate).Where(x => x.ReasonId == (int)VehicleBookingReason.Reservation).First();
                 }
 
                 // Hires are kept oldest first, and the active hire is the one with the latest
@@ -548,12 +548,12 @@ namespace ZENBENOR.Client.Pages.Bookings
                 this.TransactionFors = await _zenbenor.API.OptionValues.GetOptionValueAsync("TransactionFor");
 
 
-                // Rebuilt from scratch so reloads don't add duplicates. Only reason 111 and 1177
+                // Rebuilt from scratch so reloads don't add duplicates. Only hire and reservation
                 // bookings can be chosen, and each one needs an end date for its label.
                 this.TransactionBookings.Clear();
                 this.VehicleBookings.ForEach(x =>
                 {
-                    if (x.ReasonId == 111)
+                    if (x.ReasonId == (int)VehicleBookingReason.Hire)
                     {
                         this.TransactionBookings.Add(new OptionValue()
                         {
@@ -562,7 +562,7 @@ namespace ZENBENOR.Client.Pages.Bookings
                         });
                     }
 
-                    if (x.ReasonId == 1177)
+                    if (x.ReasonId == (int)VehicleBookingReason.Reservation)
                     {
                         this.TransactionBookings.Add(new OptionValue()
                         {

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using ZENBENOR.Client.Controls;
+using ZENBENOR.Shared.Functions;
 using ZENBENOR.Shared.Models;
 
 namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
@@ -23,11 +24,11 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         private const string ScopeAttribute = "b-hkyf4fm599";
         private const string EmptyValueMarkup = "<span class=\"fal fa-minus\" b-hkyf4fm599></span>";
 
-        private const int LeadCategoryHot = 1285;
-        private const int LeadCategoryWarm = 1286;
-        private const int LeadCategoryCold = 1287;
-        private const int LeadCategoryDead = 1288;
-        private const int LeadCategoryDisqualified = 1289;
+        private const int LeadCategoryHot = (int)Enums.LeadCategory.Hot;
+        private const int LeadCategoryWarm = (int)Enums.LeadCategory.Warm;
+        private const int LeadCategoryCold = (int)Enums.LeadCategory.Cold;
+        private const int LeadCategoryDead = (int)Enums.LeadCategory.Dead;
+        private const int LeadCategoryDisqualified = (int)Enums.LeadCategory.Disqualified;
 
         /// <summary>
         /// The whole Customer object is passed, so the update sends whatever MarketingConsent holds

@@ -110,7 +110,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                             Model.VehicleBookings.Add(vb);
                             // This mirrors the reserved status locally so the page need not
                             // reload.
-                            Model.Booking.StatusId = 1178;
+                            Model.Booking.StatusId = (int)BookingStatusType.Reserved;
                         }
                     }
                     catch (Exception ex)
@@ -262,9 +262,9 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 ZENBENOR.Base.CloseLoadingSpinner();
                 if (success)
                 {
-                    // Only the first booking with reason 1177 is removed from the local list.
-                    if (Model.VehicleBookings.Any(x => x.ReasonId == 1177)) { Model.VehicleBookings.Remove(Model.VehicleBookings.First(x => x.ReasonId == 1177)); }
-                    if (Model.ActiveVehicleBooking!.ReasonId == 1177) { Model.ActiveVehicleBooking = null; }
+                    // Only the first reservation booking is removed from the local list.
+                    if (Model.VehicleBookings.Any(x => x.ReasonId == (int)VehicleBookingReason.Reservation)) { Model.VehicleBookings.Remove(Model.VehicleBookings.First(x => x.ReasonId == (int)VehicleBookingReason.Reservation)); }
+                    if (Model.ActiveVehicleBooking!.ReasonId == (int)VehicleBookingReason.Reservation) { Model.ActiveVehicleBooking = null; }
                     await ZENBENOR.Base.DisplaySaved();
                 }
                 else { ZENBENOR.Base.ShowErrorMessage(); }
@@ -279,9 +279,9 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             bool success = false;
             ZENBENOR.Base.DisplayLoadingSpinner();
 
-            // The reservation is looked up by reason 1177 before the call. First throws if there
+            // The reservation is looked up by its reason before the call. First throws if there
             // is none.
-            int vbID = Model.VehicleBookings.First(x => x.ReasonId == 1177).Id;
+            int vbID = Model.VehicleBookings.First(x => x.ReasonId == (int)VehicleBookingReason.Reservation).Id;
             try { success = await ZENBENOR.API.BookingManagement.ReservationToHireAsync(vbID); }
             catch (Exception ex) { Ext.Log(ex); success = false; }
             finally
@@ -289,9 +289,9 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 ZENBENOR.Base.CloseLoadingSpinner();
                 if (success)
                 {
-                    // Reason 111 makes the markup show this card as Pending Hire, with Cancel
+                    // The hire reason makes the markup show this card as Pending Hire, with Cancel
                     // Booking instead of Cancel Reservation.
-                    Model.VehicleBookings.First(x => x.Id == vbID).ReasonId = 111;
+                    Model.VehicleBookings.First(x => x.Id == vbID).ReasonId = (int)VehicleBookingReason.Hire;
                     Model.Booking.StatusId = 93;
                     Model.Booking.StatusChangedStamp = DateTime.Now;
                     StateHasChanged();
@@ -648,8 +648,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             string info = "";
             foreach (VehicleBooking booking in bookings)
             {
-                // Bookings with reason 111 are expected to carry an end date.
-                if (booking.ReasonId == 111) { info += $"In hire from {booking.StartDate.ToShortDateString()} until {booking.EndDate!.Value.ToShortDateString()} ({booking.BookingId})<br>"; }
+                // Hire bookings are expected to carry an end date.
+                if (booking.ReasonId == (int)VehicleBookingReason.Hire) { info += $"In hire from {booking.StartDate.ToShortDateString()} until {booking.EndDate!.Value.ToShortDateString()} ({booking.BookingId})<br>"; }
                 else if (booking.EndDate != null) { info += $"{booking.Reason.DisplayValue} from {booking.StartDate.ToShortDateString()} until {booking.EndDate!.Value.ToShortDateString()}<br>"; }
                 else { info += $"{booking.Reason.DisplayValue} from {booking.StartDate.ToShortDateString()}<br>"; }
             }
