@@ -16,7 +16,6 @@ namespace ZENBENOR.Client.Pages
     /// Sign-in page. On success it stores the session token and moves on to /RentalAgreementDoc.
     /// </summary>
     [AllowAnonymous]
-    [Authorize]
     [Route("/RentalAgreement")]
     [Layout(typeof(Shared.ClientLayout))]
     public class RentalAgreementLogin : ComponentBase

@@ -75,8 +75,7 @@ namespace ZENBENOR.Client.Pages.Admin {
 
                     Random random = new Random();
                     // The upper bound of Next is exclusive, so 9 gives at most 8 seconds.
-                    TimeSpan ts = new TimeSpan(0, 0, random.Next(2, 9));
-                    await Task.Delay(ts);
+                    await Task.Delay(new TimeSpan(0, 0, random.Next(2, 9)));
                 }
             } catch (Exception ex) {
                 Ext.Log(ex);

@@ -38,7 +38,7 @@ namespace ZENBENOR.Client.Pages.Admin
         private int BookingsThisWeek { get; set; } = 0;
         private int BookingsThisMonth { get; set; } = 0;
 
-        private int RecordsPerPages { get; set; } = 10;
+        private int RecordsPerPage { get; set; } = 10;
         private int TotalRecords { get; set; } = 0;
         /// <summary>
         /// Zero-based page index, sent as-is to the API. The label shows CurrentIndex + 1.
@@ -51,7 +51,7 @@ namespace ZENBENOR.Client.Pages.Admin
                 if (TotalRecords == 0) return 0;
                 // Rounds up so a partial last page counts. For example, 25 records at 10 per page
                 // gives 3 pages (indexes 0 to 2). With no records it is 0.
-                return (int)Math.Ceiling((double)TotalRecords / (double)RecordsPerPages);
+                return (int)Math.Ceiling((double)TotalRecords / (double)RecordsPerPage);
             }
         }
 
@@ -64,7 +64,7 @@ namespace ZENBENOR.Client.Pages.Admin
 
             try
             {
-                var bookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPages);
+                var bookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPage);
                 Bookings = bookingsResult.Bookings;
                 TotalRecords = bookingsResult.TotalRecords;
                 // Falls back to an empty list so the counters and the row loop never enumerate
@@ -93,7 +93,7 @@ namespace ZENBENOR.Client.Pages.Admin
                     {
                         await ZENBENOR.JS.InvokeVoidAsync("sendNotification", "ZENBENOR - New Booking", bookingRef.ToString());
 
-                        var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPages);
+                        var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPage);
                         Bookings = getBookingsResult.Bookings ?? new List<Booking>();
                         TotalRecords = getBookingsResult.TotalRecords;
                     }
@@ -178,7 +178,7 @@ namespace ZENBENOR.Client.Pages.Admin
             ZENBENOR.DisplayLoadingSpinner();
             try
             {
-                var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPages);
+                var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPage);
                 Bookings = getBookingsResult.Bookings ?? new List<Booking>();
                 TotalRecords = getBookingsResult.TotalRecords;
             }
@@ -204,7 +204,7 @@ namespace ZENBENOR.Client.Pages.Admin
             ZENBENOR.DisplayLoadingSpinner();
             try
             {
-                var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPages);
+                var getBookingsResult = await ZENBENOR.API.Landing.GetLandingPageAsync(CurrentIndex, RecordsPerPage);
                 Bookings = getBookingsResult.Bookings ?? new List<Booking>();
                 TotalRecords = getBookingsResult.TotalRecords;
             }

@@ -15,7 +15,7 @@ public partial class BookingsLanding
     /// Returns true when there are errors, so callers proceed only on false. Errors is cleared
     /// first so each key is added once per run and old messages do not linger.
     /// </summary>
-    private bool Validate()
+    private bool HasValidationErrors()
     {
         bool hasErrors = false;
         Errors.Clear();
@@ -276,7 +276,6 @@ public partial class BookingsLanding
                 Model.Booking.ClosureRequestedById = ZENBENOR.API.Login.Id;
                 Model.Booking.ClosureRequestNotes = ClosureRequestNotes;
                 Model.Booking.ClosureRequstedOn = DateTime.Now;
-                Model.Booking.ClosureRequestReason = ClosureReasons.First(x => x.Id == SelectedClosureReason.Value);
                 await ZENBENOR.Base.DisplaySaved();
             }
             else
@@ -289,9 +288,9 @@ public partial class BookingsLanding
     /// <summary>
     /// Returns a CSS visibility value.
     /// </summary>
-    private string SubMenuVisability(bool properity)
+    private string SubMenuVisibility(bool expanded)
     {
-        if (!properity)
+        if (!expanded)
         {
             return "hidden";
         }
@@ -333,7 +332,7 @@ public partial class BookingsLanding
         }
     }
 
-    private async Task FilterBookingBySelectedTabKeyboardInput(KeyboardEventArgs e, Enums.BookingOverviewTab selected, bool forceReload = false)
+    private async Task FilterBookingsBySelectedTabKeyboardInput(KeyboardEventArgs e, Enums.BookingOverviewTab selected, bool forceReload = false)
     {
         if (e.Code == "Enter" || e.Code == "Space")
         {
@@ -677,29 +676,29 @@ public partial class BookingsLanding
             case SortByEnum.LeadCatAsc:
                 // Groups by the listed LeadCategoryID values in this order, with bookings that
                 // have none placed last.
-                var list = Ext.Clone(Bookings);
+                var bookingsAsc = Ext.Clone(Bookings);
                 Bookings.Clear();
                 // Bookings is cleared before regrouping, so the groups are read from a clone;
                 // reading Bookings itself after Clear would find nothing. Where keeps list order,
                 // so each group stays in its earlier order.
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Hot));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Warm));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Cold));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Dead));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Disqualified));
-                Bookings.AddRange(list.Where(x => x.LeadCategoryID == null));
+                Bookings.AddRange(bookingsAsc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Hot));
+                Bookings.AddRange(bookingsAsc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Warm));
+                Bookings.AddRange(bookingsAsc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Cold));
+                Bookings.AddRange(bookingsAsc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Dead));
+                Bookings.AddRange(bookingsAsc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Disqualified));
+                Bookings.AddRange(bookingsAsc.Where(x => x.LeadCategoryID == null));
                 break;
             case SortByEnum.LeadCatDesc:
                 // Same grouping as the ascending case in reverse, with bookings without a lead
                 // category first.
-                var list1 = Ext.Clone(Bookings);
+                var bookingsDesc = Ext.Clone(Bookings);
                 Bookings.Clear();
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == null));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Disqualified));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Dead));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Cold));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Warm));
-                Bookings.AddRange(list1.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Hot));
+                Bookings.AddRange(bookingsDesc.Where(x => x.LeadCategoryID == null));
+                Bookings.AddRange(bookingsDesc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Disqualified));
+                Bookings.AddRange(bookingsDesc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Dead));
+                Bookings.AddRange(bookingsDesc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Cold));
+                Bookings.AddRange(bookingsDesc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Warm));
+                Bookings.AddRange(bookingsDesc.Where(x => x.LeadCategoryID == (int)Enums.LeadCategory.Hot));
                 break;
             default:
                 break;

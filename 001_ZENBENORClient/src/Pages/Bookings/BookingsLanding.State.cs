@@ -31,7 +31,7 @@ namespace ZENBENOR.Client.Pages.Bookings
 
         private Customer SelectedCustomer { get; set; } = new Customer();
 
-        private List<OptionValue> MethodOfReferalAnswers { get; set; } = new List<OptionValue>();
+        private List<OptionValue> MethodOfReferralAnswers { get; set; } = new List<OptionValue>();
 
         private List<OptionValue> Occupations { get; set; } = new List<OptionValue>();
 

@@ -34,12 +34,12 @@ public partial class BookingsLanding : IDisposable
     ModelBooking Model { get; set; }
 
     //booking overview pages
-    private bool ShowOveriewPage { get; set; } = false;
+    private bool ShowOverviewPage { get; set; } = false;
     private bool ShowRequirementsPage { get; set; } = false;
     private bool ShowHireDetails { get; set; } = false;
     private bool ShowPayments { get; set; } = false;
     private bool ShowDrivers { get; set; } = false;
-    private bool ShowAddtionalInfo { get; set; } = false;
+    private bool ShowAdditionalInfo { get; set; } = false;
     private bool ShowSubs { get; set; } = false;
     private bool ShowStories { get; set; } = false;
 
@@ -76,7 +76,7 @@ public partial class BookingsLanding : IDisposable
     {
         get
         {
-            if (OutstandingIntialContacts) { return true; }
+            if (OutstandingInitialContacts) { return true; }
             if (OutstandingReArrangements) { return true; }
             if (OutstandingHandlerReviewFeedbacks) { return true; }
             if (CollectionIssues) { return true; }
@@ -85,7 +85,7 @@ public partial class BookingsLanding : IDisposable
         }
     }
 
-    private bool OutstandingIntialContacts { get; set; } = false;
+    private bool OutstandingInitialContacts { get; set; } = false;
     private bool OutstandingReArrangements { get; set; } = false;
     private bool OutstandingHandlerReviewFeedbacks { get; set; } = false;
     private bool CollectionIssues { get; set; } = false;
@@ -145,7 +145,7 @@ public partial class BookingsLanding : IDisposable
             });
 
             InquiryPathAnswers = await ZENBENOR.API.OptionValues.GetOptionValueAsync("InquiryPath");
-            MethodOfReferalAnswers = await ZENBENOR.API.OptionValues.GetOptionValueAsync("Referral From");
+            MethodOfReferralAnswers = await ZENBENOR.API.OptionValues.GetOptionValueAsync("Referral From");
             Occupations = await ZENBENOR.API.OptionValues.GetOptionValueAsync("Occupation");
             FileTypes = await ZENBENOR.API.OptionValues.GetOptionValueAsync("FileType");
             BusOrInd = await ZENBENOR.API.OptionValues.GetOptionValueAsync("BorI");
@@ -156,18 +156,18 @@ public partial class BookingsLanding : IDisposable
 
             /// We want to push "other" to the bottom of the methods of referal
             /// Since it needs to show other user screens options such as sales rep chosen
-            var OtherAnswerOption = MethodOfReferalAnswers.First(x => x.DisplayValue == "Other");
+            var OtherAnswerOption = MethodOfReferralAnswers.First(x => x.DisplayValue == "Other");
             // First throws if no option has the display value "Other". The catch below then flags
             // an error, loaded stays false, and the open-booking check is skipped.
-            MethodOfReferalAnswers.Remove(OtherAnswerOption);
-            MethodOfReferalAnswers.Add(OtherAnswerOption);
+            MethodOfReferralAnswers.Remove(OtherAnswerOption);
+            MethodOfReferralAnswers.Add(OtherAnswerOption);
 
             // Set before the callback wiring and the tab counts, so a failure in those still lets
             // the open-booking check run.
             loaded = true;
 
-            // Customer detail edits are copied onto the open booking through ClientDetialsUpdated.
-            ZENBENOR.Base.Selrora.CustomerDetails.ClientDetailsUpdated = EventCallback.Factory.Create<Customer>(this, ClientDetialsUpdated);
+            // Customer detail edits are copied onto the open booking through ClientDetailsUpdated.
+            ZENBENOR.Base.Selrora.CustomerDetails.ClientDetailsUpdated = EventCallback.Factory.Create<Customer>(this, ClientDetailsUpdated);
 
             Bookings = await ZENBENOR.API.BookingManagement.GetBookingsByFilter(CurrentBookingOverviewTab);
             TabCounts = await ZENBENOR.API.BookingManagement.GetTabCountsAsync();
@@ -376,7 +376,7 @@ public partial class BookingsLanding : IDisposable
             // throws here and is logged.
             if (alerts.Outcome == APIResponse.OK)
             {
-                OutstandingIntialContacts = alerts.OutstandingInitialContacts;
+                OutstandingInitialContacts = alerts.OutstandingInitialContacts;
                 OutstandingReArrangements = alerts.OutstandingReArrangements;
                 OutstandingHandlerReviewFeedbacks = alerts.OutstandingHandlerReviewFeedbacks;
                 CollectionIssues = alerts.CollectionIssues;
@@ -421,7 +421,7 @@ public partial class BookingsLanding : IDisposable
         }
     }
 
-    private void ClientDetialsUpdated(Customer customer)
+    private void ClientDetailsUpdated(Customer customer)
     {
         // Customer updates are ignored when no booking is open.
         if (Model?.Booking != null)
@@ -517,33 +517,33 @@ public partial class BookingsLanding : IDisposable
 
             // The task-related overview tabs open the action bar with the task manager shown. All
             // other tabs open it without.
-            bool tm = false;
+            bool showTaskManager = false;
             if (CurrentBookingOverviewTab == BookingOverviewTab.AdHocTasks)
             {
-                tm = true;
+                showTaskManager = true;
             }
             if (CurrentBookingOverviewTab == BookingOverviewTab.PreDeliveryTasks)
             {
-                tm = true;
+                showTaskManager = true;
             }
             if (CurrentBookingOverviewTab == BookingOverviewTab.CollectionTasks)
             {
-                tm = true;
+                showTaskManager = true;
             }
             if (CurrentBookingOverviewTab == BookingOverviewTab.InitalContact)
             {
-                tm = true;
+                showTaskManager = true;
             }
 
             if (CurrentBookingOverviewTab == BookingOverviewTab.HandlerTasks)
             {
-                tm = true;
+                showTaskManager = true;
             }
 
 
             if (changeTab)
             {
-                ChangeTab(bookingID, tm);
+                ChangeTab(bookingID, showTaskManager);
             }
         }
 
@@ -680,12 +680,12 @@ public partial class BookingsLanding : IDisposable
     {
         // Only one booking page is shown at a time. Each GoTo method hides all of them before
         // showing its own.
-        ShowOveriewPage = false;
+        ShowOverviewPage = false;
         ShowRequirementsPage = false;
         ShowHireDetails = false;
         ShowDrivers = false;
         ShowPayments = false;
-        ShowAddtionalInfo = false;
+        ShowAdditionalInfo = false;
         ShowSubs = false;
         ShowStories = false;
     }
@@ -693,7 +693,7 @@ public partial class BookingsLanding : IDisposable
     private async Task GoToOverview()
     {
         await CloseAllPages();
-        ShowOveriewPage = true;
+        ShowOverviewPage = true;
         await Model.LoadOverview();
     }
 
@@ -708,7 +708,7 @@ public partial class BookingsLanding : IDisposable
 
 
 
-    private async Task GoToRequiements()
+    private async Task GoToRequirements()
     {
         await CloseAllPages();
         ShowRequirementsPage = true;
@@ -719,7 +719,7 @@ public partial class BookingsLanding : IDisposable
     {
         if (e.Code == "Enter" || e.Code == "Space")
         {
-            await GoToRequiements();
+            await GoToRequirements();
         }
     }
 
@@ -789,19 +789,19 @@ public partial class BookingsLanding : IDisposable
         }
     }
 
-    private async Task GoToAddtionalInfo()
+    private async Task GoToAdditionalInfo()
     {
         await CloseAllPages();
-        ShowAddtionalInfo = true;
-        await Model.LoadAddtionalInfo();
+        ShowAdditionalInfo = true;
+        await Model.LoadAdditionalInfo();
     }
 
 
-    private async Task GoToAddtionalInfoKeyboardInput(KeyboardEventArgs e)
+    private async Task GoToAdditionalInfoKeyboardInput(KeyboardEventArgs e)
     {
         if (e.Code == "Enter" || e.Code == "Space")
         {
-            await GoToAddtionalInfo();
+            await GoToAdditionalInfo();
         }
     }
 

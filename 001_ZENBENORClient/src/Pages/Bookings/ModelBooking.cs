@@ -65,7 +65,7 @@ namespace ZENBENOR.Client.Pages.Bookings
 
         public Hire ActiveHire { get; set; }
 
-        public bool RequirmentsLoaded
+        public bool RequirementsLoaded
         {
             get
             {
@@ -81,7 +81,7 @@ namespace ZENBENOR.Client.Pages.Bookings
             get
             {
                 if (OverviewLoaded == false) { return false; }
-                if (RequirmentsLoaded == false) { return false; }
+                if (RequirementsLoaded == false) { return false; }
                 return true;
             }
         }
@@ -96,7 +96,7 @@ namespace ZENBENOR.Client.Pages.Bookings
 
         public List<Hire> Hires { get; set; } = new List<Hire>();
 
-        public List<int> PreDeliveiresDone { get; set; } = new List<int>();
+        public List<int> PreDeliveriesDone { get; set; } = new List<int>();
 
         public List<MoneyTransaction> MoneyTransactions { get; set; } = new List<MoneyTransaction>();
 
@@ -169,9 +169,9 @@ namespace ZENBENOR.Client.Pages.Bookings
 
         #region additional info
 
-        public APIRespGetAddtionalInfo? AddtionalInfo { get; set; }
+        public APIRespGetAddtionalInfo? AdditionalInfo { get; set; }
 
-        public bool AditionalInfo
+        public bool AdditionalInfoLoaded
         {
             get
             {
@@ -415,7 +415,7 @@ namespace ZENBENOR.Client.Pages.Bookings
         {
             // Counts as loaded only when the requirements carry a booking ID and vehicles and
             // transmissions are present.
-            if (RequirmentsLoaded == true) { return; }
+            if (RequirementsLoaded == true) { return; }
 
             _zenbenor.Base.DisplayLoadingSpinner();
             try
@@ -494,7 +494,7 @@ namespace ZENBENOR.Client.Pages.Bookings
                     this.ActiveHire = this.Hires.Last();
                 }
 
-                PreDeliveiresDone = response.PreDeliveriesDone;
+                PreDeliveriesDone = response.PreDeliveriesDone;
                 _hireDataLoaded = true;
             }
             catch (Exception ex)
@@ -512,7 +512,7 @@ namespace ZENBENOR.Client.Pages.Bookings
         /// Outstanding payments are refreshed on every call, before the loaded check. Only the
         /// transaction data below is cached.
         /// </summary>
-        public async Task LoadPayments(bool forceRealod = false)
+        public async Task LoadPayments(bool forceReload = false)
         {
 
             _zenbenor.Base.DisplayLoadingSpinner();
@@ -536,7 +536,7 @@ namespace ZENBENOR.Client.Pages.Bookings
 
             // PaymentsLoaded needs at least one transaction, so a booking with no transactions
             // fetches again each time.
-            if (PaymentsLoaded == true && forceRealod == false) { return; }
+            if (PaymentsLoaded == true && forceReload == false) { return; }
 
             await LoadHireDetails(false);
 
@@ -603,10 +603,10 @@ namespace ZENBENOR.Client.Pages.Bookings
 
                 Drivers = await _zenbenor.API.BookingManagement.GetDriversAsync(_bookingID);
                 await _zenbenor.API.OptionValues.GetOptionValuesAsync(new string[] { "Occupation", "Relationship" });
-                var occupations = await _zenbenor.API.OptionValues.GetOptionValueAsync("Occupation");
-                Occupations = occupations.OrderBy(x => x.DisplayValue).ToList();
-                occupations = await _zenbenor.API.OptionValues.GetOptionValueAsync("Relationship");
-                Relationships = occupations.OrderBy(x => x.DisplayValue).ToList();
+                var options = await _zenbenor.API.OptionValues.GetOptionValueAsync("Occupation");
+                Occupations = options.OrderBy(x => x.DisplayValue).ToList();
+                options = await _zenbenor.API.OptionValues.GetOptionValueAsync("Relationship");
+                Relationships = options.OrderBy(x => x.DisplayValue).ToList();
 
                 // The newest (highest Id) driver record for the booking's customer that has
                 // licence data is used. If there is none, the previous value is kept.
@@ -628,13 +628,13 @@ namespace ZENBENOR.Client.Pages.Bookings
             }
         }
 
-        public async Task LoadAddtionalInfo()
+        public async Task LoadAdditionalInfo()
         {
             _zenbenor.Base.DisplayLoadingSpinner();
             try
             {
-                this.AddtionalInfo = await _zenbenor.API.BookingManagement.GetAddtionalInfoAsync(_bookingID);
-                if (this.AddtionalInfo.Outcome == APIResponse.Error)
+                this.AdditionalInfo = await _zenbenor.API.BookingManagement.GetAddtionalInfoAsync(_bookingID);
+                if (this.AdditionalInfo.Outcome == APIResponse.Error)
                 {
                     _zenbenor.Base.ShowErrorMessage();
                 }
@@ -763,9 +763,9 @@ namespace ZENBENOR.Client.Pages.Bookings
             }
             try
             {
-                if (RequirmentsLoaded)
+                if (RequirementsLoaded)
                 {
-                    var ra = await _zenbenor.API.BookingManagement.SaveRequirementsAsync(Requirements);
+                    var savedRequirements = await _zenbenor.API.BookingManagement.SaveRequirementsAsync(Requirements);
                     if (_zenbenor.API.BookingManagement.Outcome != APIResponse.Good)
                     {
                         results = false;
@@ -775,7 +775,7 @@ namespace ZENBENOR.Client.Pages.Bookings
                     }
 
                     // Keeps the server-assigned Id on the local requirements.
-                    Requirements.Id = ra.Id;
+                    Requirements.Id = savedRequirements.Id;
                 }
 
                 if (OverviewLoaded)
@@ -797,7 +797,7 @@ namespace ZENBENOR.Client.Pages.Bookings
                     }
                 }
 
-                if (AditionalInfo)
+                if (AdditionalInfoLoaded)
                 {
                     if (await _zenbenor.API.BookingManagement.SaveAditionalInfoAsync(Booking.Id, Booking.Customer) == false)
                     {

@@ -295,7 +295,7 @@ namespace ZENBENOR.Tests.Client.Pages
             var thrown = new List<object>();
             typeof(Microsoft.AspNetCore.Components.Dispatcher).GetEvent("UnhandledException", BindingFlags.NonPublic | BindingFlags.Instance).AddMethod.Invoke(Renderer.Dispatcher, new object[] { (UnhandledExceptionEventHandler)((_, e) => thrown.Add(e.ExceptionObject)) });
             await cut.InvokeAsync(() => { typeof(BookingsLanding).GetMethod("_alertsTimer_Elapsed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { null, null }); cut.Render(p => p.Add(x => x.Body, b => { })); });
-            Assert.True(SpinWait.SpinUntil(() => (bool)typeof(BookingsLanding).GetProperty("OutstandingIntialContacts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page), Wait));
+            Assert.True(SpinWait.SpinUntil(() => (bool)typeof(BookingsLanding).GetProperty("OutstandingInitialContacts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page), Wait));
             // The answer's handler ends, then what it threw, if anything, runs on the renderer.
             await cut.InvokeAsync(() => { });
             await cut.InvokeAsync(() => { });

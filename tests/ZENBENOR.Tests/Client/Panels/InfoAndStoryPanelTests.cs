@@ -11,13 +11,13 @@ namespace ZENBENOR.Tests.Client.Panels
         {
             await SignIn();
             var model = await Open(2);
-            await model.LoadAddtionalInfo();
-            await Show<AddtionalInfo>(model).Find("span[title='Warm']").ClickAsync(new());
+            await model.LoadAdditionalInfo();
+            await Show<AdditionalInfo>(model).Find("span[title='Warm']").ClickAsync(new());
             Assert.True(await model.Save());
 
             var reopened = await Open(2);
-            await reopened.LoadAddtionalInfo();
-            var cut = Show<AddtionalInfo>(reopened);
+            await reopened.LoadAdditionalInfo();
+            var cut = Show<AdditionalInfo>(reopened);
             Assert.Contains("leadCatSelected", cut.Find("span[title='Warm']").ClassName);
             Assert.Contains("There are no reported collection issues", cut.Markup);
             Assert.Empty(Errors);

@@ -772,7 +772,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 {
                     // The id is recorded so the markup hides the create icon for this booking,
                     // avoiding a second request before the document id is loaded.
-                    Model.PreDeliveiresDone.Add(vbID);
+                    Model.PreDeliveriesDone.Add(vbID);
                     await ZENBENOR.Base.DisplaySaved();
                 }
                 else { ZENBENOR.Base.ShowErrorMessage(); }

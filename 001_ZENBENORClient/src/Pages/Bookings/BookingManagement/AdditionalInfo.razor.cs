@@ -14,7 +14,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
     /// Model.UpdateLeadCategory accepts. Otherwise no button ever shows as selected.
     /// </summary>
     [Authorize]
-    public class AddtionalInfo : Base
+    public class AdditionalInfo : Base
     {
         /// <summary>
         /// Every element and markup string in this component carries this attribute so that its
@@ -61,9 +61,9 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             // Nothing renders until both are set. Below this point Model.Booking and
             // Model.Booking.Customer are dereferenced unchecked, so they must also be non-null by
             // then.
-            if (Model == null || Model.AddtionalInfo == null) return;
+            if (Model == null || Model.AdditionalInfo == null) return;
 
-            var info = Model.AddtionalInfo;
+            var info = Model.AdditionalInfo;
 
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "infoWrapper baseGrid");
