@@ -62,7 +62,7 @@ public class ZENBENORModal : ComponentBase
     /// Extra CSS classes for the modal-content element.
     /// </summary>
     [Parameter]
-    public string ModalConentCSS { get; set; }
+    public string ModalContentCSS { get; set; }
 
     #endregion // End Public props
 
@@ -111,7 +111,7 @@ public class ZENBENORModal : ComponentBase
         builder.AddAttribute(11, "style", $"transform: translate({_offsetX}px, {_offsetY}px);");
 
         builder.OpenElement(12, "div");
-        builder.AddAttribute(13, "class", "modal-content " + ModalConentCSS);
+        builder.AddAttribute(13, "class", "modal-content " + ModalContentCSS);
 
         builder.OpenElement(14, "div");
         builder.AddAttribute(15, "class", "modal-header");

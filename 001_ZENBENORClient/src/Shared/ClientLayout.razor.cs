@@ -201,7 +201,7 @@ public class ClientLayout : LayoutComponentBase, ILayout
     builder.OpenComponent<ZENBENORModal>( 13 );
     builder.AddAttribute( 14, "HeaderText", HeaderTitle );
     builder.AddAttribute( 15, "AlwaysDisplayOnTop", true );
-    builder.AddAttribute( 16, "ModalConentCSS", "zenbenorModal" );
+    builder.AddAttribute( 16, "ModalContentCSS", "zenbenorModal" );
     builder.AddAttribute( 17, "ShowModal", DisplayMessageBox );
     builder.AddAttribute( 18, "ShowModalChanged", EventCallback.Factory.Create<bool>( this, value => DisplayMessageBox = value ) );
     builder.AddAttribute( 19, "ModalContent", (RenderFragment)( _ => { } ) );

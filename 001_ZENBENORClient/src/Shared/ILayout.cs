@@ -11,8 +11,8 @@ namespace ZENBENOR.Client.Shared
     {
         void DisplayLoadingSpinner();
         void CloseLoadingSpinner();
-        System.Threading.Tasks.Task Init();
-        System.Threading.Tasks.Task DisplaySaved();
+        Task Init();
+        Task DisplaySaved();
         void SetIsLoading(bool loading);
         void SetIsError(bool error);
         void SetAccessDenied(bool denied);
@@ -23,8 +23,8 @@ namespace ZENBENOR.Client.Shared
         /// <summary>
         /// The answer is nullable, so callers must handle null as well as yes and no.
         /// </summary>
-        System.Threading.Tasks.Task<bool?> ShowYesNoModal(string questionText);
-        System.Threading.Tasks.Task<bool?> ShowYesNoModal(string questionText, string header);
+        Task<bool?> ShowYesNoModal(string questionText);
+        Task<bool?> ShowYesNoModal(string questionText, string header);
         void YesNoModalPicked(bool answer);
 
         void ToggleActionBar(bool show);

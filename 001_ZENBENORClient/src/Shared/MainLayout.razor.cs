@@ -54,7 +54,7 @@ namespace ZENBENOR.Client.Shared
         private static readonly string DividerMarkup = $"\n<hr {CssScope}>";
 
         private bool _initialized = false;
-        private CancellationTokenSource _yesNoModalCanceToken;
+        private CancellationTokenSource _yesNoModalCancellation;
         private ActionBar _actionBar;
         private Selrora _selrora;
         private bool _showFade;
@@ -235,7 +235,7 @@ namespace ZENBENOR.Client.Shared
             StateHasChanged();
 
             // Keeps the saved checkmark visible for 2 s (2000 ms) before hiding it again.
-            await Task.Delay((int)(TimeSpan.FromSeconds(2).TotalMilliseconds));
+            await Task.Delay(TimeSpan.FromSeconds(2));
 
             ShowSaved = false;
             ShowFade = false;
@@ -291,12 +291,12 @@ namespace ZENBENOR.Client.Shared
             {
                 // Only one question can be pending at a time. A second call replaces this field,
                 // and YesNoModalPicked then cancels only the newest wait.
-                using (_yesNoModalCanceToken = new CancellationTokenSource())
+                using (_yesNoModalCancellation = new CancellationTokenSource())
                 {
                     // Waits with no timeout until YesNoModalPicked, or the modal's close control,
                     // cancels this token. The resulting TaskCanceledException is the normal way
                     // out of the wait, so it is swallowed below.
-                    await Task.Delay(-1, _yesNoModalCanceToken.Token);
+                    await Task.Delay(-1, _yesNoModalCancellation.Token);
                 }
             }
             catch (TaskCanceledException)
@@ -315,9 +315,9 @@ namespace ZENBENOR.Client.Shared
             ShowFade = false;
             DisplayYesNoModal = false;
 
-            if (_yesNoModalCanceToken.Token.CanBeCanceled)
+            if (_yesNoModalCancellation.Token.CanBeCanceled)
             {
-                _yesNoModalCanceToken.Cancel();
+                _yesNoModalCancellation.Cancel();
             }
 
             StateHasChanged();
@@ -329,20 +329,18 @@ namespace ZENBENOR.Client.Shared
             StateHasChanged();
         }
 
-        private async Task GenerateConsertReport()
+        private async Task GenerateConsentReport()
         {
-            IEnumerable<Customer> customers = Enumerable.Empty<Customer>();
+            IEnumerable<Customer> customers = await ZENBENOR.API.BookingManagement.GetCustomersForMailChimp();
 
-            customers = await ZENBENOR.API.BookingManagement.GetCustomersForMailChimp();
-
-            var retVal = new CSVBuilder()
+            var csvBytes = new CSVBuilder()
                 .AddHeaders(new[] { "Email", "FirstName", "LastName", "Birthday", "Consent" })
                 .AddRows(global::ZENBENOR.Shared.Ext.ToMailChimpCSVRow(customers))
                 .Build();
 
             // The CSV bytes are passed as a Base64 string. The file name uses the local date and
             // time in the current culture's format.
-            await JS.InvokeVoidAsync("downloadFile", $"report {DateTime.Now}.csv", Convert.ToBase64String(retVal));
+            await JS.InvokeVoidAsync("downloadFile", $"report {DateTime.Now}.csv", Convert.ToBase64String(csvBytes));
         }
 
         private async Task Logout()
@@ -443,7 +441,7 @@ namespace ZENBENOR.Client.Shared
                 builder.AddAttribute(18, "HeaderTextChanged", EventCallback.Factory.Create<string>(this, value => { YesNoModalHeader = value; }));
                 builder.AddAttribute(19, "ShowModal", DisplayYesNoModal);
                 // Closed by its own close control, the question is answered with null.
-                builder.AddAttribute(20, "ShowModalChanged", EventCallback.Factory.Create<bool>(this, value => { DisplayYesNoModal = value; if (!value) { YesNoModalAnswer = null; ShowFade = false; _yesNoModalCanceToken.Cancel(); } }));
+                builder.AddAttribute(20, "ShowModalChanged", EventCallback.Factory.Create<bool>(this, value => { DisplayYesNoModal = value; if (!value) { YesNoModalAnswer = null; ShowFade = false; _yesNoModalCancellation.Cancel(); } }));
                 // The question text is inserted as raw HTML without encoding, so callers may pass
                 // markup, and any plain text has to be encoded by the caller.
                 builder.AddAttribute(21, "ModalContent", (RenderFragment)(content => content.AddContent(0, (MarkupString)YesNoModalText)));
@@ -551,7 +549,7 @@ namespace ZENBENOR.Client.Shared
 
             if (ZENBENOR.HasRole(Role.ConsentReport))
             {
-                AddMenuItem(builder, 39, "Generate Consent Report", EventCallback.Factory.Create<MouseEventArgs>(this, GenerateConsertReport));
+                AddMenuItem(builder, 39, "Generate Consent Report", EventCallback.Factory.Create<MouseEventArgs>(this, GenerateConsentReport));
                 builder.AddMarkupContent(40, DividerMarkup);
             }
 

@@ -310,7 +310,7 @@ namespace ZENBENOR.Client.API.Controllers
         /// True only when the server reports Success. What Success means for this check is decided
         /// by the server, not here.
         /// </summary>
-        public async Task<bool> CheckForOutsandingTasksAsync(int bookingID)
+        public async Task<bool> CheckForOutstandingTasksAsync(int bookingID)
         {
             bool result = false;
             try

@@ -314,11 +314,11 @@ namespace ZENBENOR.Client.API.Controllers
                     SelectedTab = SelectedTab
                 };
 
-                APIRespGetBookingsByFilter results = await PostAsync<APIRespGetBookingsByFilter>(data, "GetBookingsByFilter");
+                APIRespGetBookingsByFilter response = await PostAsync<APIRespGetBookingsByFilter>(data, "GetBookingsByFilter");
 
-                if (results.Outcome == APIResponse.Success)
+                if (response.Outcome == APIResponse.Success)
                 {
-                    bookings = results.Bookings;
+                    bookings = response.Bookings;
                 }
 
             }
@@ -489,7 +489,7 @@ namespace ZENBENOR.Client.API.Controllers
         /// and notes are sent with either choice. The action string is spelled
         /// "ApporveDenyClosureRequest", and changing it changes the route called.
         /// </summary>
-        public async Task<bool> ApporveDenyClosureRequestAsync(int bookingID, bool approve, int closureReason, string closureNotes)
+        public async Task<bool> ApproveDenyClosureRequestAsync(int bookingID, bool approve, int closureReason, string closureNotes)
         {
             bool results = false;
 
@@ -1427,7 +1427,7 @@ namespace ZENBENOR.Client.API.Controllers
         /// The two nullable flags are posted as given, null included. Only isClientMainDriver
         /// always has a value.
         /// </summary>
-        public async Task<bool> SaveDriversAsync(int bookingID, bool isClientMainDriver, bool? clientConfirmLicence, bool? clienAgreeDVLA)
+        public async Task<bool> SaveDriversAsync(int bookingID, bool isClientMainDriver, bool? clientConfirmLicence, bool? clientAgreeDVLA)
         {
             bool results = false;
 
@@ -1439,7 +1439,7 @@ namespace ZENBENOR.Client.API.Controllers
                     BookingID = bookingID,
                     IsClientMainDriver = isClientMainDriver,
                     ClientConfirmLicence = clientConfirmLicence,
-                    ClientAgreeDVLA = clienAgreeDVLA
+                    ClientAgreeDVLA = clientAgreeDVLA
                 };
                 await PostAsync(postData, "SaveDrivers");
                 results = Outcome == APIResponse.Success;
@@ -1459,7 +1459,7 @@ namespace ZENBENOR.Client.API.Controllers
         /// there, which is caught and logged, and the method returns false. Only Id and
         /// MarketingConsent are sent.
         /// </summary>
-        public async Task<bool> SaveAditionalInfoAsync(int bookingID, Customer customer)
+        public async Task<bool> SaveAdditionalInfoAsync(int bookingID, Customer customer)
         {
             bool results = false;
 
@@ -1648,7 +1648,7 @@ namespace ZENBENOR.Client.API.Controllers
         /// Errors travel on the returned response through SetError. The action string is spelled
         /// "GetAddtionalInfo".
         /// </summary>
-        public async Task<APIRespGetAddtionalInfo> GetAddtionalInfoAsync(int bookingID)
+        public async Task<APIRespGetAddtionalInfo> GetAdditionalInfoAsync(int bookingID)
         {
             APIRespGetAddtionalInfo results = new APIRespGetAddtionalInfo();
             try

@@ -73,8 +73,7 @@ public class CBase
             {
                 _client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _authToken);
             }
-            var myContent = JsonConvert.SerializeObject(data);
-            var stringContent = new System.Net.Http.StringContent(myContent, System.Text.Encoding.UTF8, "application/json");
+            var stringContent = new StringContent(JsonConvert.SerializeObject(data), System.Text.Encoding.UTF8, "application/json");
             var response = await _client.PostAsync(BaseURL + url, stringContent);
             if (response != null && response.IsSuccessStatusCode)
             {

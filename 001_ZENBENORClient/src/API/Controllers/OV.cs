@@ -33,16 +33,16 @@ public class OV : CBase
         try
 		{
 			var optionsRequired = new List<string>();
-            foreach (string ov in optionsWanted)
+            foreach (string optionName in optionsWanted)
             {
-                if (_optionValues.Any(x => x.OptionName == ov))
+                if (_optionValues.Any(x => x.OptionName == optionName))
 				{
 					// DistinctBy keeps one entry per Id in case the cache holds repeats.
-					results.AddRange(_optionValues.Where(x => x.OptionName == ov).DistinctBy(x => x.Id).ToList());
+					results.AddRange(_optionValues.Where(x => x.OptionName == optionName).DistinctBy(x => x.Id).ToList());
 				}
 				else
 				{
-					optionsRequired.Add(ov);
+					optionsRequired.Add(optionName);
 				}
             }
 			if (optionsRequired.Any())

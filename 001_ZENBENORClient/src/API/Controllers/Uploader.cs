@@ -1,6 +1,7 @@
 using System.Linq;
 using Newtonsoft.Json;
 using ZENBENOR.Client.Functions;
+using ZENBENOR.Shared.API.Uploader;
 using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Client.API.Controllers
@@ -9,21 +10,21 @@ namespace ZENBENOR.Client.API.Controllers
     /// Sends a booking's file as 0.5 MB parts, one at a time. The first part opens the upload and
     /// each later part is appended to it.
     /// </summary>
-    public class Uploader : ZENBENOR.Client.API.Controllers.CBase
+    public class Uploader : CBase
     {
-        public Uploader(System.Net.Http.HttpClient client, string authToken, ZENBENOR.Client.Functions.AuthStateProvider auth, Microsoft.AspNetCore.Components.NavigationManager nav) : base(client, authToken, "api/uploader/", auth, nav)
+        public Uploader(HttpClient client, string authToken, AuthStateProvider auth, Microsoft.AspNetCore.Components.NavigationManager nav) : base(client, authToken, "api/uploader/", auth, nav)
         {
         }
         public int LastUploadID { get; private set; }
-        public async System.Threading.Tasks.Task<bool> UploadFile(string fileName, int bookingID, ZENBENOR.Shared.Functions.Enums.BlobStorageFolder folder, byte[] data)
+        public async Task<bool> UploadFile(string fileName, int bookingID, BlobStorageFolder folder, byte[] data)
         {
-            bool results = default(bool);
+            bool results = false;
             // Cleared at the start so that a failed or partial upload leaves 0, never an ID from
             // an earlier call.
-            LastUploadID = default(int);
+            LastUploadID = 0;
             try
             {
-                System.Collections.Generic.List<byte[]> chunks = new System.Collections.Generic.List<byte[]>();
+                List<byte[]> chunks = new List<byte[]>();
                 int chunkSize = 1 * 1024 * 512; // each chunk is 0.5 MB
                 // Smaller files, including an empty array, go up as one part. Example: 1,200,000
                 // bytes splits into parts of 524,288, 524,288 and 151,424.
@@ -36,51 +37,47 @@ namespace ZENBENOR.Client.API.Controllers
                     foreach (byte[] theChunk in data.Chunk(chunkSize))
                         chunks.Add(theChunk);
                 }
-                System.Int32 lastUploadID = default(int);
+                int uploadID = 0;
                 foreach (byte[] chunk in chunks)
                 {
                     // IndexOf matches arrays by reference, and each part is its own array, so this
                     // finds the part's real position.
                     if (chunks.IndexOf(chunk) == 0)
                     {
-                        ZENBENOR.Shared.API.Uploader.APIReqBeginUpload req = new ZENBENOR.Shared.API.Uploader.APIReqBeginUpload { Data = chunk, Filename = fileName, Folder = folder, BookingID = bookingID };
-                        ZENBENOR.Shared.API.Uploader.APIRespBeginUpload resp = await this.PostAsync<ZENBENOR.Shared.API.Uploader.APIRespBeginUpload>(req, "BeginUpload");
+                        APIReqBeginUpload req = new APIReqBeginUpload { Data = chunk, Filename = fileName, Folder = folder, BookingID = bookingID };
+                        APIRespBeginUpload resp = await this.PostAsync<APIRespBeginUpload>(req, "BeginUpload");
                         if (resp.Outcome != APIResponse.OK)
                         {
-                            results = false;
-                            return results;
+                            return false;
                         }
                         // Every later part must carry this ID. Parts are awaited in turn, so they
                         // are sent in order.
-                        lastUploadID = resp.UploadID;
+                        uploadID = resp.UploadID;
                         if (chunks.Count == 1)
                         {
-                            LastUploadID = lastUploadID;
-                            results = true;
-                            return results;
+                            LastUploadID = uploadID;
+                            return true;
                         }
                     }
                     else
                     {
-                        ZENBENOR.Shared.API.Uploader.APIReqAppendUpload req = new ZENBENOR.Shared.API.Uploader.APIReqAppendUpload { Data = chunk, UploadID = lastUploadID };
+                        APIReqAppendUpload req = new APIReqAppendUpload { Data = chunk, UploadID = uploadID };
                         await PostAsync(req, "AppendUpload");
                         // Stops at the first rejected part and reports false, and LastUploadID
                         // stays 0.
                         if (Outcome != APIResponse.OK)
                         {
-                            results = false;
-                            return results;
+                            return false;
                         }
                         if (chunks.IndexOf(chunk) == chunks.Count - 1)
                         {
-                            LastUploadID = lastUploadID;
-                            results = true;
-                            return results;
+                            LastUploadID = uploadID;
+                            return true;
                         }
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 // A null data array also ends up here, through data.Length.
                 LogError(ex);
@@ -89,16 +86,16 @@ namespace ZENBENOR.Client.API.Controllers
             }
             return results;
         }
-		public async System.Threading.Tasks.Task<ZENBENOR.Shared.API.Uploader.APIRespGetFileLink> GetFileLinkAsync(int fileID)
+		public async Task<APIRespGetFileLink> GetFileLinkAsync(int fileID)
 		{
 			// If an exception is thrown, the caller gets this empty response instead of null.
-			var results = new ZENBENOR.Shared.API.Uploader.APIRespGetFileLink();
+			var results = new APIRespGetFileLink();
 			try
 			{
-                var req = new ZENBENOR.Shared.API.Uploader.APIReqGetFileLink() { FileID = fileID };
-                results = await this.PostAsync<ZENBENOR.Shared.API.Uploader.APIRespGetFileLink>(req, "GetFileLink");
+                var req = new APIReqGetFileLink() { FileID = fileID };
+                results = await this.PostAsync<APIRespGetFileLink>(req, "GetFileLink");
             }
-			catch (System.Exception ex)
+			catch (Exception ex)
 			{
                 LogError(ex);
 			}

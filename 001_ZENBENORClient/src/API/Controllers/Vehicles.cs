@@ -6,16 +6,16 @@ using static ZENBENOR.Shared.Functions.Enums;
 
 namespace ZENBENOR.Client.API.Controllers
 {
-    public class Vehicles : ZENBENOR.Client.API.Controllers.CBase
+    public class Vehicles : CBase
     {
-        public Vehicles(System.Net.Http.HttpClient client, string authToken, ZENBENOR.Client.Functions.AuthStateProvider auth, Microsoft.AspNetCore.Components.NavigationManager nav) : base(client, authToken, "api/vehicles/", auth, nav)
+        public Vehicles(HttpClient client, string authToken, AuthStateProvider auth, Microsoft.AspNetCore.Components.NavigationManager nav) : base(client, authToken, "api/vehicles/", auth, nav)
         {
         }
         /// <summary>
         /// Any exception gives an empty list, so a caller cannot tell a failure from having no
         /// vehicles.
         /// </summary>
-        public async System.Threading.Tasks.Task<List<Vehicle>> GetVehiclesAsync()
+        public async Task<List<Vehicle>> GetVehiclesAsync()
         {
             var results = new List<Vehicle>();
             try
@@ -23,14 +23,14 @@ namespace ZENBENOR.Client.API.Controllers
                 var resp = await this.GetAsync<APIRespGetVehicles>("GetVehicles");
                 results = resp.Vehicles;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 LogError(ex);
                 results = new List<Vehicle>();
             }
             return results;
         }
-        public async System.Threading.Tasks.Task<bool> AddEditVehicleAsync(Vehicle vehicle, VehicleRate rate)
+        public async Task<bool> AddEditVehicleAsync(Vehicle vehicle, VehicleRate rate)
         {
             var results = false;
             try
@@ -42,7 +42,7 @@ namespace ZENBENOR.Client.API.Controllers
                 // Success is judged from the base class's Outcome after the post.
                 results = Outcome == APIResponse.OK;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 LogError(ex);
                 results = false;

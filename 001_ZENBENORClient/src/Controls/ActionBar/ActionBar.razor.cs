@@ -115,7 +115,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
             _checkTimer.Stop();
             try
             {
-                OutstandingTasks = await ZENBENOR.API.ActionBar.CheckForOutsandingTasksAsync(BookingID);
+                OutstandingTasks = await ZENBENOR.API.ActionBar.CheckForOutstandingTasksAsync(BookingID);
             }
             catch(Exception ex)
             {

@@ -633,7 +633,7 @@ namespace ZENBENOR.Client.Pages.Bookings
             _zenbenor.Base.DisplayLoadingSpinner();
             try
             {
-                this.AdditionalInfo = await _zenbenor.API.BookingManagement.GetAddtionalInfoAsync(_bookingID);
+                this.AdditionalInfo = await _zenbenor.API.BookingManagement.GetAdditionalInfoAsync(_bookingID);
                 if (this.AdditionalInfo.Outcome == APIResponse.Error)
                 {
                     _zenbenor.Base.ShowErrorMessage();
@@ -799,7 +799,7 @@ namespace ZENBENOR.Client.Pages.Bookings
 
                 if (AdditionalInfoLoaded)
                 {
-                    if (await _zenbenor.API.BookingManagement.SaveAditionalInfoAsync(Booking.Id, Booking.Customer) == false)
+                    if (await _zenbenor.API.BookingManagement.SaveAdditionalInfoAsync(Booking.Id, Booking.Customer) == false)
                     {
                         results = false;
                         return results;

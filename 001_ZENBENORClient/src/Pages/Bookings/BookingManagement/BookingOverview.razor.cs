@@ -115,7 +115,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             var success = false;
             try
             {
-                success = await ZENBENOR.API.BookingManagement.ApporveDenyClosureRequestAsync(Model.Booking.Id, approve, SelectedClosureReason.Value, ClosureNotes);
+                success = await ZENBENOR.API.BookingManagement.ApproveDenyClosureRequestAsync(Model.Booking.Id, approve, SelectedClosureReason.Value, ClosureNotes);
             }
             catch (Exception ex)
             {
