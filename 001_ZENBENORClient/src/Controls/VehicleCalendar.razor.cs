@@ -249,7 +249,7 @@ namespace ZENBENOR.Client.Controls
             return BookingOnDay(day, bookingStart.Value, bookingEnd.Value);
         }
 
-        private string GetBranchHEXColour(int? branchID)
+        private string GetBranchGradient(int? branchID)
         {
             if (branchID == null)
             {
@@ -545,7 +545,7 @@ namespace ZENBENOR.Client.Controls
             builder.OpenRegion(sequence);
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", cssClass);
-            builder.AddAttribute(2, "style", "background-image: " + GetBranchHEXColour(vehicle.BranchID));
+            builder.AddAttribute(2, "style", "background-image: " + GetBranchGradient(vehicle.BranchID));
             // The lambda captures this cell's vehicle and day offset.
             builder.AddAttribute(3, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DisplayInfoModal(vehicle, day)));
             builder.AddAttribute(4, "title", title);

@@ -24,7 +24,7 @@ public class ZENBENORDateRangePicker : ComponentBase
     /// </summary>
     protected override async void OnInitialized()
     {
-        GenerateCalander();
+        GenerateCalendar();
         base.OnInitialized();
         return;
     }
@@ -53,7 +53,7 @@ public class ZENBENORDateRangePicker : ComponentBase
     /// One cell of a 42-cell month grid. A new UID is made for every cell each time the grid is
     /// rebuilt, and it serves as both the button id and the setFocus target.
     /// </summary>
-    private class ZENBENORDateRange
+    private class DayCell
     {
         public string UID { get; set; } = Ext.CreateUID(15);
         public DateOnly Date { get; set; }
@@ -93,8 +93,8 @@ public class ZENBENORDateRangePicker : ComponentBase
     /// the page while it is hidden.
     /// </summary>
     private bool ShowPicker { get; set; } = true;
-    private List<ZENBENORDateRange> MonthOneDates { get; set; }  = new List<ZENBENORDateRange>();
-    private List<ZENBENORDateRange> MonthTwoDates { get; set; } = new List<ZENBENORDateRange>();
+    private List<DayCell> MonthOneDates { get; set; }  = new List<DayCell>();
+    private List<DayCell> MonthTwoDates { get; set; } = new List<DayCell>();
     #endregion
     #region Parameters
     [Parameter]
@@ -120,7 +120,7 @@ public class ZENBENORDateRangePicker : ComponentBase
             {
                 if (ToDate is not null)
                 {
-                    GenerateCalander();
+                    GenerateCalendar();
                 }
             }
             //
@@ -147,7 +147,7 @@ public class ZENBENORDateRangePicker : ComponentBase
             {
                 if (ToDate is not null)
                 {
-                    GenerateCalander();
+                    GenerateCalendar();
                 }
             }
             //
@@ -200,27 +200,27 @@ public class ZENBENORDateRangePicker : ComponentBase
     /// Each grid is six Monday-to-Sunday rows. A 31-day month whose 1st is a Sunday needs 6 leading
     /// days plus 31, which is 37 cells and more than five rows, so 42 cells always fit.
     /// </summary>
-    private void GenerateCalander()
+    private void GenerateCalendar()
     {
         //method one
         var iniDate = InitialDate;
         // If the 1st is a Thursday, this backs up three days, so the first row opens with the last
         // Monday to Wednesday of the month before. Those cells are greyed out.
-        DateOnly nMonthStart = new DateOnly(iniDate.Year, iniDate.Month, 1);
+        DateOnly monthOneStart = new DateOnly(iniDate.Year, iniDate.Month, 1);
         //set to the first Monday
-        while (nMonthStart.DayOfWeek != DayOfWeek.Monday)
+        while (monthOneStart.DayOfWeek != DayOfWeek.Monday)
         {
-            nMonthStart = nMonthStart.AddDays(-1);
+            monthOneStart = monthOneStart.AddDays(-1);
         }
-        MonthOneDates = new List<ZENBENORDateRange>();
-        MonthTwoDates = new List<ZENBENORDateRange>();
+        MonthOneDates = new List<DayCell>();
+        MonthTwoDates = new List<DayCell>();
         //
-        DateOnly ptr = nMonthStart;
+        DateOnly ptr = monthOneStart;
         // Matching only on the month number is enough here. The grid spans at most three adjacent
         // months, so no two of them share a number.
         while (MonthOneDates.Count < 42)
         {
-            MonthOneDates.Add(new ZENBENORDateRange()
+            MonthOneDates.Add(new DayCell()
             {
                 Date = ptr,
                 Active = ptr.Month == InitialDate.Month, //Handle the grey-out
@@ -232,21 +232,20 @@ public class ZENBENORDateRangePicker : ComponentBase
         }
 
         // Method two
-        iniDate = InitialDate;
         // The second grid starts from its own first Monday, so its leading days repeat the first
         // grid's trailing days. Each copy is active only in its own month.
-        DateOnly mMonthStart = new DateOnly(iniDate.Year, iniDate.Month, 1);
-        mMonthStart = mMonthStart.AddMonths(1);
+        DateOnly monthTwoStart = new DateOnly(iniDate.Year, iniDate.Month, 1);
+        monthTwoStart = monthTwoStart.AddMonths(1);
         //set to the first Monday
-        while (mMonthStart.DayOfWeek != DayOfWeek.Monday)
+        while (monthTwoStart.DayOfWeek != DayOfWeek.Monday)
         {
-            mMonthStart = mMonthStart.AddDays(-1);
+            monthTwoStart = monthTwoStart.AddDays(-1);
         }
         //
-        ptr = mMonthStart;
+        ptr = monthTwoStart;
         while (MonthTwoDates.Count < 42)
         {
-            MonthTwoDates.Add(new ZENBENORDateRange()
+            MonthTwoDates.Add(new DayCell()
             {
                 Date = ptr,
                 Active = ptr.Month == InitialDate.AddMonths(1).Month, //Handle the grey-out
@@ -264,13 +263,13 @@ public class ZENBENORDateRangePicker : ComponentBase
         // Only the year and month are used afterwards, so AddMonths clamping the day (for example
         // 31 to 30) does not matter.
         InitialDate = InitialDate.AddMonths(1);
-        GenerateCalander();
+        GenerateCalendar();
         return;
     }
     private void PreviousMonth()
     {
         InitialDate = InitialDate.AddMonths(-1);
-        GenerateCalander();
+        GenerateCalendar();
         return;
     }
     /// <summary>
@@ -340,7 +339,7 @@ public class ZENBENORDateRangePicker : ComponentBase
     /// Once both dates are set, the hover classes are skipped. The fixed range is then marked by
     /// ShowAsSelected when the cell is rendered.
     /// </summary>
-    private string DateClasses(ZENBENORDateRange dt)
+    private string DateClasses(DayCell dt)
     {
         var tmp = $"zenbenorDataPickerDate ";
         //
@@ -411,7 +410,7 @@ public class ZENBENORDateRangePicker : ComponentBase
     }
     #endregion
     #region KEYBOARD NAVIGATION
-    private async void OnKeyDown(KeyboardEventArgs e, ZENBENORDateRange dt)
+    private async void OnKeyDown(KeyboardEventArgs e, DayCell dt)
     {
         // There are 84 cells, and overlapping dates appear twice. IndexOf finds dt by reference
         // because the instance comes from this list.

@@ -55,7 +55,7 @@ public class ZENBENORDateTimePicker : ZENBENORControlBase
         builder.AddAttribute(2, "class", "form-control");
         builder.AddAttribute(3, "disabled", IsReadOnly);
         builder.AddAttribute(4, "aria-label", AriaLabel);
-        builder.AddAttribute(5, "tabindex", (object)TabIndex);
+        builder.AddAttribute(5, "tabindex", TabIndex);
         // A caller binds DateTime or NullableDateTime; an unbound DateTime is not shown.
         builder.AddAttribute(6, "value", BindConverter.FormatValue(DateTimeChanged.HasDelegate ? DateTime : NullableDateTime, "yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture));
         builder.AddAttribute(7, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, Pick));

@@ -9,7 +9,7 @@ namespace ZENBENOR.Client.Controls;
 /// <summary>
 /// Opens a booking's generated document (api/editabledoc/GetDoc) in the document editor, framed in
 /// a modal. Saving stores the edited document as a file of the booking (SaveEditableDoc) and
-/// raises DocEditingCompeltedEvent with that file's id (GetEditableDocFileID).
+/// raises DocEditingCompletedEvent with that file's id (GetEditableDocFileID).
 /// </summary>
 [Authorize]
 public class ZENBENOREditableDoc : ComponentBase
@@ -21,7 +21,7 @@ public class ZENBENOREditableDoc : ComponentBase
     private ZENBENOR.Client.Functions.ZENBENOR ZENBENOR { get; set; }
 
     [Parameter]
-    public EventCallback<int> DocEditingCompeltedEvent { get; set; }
+    public EventCallback<int> DocEditingCompletedEvent { get; set; }
 
     private EditableDoc Doc { get; set; }
     private bool ShowEditor { get; set; }
@@ -52,7 +52,7 @@ public class ZENBENOREditableDoc : ComponentBase
                 return;
             }
             ShowEditor = false;
-            await DocEditingCompeltedEvent.InvokeAsync(fileID.Value);
+            await DocEditingCompletedEvent.InvokeAsync(fileID.Value);
         }
         finally
         {

@@ -10,11 +10,11 @@ namespace ZENBENOR.Client.Controls
         /// The name whose initials are shown; the whole name shows on hover.
         /// </summary>
         [Parameter]
-        public string FulLText { get; set; }
+        public string FullText { get; set; }
 
         /// <summary>
         /// The first letter of each word: "Sam Example" gives "SE", "System" gives "S".
         /// </summary>
-        private string Initials => string.Concat((FulLText ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(word => char.ToUpper(word[0])));
+        private string Initials => string.Concat((FullText ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(word => char.ToUpper(word[0])));
     }
 }

@@ -311,15 +311,15 @@ public class ZENBENORTextInput : ZENBENORControlBase
         builder.AddAttribute(3, "placeholder", Placeholder);
         // Browsers apply maxlength only to text-like input types, so CharLimit has no effect on
         // the number kinds.
-        builder.AddAttribute(4, "maxlength", (object)CharLimit);
+        builder.AddAttribute(4, "maxlength", CharLimit);
         // A false value leaves the disabled attribute out entirely.
         builder.AddAttribute(5, "disabled", IsReadOnly);
         builder.AddAttribute(6, "aria-label", AriaLabel);
-        builder.AddAttribute(7, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, new Action<KeyboardEventArgs>(HandleKeyDown)));
+        builder.AddAttribute(7, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
         // bool.ToString gives "True" or "False"; ARIA expects lowercase "true" or "false".
         builder.AddAttribute(8, "aria-required", IsRequired.ToString().ToLower());
         builder.AddAttribute(9, "role", "textbox");
-        builder.AddAttribute(10, "tabindex", (object)TabIndex);
+        builder.AddAttribute(10, "tabindex", TabIndex);
         builder.AddAttribute(11, "id", ID);
         builder.AddAttribute(12, "value", BindConverter.FormatValue(value, culture));
         builder.AddAttribute(13, "oninput", EventCallback.Factory.CreateBinder(this, setter, value, culture));
@@ -336,23 +336,23 @@ public class ZENBENORTextInput : ZENBENORControlBase
         builder.OpenElement(20, "textarea");
         builder.AddAttribute(21, "class", "form-control");
         builder.AddAttribute(22, "placeholder", Placeholder);
-        builder.AddAttribute(23, "maxlength", (object)CharLimit);
+        builder.AddAttribute(23, "maxlength", CharLimit);
         builder.AddAttribute(24, "disabled", IsReadOnly);
         builder.AddAttribute(25, "aria-label", AriaLabel);
         builder.AddAttribute(26, "aria-required", IsRequired.ToString().ToLower());
-        builder.AddAttribute(27, "rows", (object)Lines);
+        builder.AddAttribute(27, "rows", Lines);
         // Role is added only when the textarea stands alone; inside the icon group it is passed
         // false.
         if (hasRole)
         {
             builder.AddAttribute(28, "role", "textbox");
         }
-        builder.AddAttribute(29, "tabindex", (object)TabIndex);
+        builder.AddAttribute(29, "tabindex", TabIndex);
         builder.AddAttribute(30, "id", ID);
-        builder.AddAttribute(31, "value", BindConverter.FormatValue(Value, (CultureInfo)null));
+        builder.AddAttribute(31, "value", BindConverter.FormatValue(Value, null));
         // The textarea binds onchange, so Value updates when the field loses focus, not on each
         // keystroke like the other kinds.
-        builder.AddAttribute(32, "onchange", EventCallback.Factory.CreateBinder(this, (string v) => Value = v, Value, (CultureInfo)null));
+        builder.AddAttribute(32, "onchange", EventCallback.Factory.CreateBinder(this, (string v) => Value = v, Value, null));
         builder.SetUpdatesAttributeName("value");
         builder.CloseElement();
     }

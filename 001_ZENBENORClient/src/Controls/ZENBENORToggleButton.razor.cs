@@ -67,7 +67,7 @@ namespace ZENBENOR.Client.Controls
         /// Toggles the value when the Enter key is pressed
         /// </summary>
         /// <param name="e"></param>
-        private void HandleInput(KeyboardEventArgs e) 
+        private void HandleKeyDown(KeyboardEventArgs e) 
         {
             // Goes through the setter so both callbacks fire; Space is left to the native
             // checkbox.

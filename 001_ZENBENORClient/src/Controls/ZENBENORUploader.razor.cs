@@ -71,13 +71,13 @@ namespace ZENBENOR.Client.Controls
 				//Create a buffer for the maximum file size of 100MB because it's unlikely there will be a 
 				//file larger than that that is uploaded via this functionality
 
-				int buffer = 102400000;
+				int maxFileSize = 102400000;
 
 				//Check the file sizes
 				if (e.FileCount == 1)
 				{
 					//Check the file
-					if (e.File.Size >= buffer)
+					if (e.File.Size >= maxFileSize)
 					{
 						// The limit is 102400000 bytes, and >= means a file of exactly that size
 						// is rejected. The check covers every file before any upload, so one
@@ -92,7 +92,7 @@ namespace ZENBENOR.Client.Controls
 					//Check all the files
 					foreach (IBrowserFile file in e.GetMultipleFiles(e.FileCount))
 					{
-						if (file.Size >= buffer)
+						if (file.Size >= maxFileSize)
 						{
 							ZENBENOR.Base.ShowErrorMessage("One or more of the files is too large to be uploaded");
 							return;
@@ -109,7 +109,7 @@ namespace ZENBENOR.Client.Controls
 					using MemoryStream ms = new MemoryStream();
 					// The same limit is passed as maxAllowedSize; the default of 512,000 bytes
 					// would make larger documents throw here.
-					await e.GetMultipleFiles().First().OpenReadStream(buffer).CopyToAsync(ms);
+					await e.GetMultipleFiles().First().OpenReadStream(maxFileSize).CopyToAsync(ms);
 					// LastUploadID is read right after this upload, so the callback pairs it with
 					// this file's name.
 					if (await ZENBENOR.API.Uploader.UploadFile(e.GetMultipleFiles().First().Name, BookingID, Folder, ms.ToArray()))
@@ -134,11 +134,11 @@ namespace ZENBENOR.Client.Controls
 					foreach (IBrowserFile upload in e.GetMultipleFiles(e.FileCount))
 					{
 						//Update the screen
-						UploadInfo = $"Uploading file {e.GetMultipleFiles(buffer).ToList().IndexOf(upload) + 1} of {fileCount}";
+						UploadInfo = $"Uploading file {e.GetMultipleFiles(maxFileSize).ToList().IndexOf(upload) + 1} of {fileCount}";
 
 						//Save the file to a memory stream and then upload
 						using MemoryStream ms = new MemoryStream();
-						await upload.OpenReadStream(buffer).CopyToAsync(ms);
+						await upload.OpenReadStream(maxFileSize).CopyToAsync(ms);
 						// Stops at the first failure. Files already sent stay uploaded and have
 						// already been reported through UploadComplete.
 						if (!await ZENBENOR.API.Uploader.UploadFile(upload.Name, BookingID, Folder, ms.ToArray()))

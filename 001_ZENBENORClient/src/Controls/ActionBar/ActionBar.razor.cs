@@ -305,7 +305,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
         {
             builder.OpenComponent<CallLog>(0);
             // A minimised call log turns on the glow on the phone button.
-            builder.AddAttribute(1, "CallLogMinized", EventCallback.Factory.Create(this, CallLogMinimized));
+            builder.AddAttribute(1, "CallLogMinimized", EventCallback.Factory.Create(this, CallLogMinimized));
             builder.AddAttribute(2, "ShowCallLog", ShowCallLog);
             // Each Changed callback writes back the panel's own close, so the next open sets the
             // flag afresh.

@@ -39,7 +39,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
             }
         }
         [Parameter] public EventCallback<bool> ShowCallLogChanged { get; set; }
-        [Parameter] public EventCallback CallLogMinized { get; set; }
+        [Parameter] public EventCallback CallLogMinimized { get; set; }
 
         private CallLogModel Model { get; set; } = new();
         private List<ModelBookingContact> _contacts = new();
@@ -124,8 +124,8 @@ namespace ZENBENOR.Client.Controls.ActionBar
         private void Minimize()
         {
             ShowCallLog = false;
-            if (CallLogMinized.HasDelegate)
-                CallLogMinized.InvokeAsync();
+            if (CallLogMinimized.HasDelegate)
+                CallLogMinimized.InvokeAsync();
         }
         private async Task Save()
         {

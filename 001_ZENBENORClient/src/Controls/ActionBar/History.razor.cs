@@ -241,7 +241,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
                     // by
                     builder.OpenElement(26, "td");
                     builder.OpenComponent<ZENBENORInitialCircle>(27);
-                    builder.AddAttribute(28, "FulLText", h.By);
+                    builder.AddAttribute(28, "FullText", h.By);
                     builder.CloseComponent();
                     builder.CloseElement();
 

@@ -27,7 +27,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
                     this._showNotes = value;
 
                     // init the quill
-                    this.ZENBENOR.JS.InvokeVoidAsync("initNotesQuill", new object[] { "NotesEditor" });
+                    this.ZENBENOR.JS.InvokeVoidAsync("initNotesQuill", "NotesEditor");
 
                     this.ShowNotesChanged.InvokeAsync(value);
                 }

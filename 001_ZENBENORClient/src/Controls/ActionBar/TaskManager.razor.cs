@@ -610,7 +610,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
         List<OptionValue> Contacts { get; set; } = new();
 
         private bool ShowRentalAgreementModal { get; set; } = false;
-        private bool? UserWantsToRecieveRentalAgreement { get; set; } = null;
+        private bool? UserWantsToReceiveRentalAgreement { get; set; } = null;
         private int? RentalAgreementCommunicationOptionsSelectedID { get; set; } = null;
         private int? SelectedContact { get; set; } = null;
 
@@ -916,7 +916,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
             // EditTask calls LoadDoc. The viewer's completion callback drives the mailing list or
             // rental agreement step.
             builder.OpenComponent<ZENBENOREditableDoc>(0);
-            builder.AddAttribute(1, "DocEditingCompeltedEvent", EventCallback.Factory.Create<int>(this, EditableDocCompleted));
+            builder.AddAttribute(1, "DocEditingCompletedEvent", EventCallback.Factory.Create<int>(this, EditableDocCompleted));
             builder.AddComponentReferenceCapture(2, value => _editableDocViewer = (ZENBENOREditableDoc)value);
             builder.CloseComponent();
 
@@ -1021,13 +1021,13 @@ namespace ZENBENOR.Client.Controls.ActionBar
                 if (task.SetById.HasValue)
                 {
                     builder.OpenComponent<ZENBENORInitialCircle>(19);
-                    builder.AddAttribute(20, "FulLText", task.SetBy.DisplayName);
+                    builder.AddAttribute(20, "FullText", task.SetBy.DisplayName);
                     builder.CloseComponent();
                 }
                 else
                 {
                     builder.OpenComponent<ZENBENORInitialCircle>(21);
-                    builder.AddAttribute(22, "FulLText", "ZENBENOR");
+                    builder.AddAttribute(22, "FullText", "ZENBENOR");
                     builder.CloseComponent();
                 }
                 builder.CloseElement();
@@ -1358,13 +1358,13 @@ namespace ZENBENOR.Client.Controls.ActionBar
 
             builder.AddMarkupContent(2, "<label>Does the customer want to recieve the rental agreement?</label>");
             builder.OpenComponent<ZENBENORCheckbox>(3);
-            builder.AddAttribute(4, "NullableValue", UserWantsToRecieveRentalAgreement);
-            builder.AddAttribute(5, "NullableValueChanged", EventCallback.Factory.Create<bool?>(this, value => UserWantsToRecieveRentalAgreement = value));
+            builder.AddAttribute(4, "NullableValue", UserWantsToReceiveRentalAgreement);
+            builder.AddAttribute(5, "NullableValueChanged", EventCallback.Factory.Create<bool?>(this, value => UserWantsToReceiveRentalAgreement = value));
             builder.CloseComponent();
 
             // Contact and method are asked for only once the box is ticked; null and false both
             // hide them.
-            if (UserWantsToRecieveRentalAgreement == true)
+            if (UserWantsToReceiveRentalAgreement == true)
             {
                 builder.AddMarkupContent(6, "<hr>");
                 builder.AddMarkupContent(7, "<label>Who would the customer like the Rental Agreement to be sent to?</label>");

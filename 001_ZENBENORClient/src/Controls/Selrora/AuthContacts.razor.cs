@@ -473,8 +473,8 @@ namespace ZENBENOR.Client.Controls.Selrora
 
         private static void AddLabel(RenderTreeBuilder builder, int sequence, string text)
         {
-            // The text is concatenated into raw markup and is not encoded. The shown callers pass
-            // only fixed label strings.
+            // The text is concatenated into raw markup and is not encoded. All callers pass only
+            // fixed label strings.
             builder.AddMarkupContent(sequence, "<label " + CssScope + ">" + text + "</label>");
         }
 

@@ -349,7 +349,7 @@ namespace ZENBENOR.Client.Controls.Selrora
             builder.AddAttribute(16, "Options", Contacts);
             // The dropdown reports the new value through ValueChanged and the pick through
             // SelectionChanged.
-            builder.AddAttribute(17, "SelectionChanged", EventCallback.Factory.Create(this, new Action(ContactPicked)));
+            builder.AddAttribute(17, "SelectionChanged", EventCallback.Factory.Create(this, ContactPicked));
             builder.AddAttribute(18, "Value", SelectedContact);
             builder.AddAttribute(19, "ValueChanged", EventCallback.Factory.Create<int?>(this, value => SelectedContact = value));
             builder.CloseComponent();
@@ -407,7 +407,7 @@ namespace ZENBENOR.Client.Controls.Selrora
             builder.AddAttribute(54, CssScope);
             builder.OpenElement(55, "button");
             builder.AddAttribute(56, "class", "btn btn-outline-primary ZENBENORCtaButtonSecondary");
-            builder.AddAttribute(57, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ToggleGDPRLogsAsync)));
+            builder.AddAttribute(57, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleGDPRLogsAsync));
             builder.AddAttribute(58, "role", "button");
             builder.AddAttribute(59, "aria-label", "Select to " + (ShowGDPRLogs ? "Hide" : "Show") + " the GDPR logs");
             builder.AddAttribute(60, CssScope);
@@ -444,7 +444,7 @@ namespace ZENBENOR.Client.Controls.Selrora
                         builder.OpenElement(77, "td");
                         builder.AddAttribute(78, CssScope);
                         builder.OpenComponent<ZENBENORInitialCircle>(79);
-                        builder.AddAttribute(80, "FulLText", log.CreatedBy.DisplayName);
+                        builder.AddAttribute(80, "FullText", log.CreatedBy.DisplayName);
                         builder.CloseComponent();
                         builder.CloseElement();
 
@@ -536,7 +536,7 @@ namespace ZENBENOR.Client.Controls.Selrora
             builder.AddAttribute(4, "class", "btn btn-outline-secondary");
             builder.AddAttribute(5, "aria-label", "Select to cancel call log");
             builder.AddAttribute(6, "role", "button");
-            builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(Close)));
+            builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Close));
             builder.AddAttribute(8, CssScope);
             builder.AddContent(9, "Cancel");
             builder.CloseElement();
@@ -545,7 +545,7 @@ namespace ZENBENOR.Client.Controls.Selrora
             builder.AddAttribute(11, "class", "btn btn-success ZENBENORCtaButton");
             builder.AddAttribute(12, "aria-label", "Select to save call log");
             builder.AddAttribute(13, "role", "button");
-            builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(Save)));
+            builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Save));
             builder.AddAttribute(15, CssScope);
             builder.AddContent(16, "Save");
             builder.CloseElement();

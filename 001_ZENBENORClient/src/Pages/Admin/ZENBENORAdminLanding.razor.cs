@@ -296,7 +296,7 @@ namespace ZENBENOR.Client.Pages.Admin
                 if (booking.HandlerId.HasValue)
                 {
                     builder.OpenComponent<ZENBENORInitialCircle>(93);
-                    builder.AddAttribute(94, "FulLText", "Sam Example");
+                    builder.AddAttribute(94, "FullText", "Sam Example");
                     builder.CloseComponent();
                 }
                 else

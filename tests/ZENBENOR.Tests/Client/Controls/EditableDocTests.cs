@@ -24,7 +24,7 @@ namespace ZENBENOR.Tests.Client.Controls
             var cut = RenderInLayout(b =>
             {
                 b.OpenComponent<ZENBENOREditableDoc>(0);
-                b.AddAttribute(1, "DocEditingCompeltedEvent", EventCallback.Factory.Create<int>(this, id => fileID = id));
+                b.AddAttribute(1, "DocEditingCompletedEvent", EventCallback.Factory.Create<int>(this, id => fileID = id));
                 b.CloseComponent();
             });
             var editor = cut.FindComponent<ZENBENOREditableDoc>();

@@ -116,7 +116,7 @@ namespace ZENBENOR.Tests.Client.Controls
         [Fact]
         public void InitialCircleShowsTheInitialsOfAFullName()
         {
-            Assert.Equal("SE", Render<ZENBENORInitialCircle>(p => p.Add(x => x.FulLText, "Sam Example")).Find("span").TextContent);
+            Assert.Equal("SE", Render<ZENBENORInitialCircle>(p => p.Add(x => x.FullText, "Sam Example")).Find("span").TextContent);
         }
 
         [Fact]

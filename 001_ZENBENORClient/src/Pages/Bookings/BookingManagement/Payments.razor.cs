@@ -707,7 +707,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                     {
                         builder.OpenElement(103, "td");
                         builder.OpenComponent<ZENBENORInitialCircle>(105);
-                        builder.AddAttribute(106, "FulLText", m.TakenBy.DisplayName);
+                        builder.AddAttribute(106, "FullText", m.TakenBy.DisplayName);
                         builder.CloseComponent();
                         builder.CloseElement();
                     }
@@ -818,7 +818,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 
                     builder.OpenElement(167, "td");
                     builder.OpenComponent<ZENBENORInitialCircle>(169);
-                    builder.AddAttribute(170, "FulLText", t.RemovedBy.DisplayName);
+                    builder.AddAttribute(170, "FullText", t.RemovedBy.DisplayName);
                     builder.CloseComponent();
                     builder.CloseElement();
                     builder.AddMarkupContent(171, "\r\n                        ");
