@@ -46,8 +46,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         /// </summary>
         private string LeadCategoryClass(string iconClasses, int leadCategoryId)
         {
-            int? current = Model.Booking.LeadCategoryId;
-            return iconClasses + (current == leadCategoryId ? "leadCatSelected" : "leadCatUnSelected");
+            return iconClasses + (Model.Booking.LeadCategoryId == leadCategoryId ? "leadCatSelected" : "leadCatUnSelected");
         }
 
         /// <summary>

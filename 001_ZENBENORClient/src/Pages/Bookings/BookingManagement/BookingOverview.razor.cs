@@ -31,7 +31,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         public string HandlerReviewReviewedNotes { get; set; } = null;
 
 
-        async Task VehicleRequirmentsChanged()
+        async Task VehicleRequirementsChanged()
         {
             // Charges are recalculated only when start date, end date and vehicle are all set.
             // Where the end date picker is hidden and EndDate is null, this returns without a

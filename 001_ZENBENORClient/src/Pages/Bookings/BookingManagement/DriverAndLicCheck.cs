@@ -21,10 +21,10 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
     {
         /// <summary>
         /// These numbers are used only as dropdown ids on this page. Both is never stored;
-        /// SaveNewDriver splits it into the email and SMS flags, and AddToAgreemntSendTypes joins
+        /// SaveNewDriver splits it into the email and SMS flags, and BuildAgreementSendTypes joins
         /// them back.
         /// </summary>
-        enum AgreemntSendType { Email = 1, SMS = 2, Both = 3 }
+        enum AgreementSendType { Email = 1, SMS = 2, Both = 3 }
         /// <summary>
         /// Picks the API call in SaveNewDriver: AddNew calls AddDriverAsync, Edit calls
         /// EditDriverAsync.
@@ -155,7 +155,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             DriverPicked = true;
             // Builds the send-method choices and preselects the one matching the driver's stored
             // LicData flags.
-            AddToAgreemntSendTypes();
+            BuildAgreementSendTypes();
             // Set after ResetAddDriverModal, which leaves EditMode alone, so Save calls
             // EditDriverAsync.
             EditMode = EditingMode.Edit;
@@ -177,7 +177,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 ShowNewDriverSaveButton = true;
                 // Runs after Customer is set, so the email and SMS choices come from the customer
                 // record.
-                AddToAgreemntSendTypes();
+                BuildAgreementSendTypes();
             }
             else
             {
@@ -244,14 +244,14 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             // BuildAddDriverContent.
             DriverSearchResults = new List<Driver>();
             DriverPicked = true;
-            AddToAgreemntSendTypes();
+            BuildAgreementSendTypes();
         }
 
         /// <summary>
         /// Rebuilds the send-method choices from the current contact details. It is also wired to
         /// HandleInput on the email and mobile inputs, so the list follows what is typed.
         /// </summary>
-        void AddToAgreemntSendTypes()
+        void BuildAgreementSendTypes()
         {
             AgreementSendTypes = new List<OptionValue>();
             // A customer-linked driver takes email and mobile from Customer. The driver's own
@@ -259,21 +259,21 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             if (NewDriver.CustomerId != null)
             {
                 if (!string.IsNullOrEmpty(NewDriver.Customer.EmailAddress))
-                    AgreementSendTypes.Add(new OptionValue { Id = (int)AgreemntSendType.Email, DisplayValue = "Email - " + NewDriver.Customer.EmailAddress });
+                    AgreementSendTypes.Add(new OptionValue { Id = (int)AgreementSendType.Email, DisplayValue = "Email - " + NewDriver.Customer.EmailAddress });
                 if (!string.IsNullOrEmpty(NewDriver.Customer.MobileNumber))
-                    AgreementSendTypes.Add(new OptionValue { Id = (int)AgreemntSendType.SMS, DisplayValue = "SMS - " + NewDriver.Customer.MobileNumber });
+                    AgreementSendTypes.Add(new OptionValue { Id = (int)AgreementSendType.SMS, DisplayValue = "SMS - " + NewDriver.Customer.MobileNumber });
             }
             else
             {
                 if (!string.IsNullOrEmpty(NewDriver.EmailAddress))
-                    AgreementSendTypes.Add(new OptionValue { Id = (int)AgreemntSendType.Email, DisplayValue = "Email - " + NewDriver.EmailAddress });
+                    AgreementSendTypes.Add(new OptionValue { Id = (int)AgreementSendType.Email, DisplayValue = "Email - " + NewDriver.EmailAddress });
                 if (!string.IsNullOrEmpty(NewDriver.MobileNumber))
-                    AgreementSendTypes.Add(new OptionValue { Id = (int)AgreemntSendType.SMS, DisplayValue = "SMS - " + NewDriver.MobileNumber });
+                    AgreementSendTypes.Add(new OptionValue { Id = (int)AgreementSendType.SMS, DisplayValue = "SMS - " + NewDriver.MobileNumber });
             }
             // "Both" is offered only when both an email and a mobile exist. Example: email and
             // mobile set gives ids 1, 2 and 3; only a mobile gives id 2 alone.
             if (AgreementSendTypes.Count == 2)
-                AgreementSendTypes.Add(new OptionValue { Id = (int)AgreemntSendType.Both, DisplayValue = "Both" });
+                AgreementSendTypes.Add(new OptionValue { Id = (int)AgreementSendType.Both, DisplayValue = "Both" });
             // With no LicData the current selection is left as it is. After a reset that means
             // null.
             if (NewDriver.LicData != null)
@@ -281,11 +281,11 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 // Maps the two stored flags back to one dropdown value: both true gives 3, email
                 // only gives 1, SMS only gives 2, neither gives null.
                 if (NewDriver.LicData.EmailAgreement && NewDriver.LicData.Smsagreement)
-                    SelectedAgreementSendType = (int)AgreemntSendType.Both;
+                    SelectedAgreementSendType = (int)AgreementSendType.Both;
                 else if (NewDriver.LicData.EmailAgreement)
-                    SelectedAgreementSendType = (int)AgreemntSendType.Email;
+                    SelectedAgreementSendType = (int)AgreementSendType.Email;
                 else if (NewDriver.LicData.Smsagreement)
-                    SelectedAgreementSendType = (int)AgreemntSendType.SMS;
+                    SelectedAgreementSendType = (int)AgreementSendType.SMS;
                 else
                     SelectedAgreementSendType = null;
             }
@@ -309,14 +309,14 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 // email, 2 sets SMS, null sets neither.
                 if (SelectedAgreementSendType != null)
                 {
-                    if (SelectedAgreementSendType == (int)AgreemntSendType.Both)
+                    if (SelectedAgreementSendType == (int)AgreementSendType.Both)
                     {
                         emailAgreement = true;
                         smsAgreement = true;
                     }
-                    else if (SelectedAgreementSendType == (int)AgreemntSendType.Email)
+                    else if (SelectedAgreementSendType == (int)AgreementSendType.Email)
                         emailAgreement = true;
-                    else if (SelectedAgreementSendType == (int)AgreemntSendType.SMS)
+                    else if (SelectedAgreementSendType == (int)AgreementSendType.SMS)
                         smsAgreement = true;
                 }
                 // Always set here because AddNewDriver and PickDriver replace NewDriver without a
@@ -938,7 +938,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 builder.OpenComponent<ZENBENORTextInput>(207);
                 // HandleInput rebuilds the send-method choices as the email changes, so Email and
                 // Both appear or go with the text.
-                builder.AddAttribute(208, "HandleInput", EventCallback.Factory.Create(this, AddToAgreemntSendTypes));
+                builder.AddAttribute(208, "HandleInput", EventCallback.Factory.Create(this, BuildAgreementSendTypes));
                 builder.AddAttribute(209, "Value", NewDriver.EmailAddress);
                 builder.AddAttribute(210, "ValueChanged", EventCallback.Factory.Create<string>(this, value => NewDriver.EmailAddress = value));
                 builder.CloseComponent();
@@ -952,7 +952,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 builder.AddMarkupContent(217, "<label b-5s8wrirc55>Mobile No.</label>\r\n                        ");
                 builder.OpenComponent<ZENBENORTextInput>(218);
                 // Same as the email input: the SMS and Both choices follow the mobile number.
-                builder.AddAttribute(219, "HandleInput", EventCallback.Factory.Create(this, AddToAgreemntSendTypes));
+                builder.AddAttribute(219, "HandleInput", EventCallback.Factory.Create(this, BuildAgreementSendTypes));
                 builder.AddAttribute(220, "Value", NewDriver.MobileNumber);
                 builder.AddAttribute(221, "ValueChanged", EventCallback.Factory.Create<string>(this, value => NewDriver.MobileNumber = value));
                 builder.CloseComponent();

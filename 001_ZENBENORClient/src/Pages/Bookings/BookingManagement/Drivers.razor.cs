@@ -25,7 +25,7 @@ public class Drivers : Base
 
     private bool ShowFullLicenceData { get; set; }
 
-    private ZENBENOR.Shared.Models.LicDatum LicenceData { get; set; }
+    private LicDatum LicenceData { get; set; }
     private Driver DriverInfo { get; set; }
 
     private bool ShowAddNewDriverModal { get; set; }
@@ -40,7 +40,7 @@ public class Drivers : Base
     /// <summary>
     /// Starts empty rather than null, so the history table can render before the first load.
     /// </summary>
-    private IEnumerable<ZENBENOR.Shared.Models.LicDatum> LicenceHistory { get; set; } = Enumerable.Empty<ZENBENOR.Shared.Models.LicDatum>();
+    private IEnumerable<LicDatum> LicenceHistory { get; set; } = Enumerable.Empty<LicDatum>();
     /// <summary>
     /// Checks the customer's licence details before a licence lookup. Every field is tested before
     /// returning, so staff get one combined message rather than one per field.
@@ -147,7 +147,7 @@ public class Drivers : Base
 
             // Outcome is checked after the assignment, so LicenceData may already hold a failed
             // result. The modal stays closed in that case.
-            if (ZENBENOR.API.BookingManagement.Outcome != global::ZENBENOR.Shared.Functions.Enums.APIResponse.Success)
+            if (ZENBENOR.API.BookingManagement.Outcome != Enums.APIResponse.Success)
             {
                 ZENBENOR.Base.ShowErrorMessage();
                 return;
@@ -170,11 +170,11 @@ public class Drivers : Base
     /// Lets keyboard users open the licence modal. e.Code holds the physical key code, so only
     /// "Enter" and "Space" match. NumpadEnter does not.
     /// </summary>
-    private async Task DisplayFullLicenceDataKeyboardInput(KeyboardEventArgs e, int lincenseDataID)
+    private async Task DisplayFullLicenceDataKeyboardInput(KeyboardEventArgs e, int licenceDataID)
     {
         if (e.Code == "Enter" || e.Code == "Space")
         {
-            await DisplayFullLicenceData(lincenseDataID);
+            await DisplayFullLicenceData(licenceDataID);
         }
     }
 
@@ -220,7 +220,7 @@ public class Drivers : Base
                 ShowFullLicenceData = false;
                 // A fresh record replaces the old one, so stale licence details are not kept for
                 // the next open.
-                LicenceData = new ZENBENOR.Shared.Models.LicDatum();
+                LicenceData = new LicDatum();
             }
         }
     }
@@ -577,7 +577,7 @@ public class Drivers : Base
     private void CloseLicenceHistoryModal()
     {
         ShowLicenceHistoryModal = false;
-        LicenceHistory = Enumerable.Empty<ZENBENOR.Shared.Models.LicDatum>();
+        LicenceHistory = Enumerable.Empty<LicDatum>();
     }
 
 
@@ -1197,7 +1197,7 @@ public class Drivers : Base
         builder.AddMarkupContent(703, "<thead><tr><th>Licence Number</th><th>Date Checked</th></tr></thead>");
         builder.OpenElement(704, "tbody");
         // An empty LicenceHistory renders the header row with no body rows.
-        foreach (ZENBENOR.Shared.Models.LicDatum licenceCheck in LicenceHistory)
+        foreach (LicDatum licenceCheck in LicenceHistory)
         {
             builder.OpenElement(705, "tr");
             RenderCell(builder, 706, licenceCheck.LicenceNumber);

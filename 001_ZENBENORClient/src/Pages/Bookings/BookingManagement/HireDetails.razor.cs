@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Authorization;
-using MsgReader.Outlook;
 using ZENBENOR.Shared;
 using ZENBENOR.Shared.API.BookingManagement;
 using ZENBENOR.Shared.Functions;
@@ -66,7 +65,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         /// Reserves the picked vehicle for the first hire, or only records it as the swap target.
         /// Nothing is saved on the swap path until RunSwapVehicle.
         /// </summary>
-        async Task ZENBENORVehicleFinder_VehiclePicked(ModelVehicleSearch v)
+        async Task VehiclePicked(ModelVehicleSearch v)
         {
             switch (VehicleFinderProcess)
             {
@@ -144,7 +143,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         #region Coll and Del
         public enum AddressSearch { Delivery, Collection }
         AddressSearch AddressSearchType { get; set; }
-        bool ShowAddressSearchModel { get; set; }
+        bool ShowAddressSearchModal { get; set; }
         string? D_CAddressLine1 { get; set; }
         string? D_CAddressLine2 { get; set; }
         string? D_CAddressLine3 { get; set; }
@@ -155,16 +154,16 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         string? D_CMobile { get; set; }
         string? D_CEmail { get; set; }
 
-        void ChangeDevlieryAdddress()
+        void ChangeDeliveryAddress()
         {
             AddressSearchType = AddressSearch.Delivery;
-            ShowAddressSearchModel = true;
+            ShowAddressSearchModal = true;
         }
 
         void ChangeCollectionAddress()
         {
             AddressSearchType = AddressSearch.Collection;
-            ShowAddressSearchModel = true;
+            ShowAddressSearchModal = true;
         }
 
         /// <summary>
@@ -244,7 +243,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             D_CAddressLine3 = null;
             D_CAddressLine4 = null;
             D_CAddressLinePostcode = null;
-            ShowAddressSearchModel = false;
+            ShowAddressSearchModal = false;
         }
         #endregion
 
@@ -449,7 +448,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 
         #region Extend hire
         /// <summary>
-        /// ExtensionPreCheckDone and ExtentsionCheck are shared with the swap modal, so both are
+        /// ExtensionPreCheckDone and ExtensionCheck are shared with the swap modal, so both are
         /// reset whenever either modal opens.
         /// </summary>
         void DisplayExtensionModal()
@@ -459,7 +458,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             ExtendToDate = null;
             ShowExtendHireModal = true;
             ExtensionPreCheckDone = false;
-            ExtentsionCheck = null;
+            ExtensionCheck = null;
         }
 
         void CloseExtensionModal() { ShowExtendHireModal = false; }
@@ -475,10 +474,10 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             {
                 // The check uses the swap vehicle when one is held, and otherwise the vehicle of
                 // the last hire in the list.
-                ExtentsionCheck = await ZENBENOR.API.BookingManagement.CheckExtendHireAsync(ExtendFromDate, ExtendToDate.Value, SwapVehicle == null ? Model.Hires.Last().VehicleBooking.VehicleId : SwapVehicle.Id);
+                ExtensionCheck = await ZENBENOR.API.BookingManagement.CheckExtendHireAsync(ExtendFromDate, ExtendToDate.Value, SwapVehicle == null ? Model.Hires.Last().VehicleBooking.VehicleId : SwapVehicle.Id);
                 // On an error outcome ExtensionPreCheckDone stays false, which keeps the Extend
                 // Hire button hidden.
-                if (ExtentsionCheck.Outcome == APIResponse.Error) { ZENBENOR.Base.ShowErrorMessage(); return; }
+                if (ExtensionCheck.Outcome == APIResponse.Error) { ZENBENOR.Base.ShowErrorMessage(); return; }
                 ExtensionPreCheckDone = true;
             }
             catch (Exception ex)
@@ -533,7 +532,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         DateTime ExtendFromDate { get; set; }
         DateTime? ExtendToDate { get; set; }
         bool ExtensionPreCheckDone { get; set; }
-        APIRespCheckExtendHire ExtentsionCheck { get; set; }
+        APIRespCheckExtendHire ExtensionCheck { get; set; }
         #endregion
 
         #region Swap Vehicle
@@ -544,7 +543,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             SwapToDate = null;
             SwapVehicle = null;
             ExtensionPreCheckDone = false;
-            ExtentsionCheck = null;
+            ExtensionCheck = null;
             SwapVehicleFound = false;
         }
 
@@ -565,8 +564,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             try
             {
                 // Run Swap Check is only rendered once SwapVehicle is set.
-                ExtentsionCheck = await ZENBENOR.API.BookingManagement.CheckExtendHireAsync(SwapFromDate, SwapToDate.Value, SwapVehicle!.Id);
-                if (ExtentsionCheck.Outcome == APIResponse.Error) { ZENBENOR.Base.ShowErrorMessage(); return; }
+                ExtensionCheck = await ZENBENOR.API.BookingManagement.CheckExtendHireAsync(SwapFromDate, SwapToDate.Value, SwapVehicle!.Id);
+                if (ExtensionCheck.Outcome == APIResponse.Error) { ZENBENOR.Base.ShowErrorMessage(); return; }
                 ExtensionPreCheckDone = true;
             }
             catch (Exception ex)
@@ -741,7 +740,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         /// This returns the vehicle bookings that no hire references yet, ordered by end date.
         /// Every booking must have an end date, or .Value throws.
         /// </summary>
-        private List<VehicleBooking> GetBookingsWithHires()
+        private List<VehicleBooking> GetBookingsWithoutHires()
         {
             List<VehicleBooking> vb = new List<VehicleBooking>();
             foreach (VehicleBooking booking in Model.VehicleBookings.OrderBy(x => x.EndDate!.Value))
@@ -799,7 +798,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 
         bool ShowDocViewer { get; set; }
         string? ViewingDocName { get; set; }
-        ZENBENORFileViewer? _fileViwer;
+        ZENBENORFileViewer? _fileViewer;
 
         /// <summary>
         /// The file is loaded before the modal opens. On failure the error is logged and shown, and
@@ -810,7 +809,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             ZENBENOR.Base.DisplayLoadingSpinner();
             try
             {
-                await _fileViwer!.LoadFile(fileID);
+                await _fileViewer!.LoadFile(fileID);
                 ViewingDocName = docName;
                 ShowDocViewer = true;
             }

@@ -33,7 +33,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 
         bool ShowTransactionAlreadyTaken { get; set; }
 
-        bool ShowFileViwer { get; set; }
+        bool ShowFileViewer { get; set; }
 
         bool ShowRemoveTransaction { get; set; }
         string RemoveTransactionNotes { get; set; }
@@ -152,8 +152,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 // the error message instead of charges.
                 var vb = Model.VehicleBookings.First(x => x.Id == Payment.VehicleBookingId);
 
-                var charges = await API.BookingManagement.ReCalcChargesAsync(vb.VehicleId, vb.StartDate, vb.EndDate.Value);
-                Charges = charges;
+                Charges = await API.BookingManagement.ReCalcChargesAsync(vb.VehicleId, vb.StartDate, vb.EndDate.Value);
 
                 ShowLogPaymentModal = true;
 
@@ -257,8 +256,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 {
                     await Model.LoadPayments(false);
 
-                    ModelBooking modelBooking = Model;
-                    modelBooking.MoneyTransactions = await API.BookingManagement.GetMoneyTransactionsAsync(Model.Booking.Id);
+                    Model.MoneyTransactions = await API.BookingManagement.GetMoneyTransactionsAsync(Model.Booking.Id);
 
                     CloseLoadingSpinner();
                     await DisplaySaved();
@@ -367,7 +365,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 // file is loaded before the modal is shown.
                 await _fileViewer.LoadFile(fileID.Value);
 
-                ShowFileViwer = true;
+                ShowFileViewer = true;
                 return;
             }
             catch (Exception ex)
@@ -1026,8 +1024,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             // Invoice viewer
             builder.OpenComponent<ZENBENORModal>(295);
             builder.AddAttribute(296, "HeaderText", "Invoice Request");
-            builder.AddAttribute(297, "ShowModal", ShowFileViwer);
-            builder.AddAttribute(298, "ShowModalChanged", EventCallback.Factory.Create<bool>(this, value => ShowFileViwer = value));
+            builder.AddAttribute(297, "ShowModal", ShowFileViewer);
+            builder.AddAttribute(298, "ShowModalChanged", EventCallback.Factory.Create<bool>(this, value => ShowFileViewer = value));
             builder.AddAttribute(299, "ModalContent", (RenderFragment)(content =>
             {
                 content.OpenElement(300, "div");

@@ -60,22 +60,22 @@ public class Story : Base
         builder.OpenElement(15, "tbody");
         // Sequence numbers are tied to code position, so every loop pass reuses the same numbers
         // and Blazor diffs rows by their order.
-        foreach (Booking c in Model.StoryData)
+        foreach (Booking booking in Model.StoryData)
         {
             builder.OpenElement(16, "tr");
 
             builder.OpenElement(17, "td");
-            builder.AddContent(18, c.CreatedStamp.ToShortDateString());
+            builder.AddContent(18, booking.CreatedStamp.ToShortDateString());
             builder.CloseElement();
 
             builder.OpenElement(19, "td");
-            if (c.Hires.Any())
+            if (booking.Hires.Any())
             {
-                foreach (Hire f in c.Hires)
+                foreach (Hire hire in booking.Hires)
                 {
                     // Every hire needs VehicleBooking.Vehicle set, because it is read without a
                     // null check.
-                    builder.AddContent(20, $"From {f.StartDate.ToShortDateString()} to {f.EndDate.ToShortDateString()} - {f.VehicleBooking.Vehicle.Vrn} {f.VehicleBooking.Vehicle.VehicleMake} {f.VehicleBooking.Vehicle.VehicleModel}");
+                    builder.AddContent(20, $"From {hire.StartDate.ToShortDateString()} to {hire.EndDate.ToShortDateString()} - {hire.VehicleBooking.Vehicle.Vrn} {hire.VehicleBooking.Vehicle.VehicleMake} {hire.VehicleBooking.Vehicle.VehicleModel}");
                     builder.AddMarkupContent(21, "<br>");
                 }
             }
@@ -86,10 +86,10 @@ public class Story : Base
             builder.CloseElement();
 
             builder.OpenElement(23, "td");
-            if (c.ReasonForHireId.HasValue)
+            if (booking.ReasonForHireId.HasValue)
             {
                 // ReasonForHire must be loaded whenever ReasonForHireId has a value.
-                builder.AddContent(24, c.ReasonForHire.DisplayValue);
+                builder.AddContent(24, booking.ReasonForHire.DisplayValue);
             }
             else
             {
@@ -99,13 +99,13 @@ public class Story : Base
 
             builder.OpenElement(26, "td");
             // A null or empty ProclaimRef shows the id alone.
-            if (!string.IsNullOrEmpty(c.ProclaimRef))
+            if (!string.IsNullOrEmpty(booking.ProclaimRef))
             {
-                builder.AddContent(27, $"{c.Id} - {c.ProclaimRef}");
+                builder.AddContent(27, $"{booking.Id} - {booking.ProclaimRef}");
             }
             else
             {
-                builder.AddContent(28, c.Id);
+                builder.AddContent(28, booking.Id);
             }
             builder.CloseElement();
 

@@ -26,7 +26,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         private bool ShowPaymentModal { get; set; } = false;
 
         //PaymentType is passed to the Card Payment Form
-        private ZENBENORCardPaymentForm.PaymentType PaymentType { get; set; } = new();
+        private ZENBENORCardPaymentForm.PaymentType PaymentType { get; set; }
 
         //Transaction is the transaction that will be paid
         private MoneyTransaction Transaction { get; set; } = new();
@@ -35,7 +35,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         private PaymentProcess _paymentProcess { get; set; }
         
         //Get Deposit amount caters for the VAT exmept amount - error prone
-        public string GetDepositAmount
+        public string DepositAmount
         {
             // Returned as a string because it is shown straight after "Deposit due £". TakeDeposit
             // parses it back with Double.Parse. Both use the current culture, so 250.5 becomes
@@ -55,7 +55,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 
         //Gets the next subscription in line to be taken
         //If there is no next subscription null is returned
-        public SubscriptionPayment? GetLastestPayment
+        public SubscriptionPayment? NextPaymentDue
         {
             // Only the payment with the latest DueOn is considered. If that one has a TakenStamp
             // the result is null even when earlier rows are still untaken. For example, Jan taken
@@ -100,7 +100,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
             Transaction = new MoneyTransaction
             {
                 BookingId = Model.Booking.Id,
-                Amount = Double.Parse(GetDepositAmount),
+                Amount = Double.Parse(DepositAmount),
                 TransactionDescription = $"ZENBENOR Deposit {Model.Booking.Id}",
                 TransactionsForId = (int)Enums.TransactionsFor.BookingDeposit,
                 VehicleBookingId = Model.ActiveVehicleBooking.Id,
@@ -112,7 +112,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 
         /// <summary>
         /// Authorises using the first payment row's amount. First throws on an empty list, but the
-        /// button is only rendered when GetLastestPayment is not null, which needs at least one
+        /// button is only rendered when NextPaymentDue is not null, which needs at least one
         /// row.
         /// </summary>
         public void AuthCard()
@@ -163,7 +163,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                     bool success = false;
                     // Set only when the gateway itself reported the failure, so that only its
                     // errors are shown.
-                    bool supressFinalErrorMessage = false;
+                    bool suppressFinalErrorMessage = false;
                     ZENBENOR.DisplayLoadingSpinner();
                     try
                     {
@@ -179,7 +179,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                         {
                             ZENBENOR.ShowErrorMessage(String.Join(". ", API.Payments.PaymentErrors));
                             success = false;
-                            supressFinalErrorMessage = true;
+                            suppressFinalErrorMessage = true;
                             return;
                         }
 
@@ -204,7 +204,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                             return;
                         }
 
-                        // Reloading picks up the new TakenStamp, so GetLastestPayment moves on (or
+                        // Reloading picks up the new TakenStamp, so NextPaymentDue moves on (or
                         // returns null) and the row shows its card digits.
                         await Model.LoadSubscriptions(true);
                         success = true;
@@ -224,7 +224,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                         {
                             await ZENBENOR.DisplaySaved();
                         }
-                        else if (!supressFinalErrorMessage)
+                        else if (!suppressFinalErrorMessage)
                         {
                             ZENBENOR.ShowErrorMessage("The payment was succesful, but failed to update ZENBENOR. PLEASE DO NOT REPEAT THE PAYMENT - contact support.");
                         }
@@ -244,8 +244,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 {
                     //deposit card is requested
 
+                    bool suppressFinalErrorMessage = false;
                     bool success = false;
-                    bool supressFinalErrorMessage = false;
                     ZENBENOR.DisplayLoadingSpinner();
                     try
                     {
@@ -256,8 +256,8 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                         if (API.Payments.Outcome != Enums.APIResponse.Success)
                         {
                             ZENBENOR.ShowErrorMessage(String.Join(". ", API.Payments.PaymentErrors));
-                            supressFinalErrorMessage = false;
-                            success = true;
+                            success = false;
+                            suppressFinalErrorMessage = true;
                             return;
                         }
 
@@ -276,27 +276,27 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
 
                         if (!await API.BookingManagement.TakeSubscriptionPaymentAsync(toLog, payment.Id))
                         {
-                            supressFinalErrorMessage = false;
+                            success = false;
                             return;
                         }
 
                         await Model.LoadSubscriptions(true);
-                        supressFinalErrorMessage = true;
+                        success = true;
 
                     }
                     catch (Exception ex)
                     {
                         ex.Log();
-                        supressFinalErrorMessage = false;
+                        success = false;
                     }
                     finally
                     {
                         ZENBENOR.CloseLoadingSpinner();
-                        if (supressFinalErrorMessage)
+                        if (success)
                         {
                             await ZENBENOR.DisplaySaved();
                         }
-                        else if (!success)
+                        else if (!suppressFinalErrorMessage)
                         {
                             ZENBENOR.ShowErrorMessage("The payment was succesful, but failed to update ZENBENOR. PLEASE DO NOT REPEAT THE PAYMENT - contact support.");
                         }
@@ -640,7 +640,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 {
                     builder.OpenElement(44, "label");
                     builder.AddMarkupContent(45, "Deposit due £");
-                    builder.AddContent(46, GetDepositAmount);
+                    builder.AddContent(46, DepositAmount);
                     builder.CloseElement();
                     builder.OpenElement(47, "span");
                     builder.AddAttribute(48, "class", "fal fa-credit-card faLink wiggleHover");
@@ -693,16 +693,16 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                 builder.OpenElement(68, "div");
                 builder.AddAttribute(69, "class", "baseGrid subPaymentsHeader");
                 builder.AddMarkupContent(70, "<b>Subscription Payments</b>");
-                if (GetLastestPayment != null)
+                if (NextPaymentDue != null)
                 {
                     builder.OpenElement(71, "span");
                     builder.AddAttribute(72, "class", "fal fa-credit-card faLink wiggleHover");
                     builder.AddAttribute(73, "title", "Take Payment");
                     builder.AddAttribute(74, "style", "margin-right: 2vw;");
-                    // The lambda calls GetLastestPayment again when clicked, not when rendered, so
+                    // The lambda calls NextPaymentDue again when clicked, not when rendered, so
                     // the payment charged is whichever untaken latest-due row exists at click
                     // time.
-                    builder.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => TakeSubscriptionPayment(GetLastestPayment!)));
+                    builder.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => TakeSubscriptionPayment(NextPaymentDue!)));
                     builder.CloseElement();
                     builder.OpenElement(76, "span");
                     builder.AddAttribute(77, "class", "fal fa-badge-check fa-exchange-alt faLink wiggleHover");
@@ -715,7 +715,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
                     builder.AddAttribute(83, "title", "Edit Amount");
                     // As with Take Payment, the row is looked up at click time, and its Id and
                     // amount seed the edit modal.
-                    builder.AddAttribute(84, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DisplayEditAmount(GetLastestPayment!)));
+                    builder.AddAttribute(84, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DisplayEditAmount(NextPaymentDue!)));
                     builder.CloseElement();
                 }
                 else
