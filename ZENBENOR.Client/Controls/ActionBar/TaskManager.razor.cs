@@ -603,7 +603,7 @@ namespace ZENBENOR.Client.Controls.ActionBar
 
         #endregion
 
-        #region Rental Aggrement
+        #region Rental Agreement
 
         List<OptionValue> RentalAgreementCommunicationOptions { get; set; } = new();
 

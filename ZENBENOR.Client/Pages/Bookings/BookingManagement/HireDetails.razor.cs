@@ -390,7 +390,7 @@ namespace ZENBENOR.Client.Pages.Bookings.BookingManagement
         DateTime HireEndDate { get; set; }
         #endregion
 
-        #region Reverse the Sease
+        #region Reverse the Cease
         void DisplayReverseCeaseModal()
         {
             ReverseCeaseNotes = null;
